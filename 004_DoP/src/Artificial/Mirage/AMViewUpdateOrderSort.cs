@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+
+namespace Artificial.Mirage
+{
+	/// <summary>
+	/// Orders views by ascending UpdateOrder. A null argument gives -1 no matter which argument it
+	/// is.
+	/// </summary>
+	internal class AMViewUpdateOrderSort : IComparer<AMView>
+	{
+		#region IComparer implementation
+		public int Compare (AMView a, AMView b)
+		{
+			if (a == null || b == null)
+			{
+				return -1;
+			}
+			
+			if (a.UpdateOrder < b.UpdateOrder)
+			{
+				return -1;
+			}
+			else if(a.UpdateOrder > b.UpdateOrder)
+			{
+				return 1;
+			}
+			return 0;
+		}
+		#endregion		
+	}
+}

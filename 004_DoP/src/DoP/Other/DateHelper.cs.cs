@@ -1,0 +1,28 @@
+using System;
+
+namespace DoP.Other
+{
+    public class DateHelper
+    {
+        private static bool isChristmas = false;
+        static DateHelper()
+        {
+            DateTime thr = DateTime.Now;
+            // The season is fixed when the class is first touched; a session running across 18
+            // December keeps the old value.
+            if (thr.Month == 12 && thr.Day >= 18 && thr.Day <= 31)
+            {
+                isChristmas = true;
+            }
+            else
+            {
+                isChristmas = false;
+            }
+        }
+
+        public static bool IsChristmas()
+        {
+            return isChristmas;
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using Microsoft.Xna.Framework.Content;
+using DoP.Helpers;
+
+namespace DoP.Other
+{
+	public class PerformanceContentManger : ContentManager
+	{
+		public PerformanceContentManger(IServiceProvider serviceProvider) : base(serviceProvider)
+		{
+		}
+		public PerformanceContentManger(IServiceProvider serviceProvider, string rootDirectory) : base(serviceProvider, rootDirectory)
+		{
+		}
+
+		/// <summary>
+		/// Tries the resolution-specific asset first, e.g. "logo_hdpi", and falls back to the plain
+		/// name.
+		/// </summary>
+		public override T Load<T>(string assetName)
+		{
+            string suffix = null; 
+            switch( PerformanceProfile.TextureResolution )
+            {
+                case PerformanceProfile.TEXTURE_RESOLUTION.RESOLUTION_LDPI:
+                    suffix = "_ldpi";
+                    break;
+				case PerformanceProfile.TEXTURE_RESOLUTION.RESOLUTION_MDPI:
+				default:
+					suffix = "";
+					break;
+				case PerformanceProfile.TEXTURE_RESOLUTION.RESOLUTION_HDPI:
+                    suffix = "_hdpi";
+                    break;
+            }
+
+            try
+            {
+                T ret = base.Load<T>(assetName + suffix);
+                return ret;
+            }
+            catch (Exception e)
+            {
+                // Any load failure falls back; if the plain asset is missing too, that exception
+                // propagates.
+                return base.Load<T>(assetName);
+            }
+
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace DoP.ProgressTracking
+{
+    /// <summary>
+    /// Holds no state or behavior.
+    /// </summary>
+    public class DOPAchievement
+    {
+        public DOPAchievement()
+        {
+        }
+    }
+}

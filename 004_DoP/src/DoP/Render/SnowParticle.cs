@@ -1,0 +1,19 @@
+namespace DoP.Render
+{
+	using Microsoft.Xna.Framework;
+	using Microsoft.Xna.Framework.Graphics;
+
+	using LannoTo.Extensions;
+	using TLT = DoP.Extensions.TimeLifeTracker;
+	
+	/// <summary>
+	/// Unlike Particle, this uses a 3D position and has no velocity.
+	/// </summary>
+	public struct SnowParticle
+	{
+		public Vector3 Position;
+		public double Lifetime;
+		public Color Color;
+		public float Unique;
+	}
+}
