@@ -19,7 +19,6 @@ using Com.Chartboost.Sdk;
 using DoP.ProgressTracking;
 using LannoTo.Billing;
 using DoP.Analytics;
-using Artificial.Fusion;
 using LannoTo.Services;
 
 	[Activity (Label = "@string/app_name", Theme = "@style/Theme.NoTitleFullscreen", Icon="@drawable/icon",

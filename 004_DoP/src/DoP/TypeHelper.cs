@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using DoP;
 using DoP.ProgressTracking;
-using DoP.GameplayHelpers;
 
 namespace DoP
 {

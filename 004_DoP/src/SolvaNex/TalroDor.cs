@@ -11,25 +11,24 @@ using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
-using SolvaNex.ProgressTracking;
+using DoP.ProgressTracking;
 using Android.Net;
 using Newtonsoft.Json.Bson;
 using Newtonsoft.Json;
 using System.IO.IsolatedStorage;
 using System.IO;
-using SolvaNex.Other;
-using SolvaNex.GUI;
-using SolvaNex.States;
-using SolvaNex.GUI.HUD;
-using SolvaNex.Helpers;
-using SolvaNex.Data;
+using DoP.Other;
+using DoP.GUI;
+using DoP.States;
+using DoP.GUI.HUD;
+using DoP.Helpers;
+using DoP.Data;
 using Artificial.Spectrum;
 
-namespace SolvaNex {
+namespace DoP {
 	public class TalroDor : Game {
 		#region Public events
 		public event EventHandler OnAfterInitialize {
@@ -259,7 +258,7 @@ namespace SolvaNex {
 		public void AddAds() {
 			
 			// We only create the ads if we havent yet bought the game and ad-streaming is enabled:
-			if (ProgressTracking.SOLVANEXProgressTracker.SharedTracker.GeneralScoreForKey("ADS_DISABLED") == 0 && this.admob == null) {
+			if (ProgressTracking.DOPProgressTracker.SharedTracker.GeneralScoreForKey("ADS_DISABLED") == 0 && this.admob == null) {
 				bannerImage = new Artificial.Mirage.AMImage(this, SpriteBatch);
 
 				if (IsTablet()) {
@@ -346,7 +345,7 @@ namespace SolvaNex {
 		#region METHODS
 
 		
-		public GUI.SOLVANEXShineButton SocialButton(string name) {
+		public GUI.DOPShineButton SocialButton(string name) {
 			Artificial.Mirage.TouchDelegate action = null;
 			if (name == "facebook") {
 				action = delegate(object sender) {
@@ -371,7 +370,7 @@ namespace SolvaNex {
 			return SocialButton(name, 4.5f, action);
 		}
 
-        public GUI.SOLVANEXShineButton SocialButtonWithWebsiteLink(string name, string website)
+        public GUI.DOPShineButton SocialButtonWithWebsiteLink(string name, string website)
         {
             Artificial.Mirage.TouchDelegate action = null;
             if (name == "facebook")
@@ -396,7 +395,7 @@ namespace SolvaNex {
             return SocialButton(name, 4.5f, action);
         }
 		
-		public GUI.SOLVANEXShineButton SocialButton(string name, string text) {
+		public GUI.DOPShineButton SocialButton(string name, string text) {
 			Artificial.Mirage.TouchDelegate action = null;
 			if (name == "facebook") {
 				action = delegate(object param0) {
@@ -419,14 +418,14 @@ namespace SolvaNex {
 			return SocialButton(name, 4.5f, action);
 		}
 		
-		public GUI.SOLVANEXShineButton SocialButton(string name, float iconSize, Artificial.Mirage.TouchDelegate onClickCallback) {
+		public GUI.DOPShineButton SocialButton(string name, float iconSize, Artificial.Mirage.TouchDelegate onClickCallback) {
 			ImageLoader loader = new ImageLoader(this, this.menuContent);
 			Artificial.Mirage.AMImage icon = loader.ImageByName(name);
 			icon.Width = iconSize;
 			icon.SetHeightFromAspectRatio();
 			icon.SetOriginByPercentageOfWidthHeight(0.5f, 0.5f);
 			
-			GUI.SOLVANEXShineButton shineButton = new GUI.SOLVANEXShineButton(this, icon, null, 0.15f);
+			GUI.DOPShineButton shineButton = new GUI.DOPShineButton(this, icon, null, 0.15f);
 			shineButton.ScaleOnTouch = true;
 			if (onClickCallback != null) {
 				shineButton.TouchReleased += onClickCallback;
@@ -556,41 +555,41 @@ namespace SolvaNex {
 			SettingsMenu,
 			Loader
 		}
-		public SOLVANEXGameState StateForGameState(GameState state) {
+		public DOPGameState StateForGameState(GameState state) {
 			if (state is ClassicGameplay) {
-				return SOLVANEXGameState.ClassicGameplay;
+				return DOPGameState.ClassicGameplay;
 			} else if (state is TutorialGameplay){
-				return SOLVANEXGameState.TutorialGameplay;
+				return DOPGameState.TutorialGameplay;
 			} else if (state is PuzzleGameplay) {
-				return SOLVANEXGameState.PuzzleGameplay;
+				return DOPGameState.PuzzleGameplay;
 			} else if (state is NightmareGameplay) {
-				return SOLVANEXGameState.NightmareGameplay;
+				return DOPGameState.NightmareGameplay;
 			} else if (state is ProGameplay) {
-				return SOLVANEXGameState.ProGameplay;
+				return DOPGameState.ProGameplay;
 			} else if (state is ShatteredGameplay) {
-				return SOLVANEXGameState.ShatteredGameplay;
+				return DOPGameState.ShatteredGameplay;
 			} else if (state is ModeSelectionMenu) {
-				return SOLVANEXGameState.ModeSelection;
+				return DOPGameState.ModeSelection;
 			} else if (state is MainMenu) {
-				return SOLVANEXGameState.MainMenu;
+				return DOPGameState.MainMenu;
 			} else if (state is PuzzleGameMenu) {
-				return SOLVANEXGameState.PuzzleGameMenu;
+				return DOPGameState.PuzzleGameMenu;
 			} else if (state is CreditsMenu) {
-				return SOLVANEXGameState.CreditsMenu;
+				return DOPGameState.CreditsMenu;
 			} else if (state is MoreGamesMenu) {
-				return SOLVANEXGameState.MoreGames;
+				return DOPGameState.MoreGames;
 			} else if (state is SettingsMenu) {
-				return SOLVANEXGameState.SettingsMenu;
+				return DOPGameState.SettingsMenu;
 			} else {
-				return SOLVANEXGameState.None;
+				return DOPGameState.None;
 			}
 		}
 		
-		public GameState GetState(SOLVANEXGameState state) { return GetState(state, null); }
-		public GameState GetState(SOLVANEXGameState state, SaveData savegame) {
+		public GameState GetState(DOPGameState state) { return GetState(state, null); }
+		public GameState GetState(DOPGameState state, SaveData savegame) {
 			switch (state) {
 				
-				case SOLVANEXGameState.ClassicGameplay:
+				case DOPGameState.ClassicGameplay:
 					// saveFile is assigned in the constructor and is never cleared, so the
 					// savegame constructor is always chosen, even when savegame is null.
 					if (saveFile != null) {
@@ -600,14 +599,14 @@ namespace SolvaNex {
 					}
 					
 					
-				case SOLVANEXGameState.TutorialGameplay:
+				case DOPGameState.TutorialGameplay:
 					if (saveFile != null) {
 						return new TutorialGameplay(this, savegame);
 					} else {
 						return new TutorialGameplay(this);
 					}
 					
-				case SOLVANEXGameState.ProGameplay:
+				case DOPGameState.ProGameplay:
 					if (saveFile != null) {
 						return new ProGameplay(this, savegame);
 					} else {
@@ -615,7 +614,7 @@ namespace SolvaNex {
 					}
 					
 					
-				case SOLVANEXGameState.ShatteredGameplay:
+				case DOPGameState.ShatteredGameplay:
 					if (saveFile != null) {
 						return new ShatteredGameplay(this, savegame);
 					} else {
@@ -623,7 +622,7 @@ namespace SolvaNex {
 					}
 					
 					
-				case SOLVANEXGameState.NightmareGameplay:
+				case DOPGameState.NightmareGameplay:
 					if (saveFile != null) {
 						return new NightmareGameplay(this, savegame);
 					} else {
@@ -631,7 +630,7 @@ namespace SolvaNex {
 					}
 					
 					
-				case SOLVANEXGameState.PuzzleGameplay:
+				case DOPGameState.PuzzleGameplay:
 					
 					if (saveFile != null) {
 						return new PuzzleGameplay(this, savegame, 0);
@@ -639,22 +638,22 @@ namespace SolvaNex {
 						return new PuzzleGameplay(this);
 					}
 					
-				case SOLVANEXGameState.ModeSelection:
+				case DOPGameState.ModeSelection:
 					return new ModeSelectionMenu(this);
 					
-				case SOLVANEXGameState.PuzzleGameMenu:
+				case DOPGameState.PuzzleGameMenu:
 					return new PuzzleGameMenu(this);
 					
-				case SOLVANEXGameState.MainMenu:
+				case DOPGameState.MainMenu:
 					return new MainMenu(this);
 					
-				case SOLVANEXGameState.MoreGames:
+				case DOPGameState.MoreGames:
 					return new MoreGamesMenu(this);
 					
-				case SOLVANEXGameState.CreditsMenu:
+				case DOPGameState.CreditsMenu:
 					return new CreditsMenu(this);
 					
-				case SOLVANEXGameState.SettingsMenu:
+				case DOPGameState.SettingsMenu:
 					// The settings menu is given the state it was opened from, read before the
 					// transition to it starts.
 					return new SettingsMenu(this, StateForGameState(transition.CurrentState));
@@ -665,7 +664,7 @@ namespace SolvaNex {
 		}
 		
 		private void BackButtonPressed () {
-			SOLVANEXGameState state = StateForGameState(transition.CurrentState);
+			DOPGameState state = StateForGameState(transition.CurrentState);
 			
 			if (transition.CurrentState is Gameplay) {
 				Gameplay gameplay = (Gameplay)transition.CurrentState;
@@ -688,11 +687,11 @@ namespace SolvaNex {
 				}
 				
 			} else {
-				if (state == SOLVANEXGameState.MoreGames || state == SOLVANEXGameState.ModeSelection || state == SOLVANEXGameState.CreditsMenu || state == SOLVANEXGameState.SettingsMenu) {
+				if (state == DOPGameState.MoreGames || state == DOPGameState.ModeSelection || state == DOPGameState.CreditsMenu || state == DOPGameState.SettingsMenu) {
 					transition.StartTransitionToState(new MainMenu(this));
-				} else if (state == SOLVANEXGameState.PuzzleGameMenu) {
+				} else if (state == DOPGameState.PuzzleGameMenu) {
 					transition.StartTransitionToState(new ModeSelectionMenu(this));
-				} else if (state == SOLVANEXGameState.MainMenu || state == SOLVANEXGameState.Loader) {
+				} else if (state == DOPGameState.MainMenu || state == DOPGameState.Loader) {
 
 				    AlertDialog.Builder builder = new AlertDialog.Builder(Game.Activity);
 					builder.SetMessage("Are you sure that you want to quit Dream of Pixels?")
@@ -714,7 +713,7 @@ namespace SolvaNex {
 		public static void ShowInterstitial(string placement) {
 			// Interstitials are shown only while the full version is locked; ADS_DISABLED is not
 			// checked here.
-			if (ProgressTracking.SOLVANEXProgressTracker.SharedTracker.GeneralScoreForKey("UNLOCKED_FULL_VERSION") == 0) {
+			if (ProgressTracking.DOPProgressTracker.SharedTracker.GeneralScoreForKey("UNLOCKED_FULL_VERSION") == 0) {
 				TalroDorActivity.PlayhavenInstance.PublishContent (Game.Activity, placement);
 				TalroDorActivity.ChartboostInstance.ShowInterstitial (placement);
 			}
@@ -761,7 +760,7 @@ namespace SolvaNex {
 		public GameState GameStateFromSaveData () {
 			// Loading deletes the file, so a saved game can be resumed only once.
 			SaveData savegame = LoadSaveGameData (true);
-			if (savegame != null && savegame.GameState != SOLVANEXGameState.None) {
+			if (savegame != null && savegame.GameState != DOPGameState.None) {
 				return GetState(savegame.GameState, savegame);
 			}
 			return null;
@@ -956,9 +955,9 @@ namespace SolvaNex {
 		}
 		
 		public void ResetProgress () {
-			SOLVANEXProgressTracker.SharedTracker.ResetAllAchievements();
-			SOLVANEXProgressTracker.SharedTracker.ResetCurrentUserScores();
-			SOLVANEXProgressTracker.SharedTracker.ResetGeneralScores();
+			DOPProgressTracker.SharedTracker.ResetAllAchievements();
+			DOPProgressTracker.SharedTracker.ResetCurrentUserScores();
+			DOPProgressTracker.SharedTracker.ResetGeneralScores();
 			DeleteSaveData();
 			
 			// The calls' results are not used; the volumes are not set from them here.
@@ -972,10 +971,10 @@ namespace SolvaNex {
 		
 		public void UnlockFullVersionIAP () {
 			Analytics.DOATracker.SharedTracker.TrackEvent("InAppPurchaseSuccessful");
-			SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "UNLOCKED_FULL_VERSION");
+			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "UNLOCKED_FULL_VERSION");
 			// Both flags are stored before ads are removed, so AddAds and ShowInterstitial no
 			// longer show anything.
-			SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "ADS_DISABLED");
+			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "ADS_DISABLED");
 			this.RemoveAds();
 			UnlockModes();
 			
@@ -987,24 +986,24 @@ namespace SolvaNex {
 		}
 		
 		public static void UnlockAchievement (string name) {
-			SOLVANEXProgressTracker.SharedTracker.ReportAchievement(name, 100);
+			DOPProgressTracker.SharedTracker.ReportAchievement(name, 100);
 		}
 		
 		public static void UnlockModes() {
 			// Always false, so the full list is unlocked only after the purchase.
 			bool unlockingEnabled = false;
 			
-			SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "TUTORIAL_STATUS");
-			SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "PUZZLE_STATUS");
-			SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "CLASSIC_STATUS");
+			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "TUTORIAL_STATUS");
+			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "PUZZLE_STATUS");
+			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "CLASSIC_STATUS");
 			
-			if (unlockingEnabled || SOLVANEXProgressTracker.SharedTracker.GeneralScoreForKey("UNLOCKED_FULL_VERSION") > 0) {
+			if (unlockingEnabled || DOPProgressTracker.SharedTracker.GeneralScoreForKey("UNLOCKED_FULL_VERSION") > 0) {
 				// The key "SHATTERED DREAM_STATUS" contains a space; it must match the key the
 				// mode checks exactly.
 				List<string> unlockKeys = new List<string>() { "CLASSIC_STATUS", "PUZZLE_STATUS", "PRO_STATUS", "NIGHTMARE_STATUS", "SHATTERED DREAM_STATUS" };
 				
 				foreach (string key in unlockKeys) {
-					SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, key);
+					DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, key);
 				}
 			}
 		}

@@ -1,17 +1,12 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 
 using Artificial.Everywhere;
-using Artificial.Everywhere.Geometry;
-using Artificial.Everywhere.IO;
-using Artificial.Everywhere.Net;
-using Artificial.Everywhere.Utilities;
 
 namespace Artificial.Mirage
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
 
-using Artificial.Everywhere.Geometry;
 
 namespace Artificial.Mirage
 {

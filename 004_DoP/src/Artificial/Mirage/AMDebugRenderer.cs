@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using Artificial.Everywhere.Geometry;
 using Artificial.Spectrum;
 
 namespace Artificial.Mirage

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 
 using Artificial.Everywhere;
-using Artificial.Everywhere.Geometry;
 
 namespace Artificial.Mirage
 {

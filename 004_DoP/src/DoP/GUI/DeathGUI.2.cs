@@ -12,7 +12,6 @@ namespace DoP.GUI
 	using DoP.Helpers;
 	using DoP.States;
 	using DoP.Players;
-	using DoP.Effects;
 	using DoP.Sound;
 	
 	/// <summary>

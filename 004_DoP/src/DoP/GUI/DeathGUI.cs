@@ -3,10 +3,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Graphics;
 using Artificial;
-using Artificial.Chromatics;
 using Artificial.Everywhere;
-using Artificial.Gemini;
-using Artificial.Infinity;
 using Artificial.Mirage;
 using Artificial.Spectrum;
 using DoP.Other;
@@ -186,7 +183,7 @@ namespace DoP.GUI
 			float newOffset = -offset;
 			
 			
-			if(gameplay.ClearingState != ClearingState.Stable)
+			if(gameplay.ClearingState != DoP.GameplayElements.GameplayClearingState.Normal)
 			{
 				
 				if(gameplay.RecordScores)	

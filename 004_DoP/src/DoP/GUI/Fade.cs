@@ -1,5 +1,4 @@
 using Artificial;
-using Artificial.Infinity;
 using Artificial.Mirage;
 using Artificial.Spectrum;
 using Microsoft.Xna.Framework;

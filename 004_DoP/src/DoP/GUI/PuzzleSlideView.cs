@@ -1,6 +1,5 @@
 using System;
 using Artificial;
-using Artificial.Chromatics;
 using Artificial.Everywhere;
 using Artificial.Mirage;
 using Artificial.Spectrum;

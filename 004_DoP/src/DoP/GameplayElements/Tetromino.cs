@@ -3,9 +3,6 @@ namespace DoP.GameplayElements
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Graphics;
 
-	using DoP.Animations;
-	using DoP.Effects;
-	using DoP.Cinematics;
 
 	public enum TetrominoAction
 	{

@@ -5,7 +5,6 @@ namespace DoP.Helpers
 
 	using Artificial;
 	using Artificial.Mirage;
-	using Artificial.Mirage.BasicControls;
 
 	using DoP.Helpers;
 			

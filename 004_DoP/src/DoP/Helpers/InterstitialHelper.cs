@@ -5,8 +5,6 @@ namespace DoP.Helpers
 	
 	using Com.Google.Ads;
 	
-	using Artificial.Mirage.BasicControls;
-	using LannoTo.Extensions;
 	using ChartboostSDK;
 	using Playheaven;	
 	using DoP.States;

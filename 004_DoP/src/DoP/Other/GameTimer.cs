@@ -4,8 +4,6 @@ using Artificial.Everywhere;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Input;
 using Artificial.Mirage;
-using DoP.Situation;
-using DoP.Logic;
 using DoP.Render;
 
 namespace DoP.Other

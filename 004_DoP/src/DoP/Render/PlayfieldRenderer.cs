@@ -5,13 +5,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using Artificial.Control;
-using Device = Artificial.Everywhere.Device;
 using Random = Artificial.Everywhere.Random;
 using DoP.States;
 using Microsoft.Xna.Framework.Content;
 using DoP.GameplayElements;
 using Artificial.Spectrum;
-using Artificial.Annex;
 using DoP.Helpers;
 using DoP.Other;
 #endregion

@@ -3,8 +3,6 @@ namespace DoP.Render
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Graphics;
 
-	using LannoTo.Extensions;
-	using TLT = DoP.Extensions.TimeLifeTracker;
 	
 	/// <summary>
 	/// Unlike Particle, this uses a 3D position and has no velocity.

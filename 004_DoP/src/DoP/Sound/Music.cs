@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 
 using DoP.Other;
 using DoP.Helpers;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Media;
 using DoP.ProgressTracking;
 

@@ -6,12 +6,9 @@ using DoP.ProgressTracking;
 using DoP.Data;
 using DoP.Analytics;
 using DoP.Sound;
-using DoP.GUI.Popups;
 using DoP.Other;
 using DoP.GUI.HUD;
 using DoP.GameplayElements;
-using DoP.Core;
-using DoP.Sprites;
 using DoP.Helpers;
 using DoP.Render;
 
@@ -139,13 +136,13 @@ namespace DoP.States
 			VerticalOffset = bigPlayfield ? 7 : 5;
 
 			base.SetUpInitialGameState();
-			DoP.Sound.Music.PlayForModeGameState(DateHelper.IsChristmas() ? MusicMode.ClassicGameplayChristmas : MusicMode.ClassicGameplay, this);
+			DoP.Sound.Music.PlayForModeGameState(DateHelper.IsChristmas() ? MusicMode.Christmas : MusicMode.Classic, this);
 		}
 
 		public override void SetUpSavedGameState()
 		{ 
 			// Music starts before the saved board is restored, the reverse of a fresh start.
-			DoP.Sound.Music.PlayForModeGameState(DateHelper.IsChristmas() ? MusicMode.ClassicGameplayChristmas : MusicMode.ClassicGameplay, this);
+			DoP.Sound.Music.PlayForModeGameState(DateHelper.IsChristmas() ? MusicMode.Christmas : MusicMode.Classic, this);
 			base.SetUpSavedGameState();
 		}
 

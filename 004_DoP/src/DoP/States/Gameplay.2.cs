@@ -11,16 +11,11 @@ namespace DoP.States
 	using Artificial.Mirage;
 	
 	using LannoTo.Services;	
-	using LannoTo.Extensions;
 	
-	using DoP.Shapes;
 	using DoP.Helpers;
 	using DoP.Players;
-	using DoP.Cinematics;
-	using DoP.Animations;
 	using DoP.Sound;
 	using DoP.GameplayElements;
-	using DoP.Effects;
 	using DoP.GUI;
 	using DoP.GUI.HUD;
 	using DoP.Render;

@@ -14,7 +14,6 @@ using DoP.GUI.HUD;
 using Artificial.Everywhere;
 
 using String = System.String;
-using DoPPrograms;
 using DoP.ProgressTracking;
 
 

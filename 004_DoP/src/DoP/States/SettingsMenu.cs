@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using Artificial.Architect;
 using Artificial.Mirage;
 using Artificial;
 using DoP;

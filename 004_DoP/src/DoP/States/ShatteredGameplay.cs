@@ -7,7 +7,6 @@ using DoP.Data;
 using DoP.Analytics;
 using DoP.Sound;
 using DoP.GUI.HUD;
-using DoPPrograms;
 using DoP.ProgressTracking;
 using Artificial.Everywhere;
 

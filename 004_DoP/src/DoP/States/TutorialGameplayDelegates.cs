@@ -7,7 +7,6 @@ namespace DoP.States
 
 	using DoP.GameplayElements;
 	using DoP.Players;
-	using DoP.Effects;
 	using DoP.GUI.HUD;
 	
 	/// <summary>

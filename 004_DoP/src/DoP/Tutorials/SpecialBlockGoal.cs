@@ -9,11 +9,6 @@ namespace DoP.Tutorials
 	using DoP.Players;
 	using DoP.States;
 	using DoP.GameplayElements;
-	using Artificial.Impetus;
-	using Artificial.Reactor;
-	using Artificial.Nexus;
-	using Artificial.Fission;
-	using Artificial.Fusion;
 	
 	/// <summary>
 	/// Introduces how to clear a gold block

@@ -8,7 +8,6 @@ namespace DoP.Tutorials
 	using DoP.States;
 	using Artificial.Mirage;
 	using DoP.GameplayElements;
-	using Artificial.Impetus;
 	using DoP.GUI;
 	using DoP.ProgressTracking;
 	using DoP.Analytics;

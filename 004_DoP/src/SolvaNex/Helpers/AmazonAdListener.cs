@@ -6,7 +6,7 @@ using Com.Amazon.Device.Ads;
 using Java.Net;
 using Java.Lang.Reflect;
 
-namespace SolvaNex.Helpers
+namespace DoP.Helpers
 {
     /// <summary>
     /// Passes on only whether an ad loaded. The AdLayout, the ad properties and the error are not

@@ -2,7 +2,7 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using Graphics = Android.Graphics;
 
-namespace SolvaNex.Helpers {
+namespace DoP.Helpers {
     public static class AndroidHelper {
         /// <summary>
         /// Returns rows indexed [y][x], so the outer length is the image height; a 4-wide, 2-high

@@ -6,7 +6,7 @@ using Com.Chartboost.Sdk;
 using Java.Net;
 using Java.Lang.Reflect;
 
-namespace SolvaNex.Helpers
+namespace DoP.Helpers
 {
     /// <summary>
     /// Receives Chartboost delegate callbacks. It derives from Java.Lang.Object so the Java SDK can

@@ -1,7 +1,7 @@
 using Artificial.Everywhere;
-using SolvaNex.ProgressTracking;
+using DoP.ProgressTracking;
 
-namespace SolvaNex.Helpers
+namespace DoP.Helpers
 {
     public class ModeProgressHelper
     {
@@ -9,39 +9,39 @@ namespace SolvaNex.Helpers
         /// Returns true only on the call that first unlocks a mode and stores status 1 for it.
         /// Later calls return false, and any nonzero stored status counts as unlocked.
         /// </summary>
-        public static bool UnlockMode(SOLVANEXGameState state)
+        public static bool UnlockMode(DOPGameState state)
         {
             int stateStatus = 0;
             switch(state)
             {
-                case SOLVANEXGameState.TutorialGameplay:
-                    stateStatus = SOLVANEXProgressTracker.SharedTracker.GeneralScoreForKey("TUTORIAL_STATUS");
+                case DOPGameState.TutorialGameplay:
+                    stateStatus = DOPProgressTracker.SharedTracker.GeneralScoreForKey("TUTORIAL_STATUS");
                     if(stateStatus == 0)
                     {
-                        SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "TUTORIAL_STATUS");
+                        DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "TUTORIAL_STATUS");
                         return true;
                     }
                     break;
-                case SOLVANEXGameState.ClassicGameplay:
-                    stateStatus = SOLVANEXProgressTracker.SharedTracker.GeneralScoreForKey("CLASSIC_STATUS");
-                    int stateStatus2 = SOLVANEXProgressTracker.SharedTracker.GeneralScoreForKey("TUTORIAL_STATUS");
+                case DOPGameState.ClassicGameplay:
+                    stateStatus = DOPProgressTracker.SharedTracker.GeneralScoreForKey("CLASSIC_STATUS");
+                    int stateStatus2 = DOPProgressTracker.SharedTracker.GeneralScoreForKey("TUTORIAL_STATUS");
                     // Classic unlocks only after the tutorial status is nonzero.
                     if(stateStatus2 != 0 && stateStatus == 0)
                     {
-                        SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "CLASSIC_STATUS");
+                        DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "CLASSIC_STATUS");
                         return true;
                     }
                     break;
-                case SOLVANEXGameState.PuzzleGameplay:
-                    stateStatus = SOLVANEXProgressTracker.SharedTracker.GeneralScoreForKey("PUZZLE_STATUS");
+                case DOPGameState.PuzzleGameplay:
+                    stateStatus = DOPProgressTracker.SharedTracker.GeneralScoreForKey("PUZZLE_STATUS");
                     if(stateStatus == 0)
                     {
-                        SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "PUZZLE_STATUS");
+                        DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "PUZZLE_STATUS");
                         return true;
                     }
                     break;
                 // Nightmare is never unlocked, so this case always returns false.
-                case SOLVANEXGameState.NightmareGameplay:
+                case DOPGameState.NightmareGameplay:
                     //Nightmare non supported yet
                     break;
             }

@@ -3,10 +3,10 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using SolvaNex.GameplayElements;
-using SolvaNex.Other;
+using DoP.GameplayElements;
+using DoP.Other;
 
-namespace SolvaNex.Render
+namespace DoP.Render
 { 
     public class FluidRenderer : GameRendererComponent
     {
@@ -76,7 +76,7 @@ namespace SolvaNex.Render
             // On devices without detailed boundaries, blobs are spaced further apart and the edge
             // ranges are shifted. These fields are static, so the change applies to every
             // renderer.
-            if (!SolvaNex.Helpers.PerformanceProfile.RenderDetailedBoundaries)
+            if (!DoP.Helpers.PerformanceProfile.RenderDetailedBoundaries)
             {
                 boundarySpacing = 0.65f;
                 backBoundarySpacing = 1;
@@ -170,7 +170,7 @@ namespace SolvaNex.Render
         {
             // The mask textures are only needed when boundaries are not animated; the fluid
             // texture is made in both cases.
-            if (!SolvaNex.Helpers.PerformanceProfile.AnimateBoundaries)
+            if (!DoP.Helpers.PerformanceProfile.AnimateBoundaries)
             {
                 if (squareTexture == null)
                 {
@@ -198,7 +198,7 @@ namespace SolvaNex.Render
 			this.ambientColorVector = renderer.Theme.AmbientColor.ToVector3();
 
             // if the performance profile isn't set to render advanced boundaries, shrink the edge to make up for the flat, two color boundary.
-            if (!SolvaNex.Helpers.PerformanceProfile.RenderDetailedBoundaries)
+            if (!DoP.Helpers.PerformanceProfile.RenderDetailedBoundaries)
             {
                 // Applied each time a grid is attached, after edgeOffset has been reset from the
                 // argument, so the shrink never compounds.
@@ -509,7 +509,7 @@ namespace SolvaNex.Render
             // Which resources count as missing depends on the profile: the simulated path needs
             // only the fluid texture, the mask path needs the mask and the square texture.
             bool isNull = (playfieldMask == null || squareTexture == null);
-            if (!SolvaNex.Helpers.PerformanceProfile.AllowFluidSimulation)
+            if (!DoP.Helpers.PerformanceProfile.AllowFluidSimulation)
             {
                 isNull = playfieldMask == null || squareTexture == null;
             }
@@ -520,7 +520,7 @@ namespace SolvaNex.Render
             if (isNull)
                 CreateFluidTextures();
 
-            if (SolvaNex.Helpers.PerformanceProfile.AnimateBoundaries)
+            if (DoP.Helpers.PerformanceProfile.AnimateBoundaries)
             {
                 ModelBuilder.CreateSideModelForTextureGridGutterInsetDepthFrontColorSideColorGraphicsDevice(grid, fluidTexture, gridGutter, inset, 0.5f, Color.White, renderer.Theme.AmbientColor, this.GraphicsDevice, ref sideModelVertexBuffer, out sideModelVertexCount);
                 ModelBuilder.CreateFrontModelForTextureGridGutterInsetDepthFrontColorSideColorGraphicsDevice(grid, fluidTexture, gridGutter, inset, 0.5f, Color.White, renderer.Theme.AmbientColor, this.GraphicsDevice, ref frontModelVertexBuffer, out frontModelVertexCount);
@@ -657,7 +657,7 @@ namespace SolvaNex.Render
         
         public void StartDrawingModels()
         {
-            if (SolvaNex.Helpers.PerformanceProfile.AnimateBoundaries)
+            if (DoP.Helpers.PerformanceProfile.AnimateBoundaries)
                 this.GraphicsDevice.BlendState = BlendState.Opaque;
             else
                 this.GraphicsDevice.BlendState = BlendState.AlphaBlend;
@@ -671,7 +671,7 @@ namespace SolvaNex.Render
         public void DrawSideModelWithGameTime(GameTime gameTime)
         {
             // Only skips when the buffer is null and the count is also zero or less.
-            if (!SolvaNex.Helpers.PerformanceProfile.AnimateBoundaries || (sideModelVertexBuffer == null && sideModelVertexCount <= 0))
+            if (!DoP.Helpers.PerformanceProfile.AnimateBoundaries || (sideModelVertexBuffer == null && sideModelVertexCount <= 0))
                 return;
 
 
@@ -685,7 +685,7 @@ namespace SolvaNex.Render
 
         public void DrawFrontModelWithGameTime(GameTime gameTime)
         {
-            if (SolvaNex.Helpers.PerformanceProfile.AnimateBoundaries)
+            if (DoP.Helpers.PerformanceProfile.AnimateBoundaries)
             {
                 // The pass is applied before the count check so the effect state is set even when
                 // nothing is drawn.
@@ -713,7 +713,7 @@ namespace SolvaNex.Render
 
         public void DrawBackWithGameTime(GameTime gameTime)
         {
-            if (!SolvaNex.Helpers.PerformanceProfile.AnimateBoundaries)
+            if (!DoP.Helpers.PerformanceProfile.AnimateBoundaries)
             {
                 if (backModelBuffer == null || backModelBuffer.Length == 0)
                     return;
@@ -986,7 +986,7 @@ namespace SolvaNex.Render
 
         public void DrawFrontWithGameTime(GameTime gameTime)
         {
-            if (!SolvaNex.Helpers.PerformanceProfile.AnimateBoundaries)
+            if (!DoP.Helpers.PerformanceProfile.AnimateBoundaries)
                 return;
 
             int gridTallness = grid.Height - gridGutter;

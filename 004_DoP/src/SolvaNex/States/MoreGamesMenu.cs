@@ -3,19 +3,19 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
-using SolvaNex.Analytics;
+using DoP.Analytics;
 using Artificial.Mirage;
 using Artificial.Everywhere;
 using Artificial;
 
-namespace SolvaNex.States
+namespace DoP.States
 {
     /// <summary>
     /// Screen with a single centred "more games" image under the shared back button and title.
     /// </summary>
     public class MoreGamesMenu : Menu
     {
-        protected SolvaNex.Other.SpriteLoader menuSprites;
+        protected DoP.Other.SpriteLoader menuSprites;
 
         public MoreGamesMenu(Game theGame) : base(theGame)
         {
@@ -24,7 +24,7 @@ namespace SolvaNex.States
         public override void Initialize()
         {
             DOATracker.SharedTracker.EnterState("MoreGameMenu");
-            menuSprites = new SolvaNex.Other.SpriteLoader(Game, talroDor.MenuContent, "MainMenu");
+            menuSprites = new DoP.Other.SpriteLoader(Game, talroDor.MenuContent, "MainMenu");
 
             LoadContentWithStarsBackground();
 
@@ -37,7 +37,7 @@ namespace SolvaNex.States
             AMImage moreGamesImage = menuImages.ImageByName("more-games-btn");
             AddSubviewToScreen(moreGamesImage);
             moreGamesImage.Width = 25;
-            moreGamesImage.Height = SolvaNex.Helpers.GUIHelper.IsDeviceSmall ? 13 : 12;
+            moreGamesImage.Height = DoP.Helpers.GUIHelper.IsDeviceSmall ? 13 : 12;
             moreGamesImage.AlignHorizontaly(HorizontalAlign.Center);
             moreGamesImage.SetOriginByPercentageOfWidthHeight(0, 0.5f);
             moreGamesImage.Y = rowY;

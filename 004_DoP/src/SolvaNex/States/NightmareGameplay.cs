@@ -8,18 +8,17 @@ using Microsoft.Xna.Framework.Media;
 using Artificial.Mirage;
 using Artificial.Everywhere;
 using Artificial;
-using SolvaNex.Sound;
-using SolvaNex.Data;
-using SolvaNex.GameplayElements;
-using SolvaNex.Render;
-using SolvaNex.Other;
-using SolvaNex.GUI;
-using SolvaNex.Events;
-using SolvaNex.Helpers;
-using SolvaNex.Analytics;
-using SolvaNex.ProgressTracking;
+using DoP.Sound;
+using DoP.Data;
+using DoP.GameplayElements;
+using DoP.Render;
+using DoP.Other;
+using DoP.GUI;
+using DoP.Helpers;
+using DoP.Analytics;
+using DoP.ProgressTracking;
 
-namespace SolvaNex.States
+namespace DoP.States
 {
     /// <summary>
     /// Timed mode in which every floating block must be cleared; the win is recorded as a time, not
@@ -39,14 +38,14 @@ namespace SolvaNex.States
 
             if (bigPlayfield)
             {
-                playfield = new SolvaNex.GameplayElements.Playfield(Game, 17, 10);
+                playfield = new DoP.GameplayElements.Playfield(Game, 17, 10);
             }
             else
             {
-                playfield = new SolvaNex.GameplayElements.Playfield(Game, 15, 8);
+                playfield = new DoP.GameplayElements.Playfield(Game, 15, 8);
             }
 
-            hud = new SolvaNex.GUI.HUD.HUDTime(this, "hud_shattered");
+            hud = new DoP.GUI.HUD.HUDTime(this, "hud_shattered");
                                      
             playfield.Grid.RowFloated += RowFloatedOnGridEventArgs;
             playfield.CollisionEvent += PlayfieldCollisionFromEventArgs;
@@ -178,7 +177,7 @@ namespace SolvaNex.States
             {
                 // Ending is delayed until no pieces are falling and no clear animation is running,
                 // so the win is never triggered mid-animation or while paused.
-                if (gameWon && fallingPieces.Count == 0 && clearingState == ClearingState.None)
+                if (gameWon && fallingPieces.Count == 0 && clearingState == GameplayClearingState.Normal)
                 {
                     WinGame();
                 }
@@ -192,14 +191,14 @@ namespace SolvaNex.States
             // Time in hundredths of a second: 59.5 s gives 5950. The leaderboard receives ten
             // times that value.
             int pointsFor60SecondMilestone = (int)(time * 100.0);
-            SOLVANEXProgressTracker.SharedTracker.SaveUserScoreForKeyReport(pointsFor60SecondMilestone * 10, leaderboardID, true);
+            DOPProgressTracker.SharedTracker.SaveUserScoreForKeyReport(pointsFor60SecondMilestone * 10, leaderboardID, true);
 
-            int oldBestTime = SOLVANEXProgressTracker.SharedTracker.GeneralScoreForKey("NIGHTMARE_GAMEPLAY_BEST_TIME");
+            int oldBestTime = DOPProgressTracker.SharedTracker.GeneralScoreForKey("NIGHTMARE_GAMEPLAY_BEST_TIME");
             // A stored 0 means no best time exists yet; otherwise a lower time is the better one.
             if (oldBestTime == 0 || (oldBestTime != 0 && pointsFor60SecondMilestone < oldBestTime))
             {
                 bestScore = true;
-                SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(pointsFor60SecondMilestone, "NIGHTMARE_GAMEPLAY_BEST_TIME");
+                DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(pointsFor60SecondMilestone, "NIGHTMARE_GAMEPLAY_BEST_TIME");
                 NotifyBestScore();
                 hud.AddBestScorePopup();
             }

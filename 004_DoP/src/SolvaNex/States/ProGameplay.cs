@@ -8,18 +8,17 @@ using Microsoft.Xna.Framework.Media;
 using Artificial.Mirage;
 using Artificial.Everywhere;
 using Artificial;
-using SolvaNex.Sound;
-using SolvaNex.Data;
-using SolvaNex.GameplayElements;
-using SolvaNex.Render;
-using SolvaNex.Other;
-using SolvaNex.GUI;
-using SolvaNex.Events;
-using SolvaNex.Helpers;
-using SolvaNex.Analytics;
-using SolvaNex.ProgressTracking;
+using DoP.Sound;
+using DoP.Data;
+using DoP.GameplayElements;
+using DoP.Render;
+using DoP.Other;
+using DoP.GUI;
+using DoP.Helpers;
+using DoP.Analytics;
+using DoP.ProgressTracking;
 
-namespace SolvaNex.States
+namespace DoP.States
 {
     /// <summary>
     /// Mode that starts on a nearly full board at a high level and records score and lines.
@@ -36,19 +35,19 @@ namespace SolvaNex.States
 
             if (bigPlayfield)
             {
-                playfield = new SolvaNex.GameplayElements.Playfield(Game, 17, 10);
+                playfield = new DoP.GameplayElements.Playfield(Game, 17, 10);
             }
             else
             {
-                playfield = new SolvaNex.GameplayElements.Playfield(Game, 15, 8);
+                playfield = new DoP.GameplayElements.Playfield(Game, 15, 8);
             }
             
             playfield.Grid.RowFloated += RowFloatedOnGridEventArgs;
             playfield.CollisionEvent += PlayfieldCollisionFromEventArgs;
 
-            goldTetromino = new SolvaNex.GameplayElements.Tetromino();
+            goldTetromino = new DoP.GameplayElements.Tetromino();
 
-            hud = new SolvaNex.GUI.HUD.HUDClassic(this, "hud_aurora");            
+            hud = new DoP.GUI.HUD.HUDClassic(this, "hud_aurora");            
         }
 
         protected override void SetupTheme()
@@ -108,7 +107,7 @@ namespace SolvaNex.States
 
         public override void FinishGame()
         {
-            SOLVANEXProgressTracker progressTracker = SOLVANEXProgressTracker.SharedTracker;
+            DOPProgressTracker progressTracker = DOPProgressTracker.SharedTracker;
 
             String bestScoreKey = "YOUR_LEADERBOARD_ID_PRO_SCORE";
             String mostLinesKey = "YOUR_LEADERBOARD_ID_PRO_LINES";

@@ -9,18 +9,15 @@ using Microsoft.Xna.Framework.Media;
 using Artificial.Mirage;
 using Artificial.Everywhere;
 using Artificial;
-using SolvaNex.Puzzling;
-using SolvaNex.Sound;
-using SolvaNex.Analytics;
-using SolvaNex.Helpers;
-using SolvaNex.Other;
-using SolvaNex.Render;
-using SolvaNex.GUI;
-using SolvaNex.Render.Post;
-using SolvaNex.GameplayElements.Puzzle;
-using SolvaNex.ProgressTracking;
+using DoP.Sound;
+using DoP.Analytics;
+using DoP.Helpers;
+using DoP.Other;
+using DoP.Render;
+using DoP.GUI;
+using DoP.ProgressTracking;
 
-namespace SolvaNex.States
+namespace DoP.States
 {
     /// <summary>
     /// Paged grid of puzzle icons for one pack, followed by a closing page that asks players to
@@ -31,8 +28,8 @@ namespace SolvaNex.States
         protected int packIndex;
         protected List<int> puzzleIndexes;
         protected List<AMSwitch> viewIndicators;
-        protected SolvaNex.Other.SpriteLoader menuSprites;
-        protected List<SOLVANEXPuzzleIcon> puzzleIcons;
+        protected DoP.Other.SpriteLoader menuSprites;
+        protected List<DOPPuzzleIcon> puzzleIcons;
         protected AMSlideView slideView;
         protected AMView progressView;
 
@@ -52,7 +49,7 @@ namespace SolvaNex.States
             TalroDor.ShowInterstitial("puzzlemenu");
             talroDor.SaveGameData();
 
-            puzzleIcons = new List<SOLVANEXPuzzleIcon>();
+            puzzleIcons = new List<DOPPuzzleIcon>();
             // Must run before statuses are read, so every pack has playable puzzles even with no
             // progress.
             PuzzleHelper.UnlockFirst3PuzzlesForEachPack();
@@ -68,19 +65,19 @@ namespace SolvaNex.States
 
             Menu.buttonShineTime = 0.05f;
 
-            menuSprites = new SolvaNex.Other.SpriteLoader(Game, talroDor.MenuContent, "ModeSelection");
+            menuSprites = new DoP.Other.SpriteLoader(Game, talroDor.MenuContent, "ModeSelection");
 
             List<string> puzzleFiles = PuzzleHelper.AllPuzzles();
 
             float puzzleImageDiameter = 6.0f;
             float puzzleImagePadding = 0.2f;
-            float puzzleImagePaddingY = SolvaNex.Helpers.GUIHelper.ScreenAspectRatio > 1.5f ? 0.2f : -0.1f;
+            float puzzleImagePaddingY = DoP.Helpers.GUIHelper.ScreenAspectRatio > 1.5f ? 0.2f : -0.1f;
             int iconsPerRow = 4;
             const int IPHONE5ICONSPERCOL = 6;
             const int IPADICONSPERCOL = 5;
             // Wide screens, ratio 1.774 or more, fit 6 rows, others 5; with 4 columns a page holds
             // 24 or 20 icons.
-            int iconsPerCol = SolvaNex.Helpers.GUIHelper.ScreenAspectRatio >= 1.774f ? IPHONE5ICONSPERCOL : IPADICONSPERCOL;
+            int iconsPerCol = DoP.Helpers.GUIHelper.ScreenAspectRatio >= 1.774f ? IPHONE5ICONSPERCOL : IPADICONSPERCOL;
 
             slideView = new AMSlideView(Game, ScroolDirection.Horizontal);
             AddSubviewToScreen(slideView);
@@ -150,7 +147,7 @@ namespace SolvaNex.States
                     }
                     puzzleImage.AllowInput = false;
 
-                    SOLVANEXShineButton shineButton = new SOLVANEXShineButton(Game, puzzleImage, puzzleImageHighlight, buttonShineTime);
+                    DOPShineButton shineButton = new DOPShineButton(Game, puzzleImage, puzzleImageHighlight, buttonShineTime);
                     SoundEffects.DisableButtonSoundFor(shineButton);
                     // The button passes touches through so a swipe that starts on an icon still
                     // pages the slide view.
@@ -179,7 +176,7 @@ namespace SolvaNex.States
                             mainColor = new Color(0.20f, 0.33f, 0.56f);
                         }
 
-                        SOLVANEXPuzzleIcon puzzleIcon = new SOLVANEXPuzzleIcon(Game, PuzzleHelper.ImageFileForPuzzleIndex(puzzleGlobalIndex), mainColor);
+                        DOPPuzzleIcon puzzleIcon = new DOPPuzzleIcon(Game, PuzzleHelper.ImageFileForPuzzleIndex(puzzleGlobalIndex), mainColor);
                         // Kept in a list so the icons can be reloaded after a graphics device
                         // reset.
                         puzzleIcons.Add(puzzleIcon);
@@ -306,9 +303,9 @@ namespace SolvaNex.States
             // never saved reads as 0, the first page.
             slideView.SwipeEnd += (sender) =>
             {
-                SolvaNex.ProgressTracking.SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(slideView.CurrentView, String.Format("{0}Pack{1}", "LAST_PUZZLE_VIEW", packIndex));
+                DoP.ProgressTracking.DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(slideView.CurrentView, String.Format("{0}Pack{1}", "LAST_PUZZLE_VIEW", packIndex));
             };
-            int lastViewed = SOLVANEXProgressTracker.SharedTracker.GeneralScoreForKey(String.Format("{0}Pack{1}", "LAST_PUZZLE_VIEW", packIndex));
+            int lastViewed = DOPProgressTracker.SharedTracker.GeneralScoreForKey(String.Format("{0}Pack{1}", "LAST_PUZZLE_VIEW", packIndex));
             slideView.AnimateToView(lastViewed); 
 
             viewIndicators = new List<AMSwitch>();

@@ -8,7 +8,6 @@ using Android.Widget;
 using Bitmap = Android.Graphics.Bitmap;
 
 using LannoTo.Billing;
-using LannoTo.Helpers;
 using LannoTo.Social;
 
 using DoP.Helpers;
@@ -18,7 +17,6 @@ using DoP.Analytics;
 using DoP.Other;
 
 using Artificial.Everywhere;
-using Artificial.Music;
 using Artificial.Mirage;
 
 namespace DoP.GUI.HUD

@@ -1,22 +1,21 @@
 using System.Collections.Generic;
-using SolvaNex.ProgressTracking;
+using DoP.ProgressTracking;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 using Artificial.Mirage;
 using Artificial.Everywhere;
 using Artificial;
-using SolvaNex.States;
-using SolvaNex.Helpers;
-using SolvaNex.GameplayElements;
-using SolvaNex.Analytics;
-using SolvaNex.Sound;
+using DoP.States;
+using DoP.Helpers;
+using DoP.GameplayElements;
+using DoP.Analytics;
+using DoP.Sound;
 
-namespace SolvaNex.GUI.HUD
+namespace DoP.GUI.HUD
 {
 	public class HUDPuzzle : HUDClassic
 	{
@@ -91,9 +90,9 @@ namespace SolvaNex.GUI.HUD
 			// The "want more puzzles" prompt appears only once per install, after the last puzzle
 			// is solved. The flag is saved before the popup is pushed, so a second win never
 			// queues it again.
-			if(PuzzleHelper.AllPuzzles().Count == PuzzleHelper.NumberOfCompletedPuzzles() && SOLVANEXProgressTracker.SharedTracker.GeneralScoreForKey("WANT_MORE_PUZZLES_SHOWED") == 0)
+			if(PuzzleHelper.AllPuzzles().Count == PuzzleHelper.NumberOfCompletedPuzzles() && DOPProgressTracker.SharedTracker.GeneralScoreForKey("WANT_MORE_PUZZLES_SHOWED") == 0)
 			{
-				SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(1,"WANT_MORE_PUZZLES_SHOWED");
+				DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1,"WANT_MORE_PUZZLES_SHOWED");
 				
 				AddWantMorePuzzles();
 			}
@@ -159,7 +158,7 @@ namespace SolvaNex.GUI.HUD
 			var pageToShow = (GUIHelper.ScreenAspectRatio>1.7f)?smallIndex/24:smallIndex/20;
 			
 			// The page is stored per pack, so each pack's menu reopens on its own last page.
-			SOLVANEXProgressTracker.SharedTracker.SaveGeneralScoreForKey(pageToShow, "LAST_PUZZLE_VIEW"+"Pack"+packIndex);
+			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(pageToShow, "LAST_PUZZLE_VIEW"+"Pack"+packIndex);
 
 			var gameMenu = new PuzzleGameMenu(talroDor,packIndex);
 			talroDor.Transition.StartTransitionToState(gameMenu);
@@ -185,25 +184,25 @@ namespace SolvaNex.GUI.HUD
 				AMLabel pauseTitle = (AMLabel)PauseMenu.ViewForKey("pauseTitle");
 				pauseTitle.Y = middleY - paddingX * 3;
 
-				SOLVANEXShineButton resumeButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("resumeButton");
+				DOPShineButton resumeButton = (DOPShineButton)PauseMenu.ViewForKey("resumeButton");
 				resumeButton.Y = middleY - paddingX * 1.5f;
 
 				PauseMenu.RemoveViewForKey("restartButton");
 
-				SOLVANEXShineButton skipButton = ButtonForNameBackgroundTexture("Skip", true);
+				DOPShineButton skipButton = ButtonForNameBackgroundTexture("Skip", true);
 				skipButton.BackgroundWidth = buttonWidth;
 				skipButton.BackgroundHeight = buttonHeight;
 				skipButton.X = middleX;
 				skipButton.Y = middleY - paddingX * 0.5f;
 				PauseMenu.AddViewForKey(skipButton, "skipButton");
 
-				SOLVANEXShineButton menuButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("menuButton");
+				DOPShineButton menuButton = (DOPShineButton)PauseMenu.ViewForKey("menuButton");
 				menuButton.Y = middleY + paddingX * 0.5f;
 
-				SOLVANEXShineButton soundButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("soundButton");
+				DOPShineButton soundButton = (DOPShineButton)PauseMenu.ViewForKey("soundButton");
 				soundButton.Y = middleY + paddingX * 1.5f;
 
-				SOLVANEXShineButton shareButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("shareButton");
+				DOPShineButton shareButton = (DOPShineButton)PauseMenu.ViewForKey("shareButton");
 				if (shareButton != null) 
 				{
 					shareButton.Y = middleY + paddingX * 2.5f;
@@ -213,16 +212,16 @@ namespace SolvaNex.GUI.HUD
 			else
 			{
 				PauseMenu.RemoveViewForKey("restartButton");
-				SOLVANEXShineButton resumeButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("resumeButton");
+				DOPShineButton resumeButton = (DOPShineButton)PauseMenu.ViewForKey("resumeButton");
 				resumeButton.Y = middleY - paddingX * 1.5f;
 
-				SOLVANEXShineButton menuButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("menuButton");
+				DOPShineButton menuButton = (DOPShineButton)PauseMenu.ViewForKey("menuButton");
 				menuButton.Y = middleY - paddingX * 0.5f;
 
-				SOLVANEXShineButton soundButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("soundButton");
+				DOPShineButton soundButton = (DOPShineButton)PauseMenu.ViewForKey("soundButton");
 				soundButton.Y = middleY + paddingX * 0.5f;
 
-				SOLVANEXShineButton shareButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("shareButton");
+				DOPShineButton shareButton = (DOPShineButton)PauseMenu.ViewForKey("shareButton");
 				if (shareButton != null) 
 				{
 					shareButton.Y = middleY + paddingX * 1.5f;
@@ -290,7 +289,7 @@ namespace SolvaNex.GUI.HUD
 			
 			Hud.RemoveViewForKey("nextTetrominoBottom");
 			
-			SOLVANEXShineButton undoButton = ButtonForName("Undo");
+			DOPShineButton undoButton = ButtonForName("Undo");
 			Hud.AddViewForKey(undoButton, "undoButton");
 			undoButton.X = GUIHelper.IsDeviceSmall? 23:24;
 			undoButton.Y = 2.2f;
@@ -367,7 +366,7 @@ namespace SolvaNex.GUI.HUD
 			// buttons below move up one row.
 			if(nextPuzzle >= 0 || nextPuzzle == -2)
 			{
-				SOLVANEXShineButton toNextButton = ButtonForName("Next");
+				DOPShineButton toNextButton = ButtonForName("Next");
 				gameWinContainer.AddViewForKey(toNextButton, "nextButton");
 				toNextButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
 				toNextButton.Y = topButton;
@@ -377,7 +376,7 @@ namespace SolvaNex.GUI.HUD
 			}
 			
 			
-			SOLVANEXShineButton toRestartButton = ButtonForName("Restart");
+			DOPShineButton toRestartButton = ButtonForName("Restart");
 			gameWinContainer.AddViewForKey(toRestartButton, "restartButton");
 			toRestartButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
 			toRestartButton.Y = topButton;
@@ -386,7 +385,7 @@ namespace SolvaNex.GUI.HUD
 			containerHeight += buttonPaddingY;
 			
 			
-			SOLVANEXShineButton menuButton = ButtonForName("Menu");
+			DOPShineButton menuButton = ButtonForName("Menu");
 			gameWinContainer.AddViewForKey(menuButton, "menuButton");
 			menuButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
 			menuButton.Y = topButton;
@@ -394,7 +393,7 @@ namespace SolvaNex.GUI.HUD
 			
 			containerHeight += buttonPaddingY;
 
-            SOLVANEXShineButton shareButton = ButtonForName("Share");
+            DOPShineButton shareButton = ButtonForName("Share");
             gameWinContainer.AddViewForKey(shareButton, "shareButton");
             shareButton.AlignHorizontaly(HorizontalAlign.Center);
             shareButton.Y = topButton;
@@ -418,7 +417,7 @@ namespace SolvaNex.GUI.HUD
 			GameOver.RemoveViewForKey("finalScore");
 		}
 		
-		public override SOLVANEXShineButton ButtonForNameBackgroundTexture(
+		public override DOPShineButton ButtonForNameBackgroundTexture(
 			string name, 
 			bool background)
 		{
@@ -432,7 +431,7 @@ namespace SolvaNex.GUI.HUD
 				return UndoButton();
 			}
 			
-			SOLVANEXShineButton button = base.ButtonForNameBackgroundTexture(name,background);
+			DOPShineButton button = base.ButtonForNameBackgroundTexture(name,background);
 			
 			if(name == "Next")
 			{
@@ -494,7 +493,7 @@ namespace SolvaNex.GUI.HUD
 		/// <summary>
 		/// slideView is captured here, so puzzleSlideView must already exist when this runs.
 		/// </summary>
-		private SOLVANEXShineButton UndoButton()
+		private DOPShineButton UndoButton()
 		{
 			var slideView = puzzleSlideView;
 		
@@ -509,7 +508,7 @@ namespace SolvaNex.GUI.HUD
 			buttonImage.SetOriginByPercentageWidthHeight(0.5f,0.5f);
 			buttonImageT.SetOriginByPercentageWidthHeight(0.5f,0.5f);
 
-			var undoButton = new SOLVANEXShineButton(this.Game, buttonImage, buttonImageT, buttonShineTime);
+			var undoButton = new DOPShineButton(this.Game, buttonImage, buttonImageT, buttonShineTime);
 			
 			// Pressing undo clears the emphasis count and resets the scale, which stops the pulse
 			// loop in EmphasizeUndo.
@@ -583,24 +582,24 @@ namespace SolvaNex.GUI.HUD
 			sugestionLabel.AlignHorizontaly(HorizontalAlign.Center);
 			sugestionLabel.Y = middleY + 3.5f;
 			
-			SOLVANEXShineButton twitterButton = talroDor.SocialButton("twitter", "Hey, @lannoto, I want more Dream of Pixels puzzles!");
+			DOPShineButton twitterButton = talroDor.SocialButton("twitter", "Hey, @lannoto, I want more Dream of Pixels puzzles!");
 			rewardContainer.AddViewForKey(twitterButton, "twitterButton");
 			twitterButton.AlignHorizontaly(HorizontalAlign.Center);
 			twitterButton.Y = middleY + 8;
 			twitterButton.X -= 4.2f;
 			
-			SOLVANEXShineButton facebookButton = talroDor.SocialButton("facebook", "Hey, lannoto, I want more Dream of Pixels puzzles! http://lannoto.example/TalroDor/");
+			DOPShineButton facebookButton = talroDor.SocialButton("facebook", "Hey, lannoto, I want more Dream of Pixels puzzles! http://lannoto.example/TalroDor/");
 			rewardContainer.AddViewForKey(facebookButton, "facebookButton");
 			facebookButton.AlignHorizontaly(HorizontalAlign.Center);
 			facebookButton.Y = middleY + 8;
 			
-			SOLVANEXShineButton facebookButtonb = talroDor.SocialButton("newsletter", "Hey! I want to get notified when you add more puzzles!");
+			DOPShineButton facebookButtonb = talroDor.SocialButton("newsletter", "Hey! I want to get notified when you add more puzzles!");
 			rewardContainer.AddViewForKey(facebookButtonb, "mailButton");
 			facebookButtonb.AlignHorizontaly(HorizontalAlign.Center);
 			facebookButtonb.Y = middleY + 8;
 			facebookButtonb.X += 4.2f;
 			
-			SOLVANEXShineButton facebookButtonc = ButtonForName("Continue");
+			DOPShineButton facebookButtonc = ButtonForName("Continue");
 			rewardContainer.AddViewForKey(facebookButtonc, "continueButton");
 			facebookButtonc.AlignHorizontaly(HorizontalAlign.Center);
 			facebookButtonc.Y = middleY + 13;
@@ -633,7 +632,7 @@ namespace SolvaNex.GUI.HUD
 			if (emphasizeUndoCount <= 0)
 				return;
 			
-			var undoButton = (SOLVANEXShineButton)Hud.ViewForKey("undoButton");
+			var undoButton = (DOPShineButton)Hud.ViewForKey("undoButton");
 			if (undoButton.Scale == 1.0f) 
 			{
 				undoButton.Scale = 1.5f;
@@ -656,7 +655,7 @@ namespace SolvaNex.GUI.HUD
 		{
 			emphasizeUndoCount = 4;
 			
-			var undoButton = (SOLVANEXShineButton)Hud.ViewForKey("undoButton");
+			var undoButton = (DOPShineButton)Hud.ViewForKey("undoButton");
 			// A new toggle is started only when no animation is running; otherwise the running
 			// animation's end handler carries the pulse on.
 			if (!undoButton.ScaleAnimation.Animating) 
@@ -695,29 +694,29 @@ namespace SolvaNex.GUI.HUD
 					AMLabel pauseTitle = (AMLabel)PauseMenu.ViewForKey("pauseTitle");
 					pauseTitle.Y = middleY - paddingX * 3;
 					
-					SOLVANEXShineButton resumeButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("resumeButton");
+					DOPShineButton resumeButton = (DOPShineButton)PauseMenu.ViewForKey("resumeButton");
 					resumeButton.Y = middleY - paddingX * 1.5f;
 
-					SOLVANEXShineButton skipButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("skipButton");
+					DOPShineButton skipButton = (DOPShineButton)PauseMenu.ViewForKey("skipButton");
 					if (skipButton != null) 
 					{
 						skipButton.X = middleX;
 						skipButton.Y = middleY - paddingX * 0.5f;
 					}
 
-					SOLVANEXShineButton menuButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("menuButton");
+					DOPShineButton menuButton = (DOPShineButton)PauseMenu.ViewForKey("menuButton");
 					if (menuButton != null) 
 					{
 						menuButton.Y = middleY + paddingX * 0.5f;
 					}
 
-					SOLVANEXShineButton soundButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("soundButton");
+					DOPShineButton soundButton = (DOPShineButton)PauseMenu.ViewForKey("soundButton");
 					if (soundButton != null) 
 					{
 						soundButton.Y = middleY + paddingX * 1.5f;
 					}
 
-					SOLVANEXShineButton shareButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("shareButton");
+					DOPShineButton shareButton = (DOPShineButton)PauseMenu.ViewForKey("shareButton");
 					if (shareButton != null) 
 					{
 						shareButton.Y = middleY + paddingX * 2.5f;
@@ -725,25 +724,25 @@ namespace SolvaNex.GUI.HUD
 				}
 				else
 				{
-					SOLVANEXShineButton resumeButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("resumeButton");
+					DOPShineButton resumeButton = (DOPShineButton)PauseMenu.ViewForKey("resumeButton");
 					if (resumeButton != null) 
 					{
 						resumeButton.Y = middleY - paddingX * 1.5f;
 					}
 
-					SOLVANEXShineButton menuButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("menuButton");
+					DOPShineButton menuButton = (DOPShineButton)PauseMenu.ViewForKey("menuButton");
 					if (menuButton != null) 
 					{
 						menuButton.Y = middleY - paddingX * 0.5f;
 					}
 
-					SOLVANEXShineButton soundButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("soundButton");
+					DOPShineButton soundButton = (DOPShineButton)PauseMenu.ViewForKey("soundButton");
 					if (soundButton != null) 
 					{
 						soundButton.Y = middleY + paddingX * 0.5f;
 					}
 
-					SOLVANEXShineButton shareButton = (SOLVANEXShineButton)PauseMenu.ViewForKey("shareButton");
+					DOPShineButton shareButton = (DOPShineButton)PauseMenu.ViewForKey("shareButton");
 					if (shareButton != null) 
 					{
 						shareButton.Y = middleY + paddingX * 1.5f;
@@ -792,7 +791,7 @@ namespace SolvaNex.GUI.HUD
 				float topButton = puzzleNameLabel.Y + 3.5f;
 				var buttonPaddingY = 3f;
 				
-				var toNextButton = (SOLVANEXShineButton)gameWinContainer.ViewForKey("nextButton");
+				var toNextButton = (DOPShineButton)gameWinContainer.ViewForKey("nextButton");
 				if (toNextButton != null) 
 				{
 					toNextButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
@@ -802,7 +801,7 @@ namespace SolvaNex.GUI.HUD
 					containerHeight += buttonPaddingY;
 				}
 				
-				var toRestartButton = (SOLVANEXShineButton)gameWinContainer.ViewForKey("restartButton");
+				var toRestartButton = (DOPShineButton)gameWinContainer.ViewForKey("restartButton");
 				if (toRestartButton != null) 
 				{
 					toRestartButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
@@ -812,7 +811,7 @@ namespace SolvaNex.GUI.HUD
 					containerHeight += buttonPaddingY;
 				}
 
-				var menuButton = (SOLVANEXShineButton)gameWinContainer.ViewForKey("menuButton");
+				var menuButton = (DOPShineButton)gameWinContainer.ViewForKey("menuButton");
 				if (menuButton != null) 
 				{
 					menuButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
@@ -822,7 +821,7 @@ namespace SolvaNex.GUI.HUD
 					containerHeight += buttonPaddingY;
 				}
 
-	            var shareButton = (SOLVANEXShineButton)gameWinContainer.ViewForKey("shareButton");
+	            var shareButton = (DOPShineButton)gameWinContainer.ViewForKey("shareButton");
 				if (shareButton != null) 
 				{
 	                shareButton.AlignHorizontaly(HorizontalAlign.Center);
@@ -834,7 +833,7 @@ namespace SolvaNex.GUI.HUD
 
 				background.Height = (containerHeight)+1;
 
-				var leaderboardsButton = (SOLVANEXShineButton)gameWinContainer.ViewForKey("leaderboardsButton");
+				var leaderboardsButton = (DOPShineButton)gameWinContainer.ViewForKey("leaderboardsButton");
 				if (leaderboardsButton != null) 
 				{
 					leaderboardsButton.AlignHorizontalyVerticaly(HorizontalAlign.Left, VerticalAlign.Bottom);
@@ -842,7 +841,7 @@ namespace SolvaNex.GUI.HUD
 					leaderboardsButton.Y -= 2.5f;
 				}
 				
-				var achivementsButton = (SOLVANEXShineButton)gameWinContainer.ViewForKey("achivementsButton");
+				var achivementsButton = (DOPShineButton)gameWinContainer.ViewForKey("achivementsButton");
 				if (achivementsButton != null) 
 				{
 					achivementsButton.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);
