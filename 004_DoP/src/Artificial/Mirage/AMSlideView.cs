@@ -8,8 +8,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 
 namespace Artificial.Mirage
 {
-	public delegate void SlideViewDelegate(Object sender);
-
 	/// <summary>
 	/// Paged container: views added through AddView are laid out one page apart along the scroll
 	/// direction, and a swipe snaps to a page chosen from drag distance and speed.

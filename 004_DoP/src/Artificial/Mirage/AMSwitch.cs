@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input;
 
 namespace Artificial.Mirage
 {
-	public delegate void StateSwitchDelegate(Object sender);
 	/// <summary>
 	/// AMSwitch defines a button which toggles between an off view and an on view
 	/// each time it is released.

@@ -12,19 +12,6 @@ using Artificial.Control;
 namespace Artificial.Mirage
 {
 	/// <summary>
-	/// Touch location delegate.
-	/// </summary>
-	public delegate void TouchLocationDelegate(AMView sender, TouchLocation touchLocation);
-	/// <summary>
-	/// Touch list delegate.
-	/// </summary>
-	public delegate void TouchListDelegate(AMView sender, List<TouchLocation> touchLocations);
-	/// <summary>
-	/// Touch delegate.
-	/// </summary>
-	public delegate void TouchDelegate(AMView sender);
-	
-	/// <summary>
 	/// Mirage view.
 	/// </summary>
 #if ANDROID || WINDOWS_PHONE || IOS || WEB
@@ -775,6 +762,11 @@ namespace Artificial.Mirage
 			yOriginAnimation.Value = theYOrigin*heightAnimation.Value;
 			UpdateLocalTransform();
 		}
+
+		/// <summary>
+		/// Same as SetOriginByPercentageOfWidthHeight.
+		/// </summary>
+		public void SetOriginByPercentageWidthHeight(float theXOrigin, float theYOrigin) { SetOriginByPercentageOfWidthHeight(theXOrigin, theYOrigin); }
 		
 		/// <summary>
 		/// Sets the width.
@@ -793,7 +785,7 @@ namespace Artificial.Mirage
 		/// <param name='percentage'>
 		/// Percentage.
 		/// </param>
-		public void SetHeightFromParent(float percentage)
+		public void SetHeightFromParent(float percentage = 1f)
         {
 			Height = parent.Height*percentage;
 		}
@@ -807,7 +799,7 @@ namespace Artificial.Mirage
 		/// <param name='percentageH'>
 		/// Percentage h.
 		/// </param>
-		public void SetWidthFromParentHeight(float percentageW, float percentageH)
+		public void SetWidthFromParentHeight(float percentageW = 1f, float percentageH = 1f)
         {
 			Height = parent.Height*percentageH;
 			Width = parent.Width*percentageW;

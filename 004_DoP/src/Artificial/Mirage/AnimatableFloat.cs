@@ -1,8 +1,6 @@
 using System;
 namespace Artificial.Mirage
 {
-    public delegate void AnimatableDelegate(AnimatableFloat last);
-
 	/// <summary>
 	/// AnimatableProperty.
 	/// </summary>
@@ -135,9 +133,10 @@ namespace Artificial.Mirage
 
 		/// <summary>
 		/// This clears a pending completion without calling it and stops only if there was one, so
-		/// an animation with no completion keeps running.
+		/// an animation with no completion keeps running; a given completion then becomes the
+		/// pending one.
 		/// </summary>
-		public void ResetValueTo(float theValue)
+		public void ResetValueTo(float theValue, CompletionDelegate completion = null)
 		{
 			this.val = theValue;
 			if (this.completionDelegate != null)
@@ -145,6 +144,7 @@ namespace Artificial.Mirage
 				this.completionDelegate = null;
 				this.stopped = true;
 			}
+			this.completionDelegate = completion;
 		}
 				
 		public void ResetStateToCompletion(AnimatableFloat source, CompletionDelegate completion)
@@ -167,7 +167,7 @@ namespace Artificial.Mirage
 			this.completionDelegate = completion;
 		}
 		
-		public void AnimateToDurationTransitionCompletion(float theTarget, Double duration, TransitionCurve theTransition, CompletionDelegate completion)
+		public void AnimateToDurationTransitionCompletion(float theTarget, Double duration, TransitionCurve theTransition = TransitionCurve.Linear, CompletionDelegate completion = null)
 		{
 			this.AnimateToDurationDelayTransitionCompletion(theTarget, duration, this.defaultDelay, theTransition, completion);
 		}
@@ -179,7 +179,7 @@ namespace Artificial.Mirage
 		}
 
 
-		public void AnimateToDurationDelayTransitionCompletion(float theTarget, Double duration, Double theDelay, TransitionCurve theTransition, CompletionDelegate completion)
+		public void AnimateToDurationDelayTransitionCompletion(float theTarget, Double duration, Double theDelay = 0, TransitionCurve theTransition = TransitionCurve.Linear, CompletionDelegate completion = null)
 		{
 			// Starting a new animation over a running one calls the old completion with false
 			// first.
