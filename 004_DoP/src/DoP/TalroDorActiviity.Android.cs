@@ -4,11 +4,9 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
 using Android.Graphics;
-using Android.Gms.Common;
 using Microsoft.Xna.Framework;
 using Android.Content.PM;
 using Android.Runtime;
@@ -67,9 +65,8 @@ using LannoTo.Services;
 			talrodor.OnAfterInitialize += AfterGameInitializes;
 			talrodor.Window.Id = 19;
 			SetContentView(layout);
-			// The game runs before the ad, billing and game services set up, so those services
-			// start after the game loop is running.
-			talrodor.Run();
+			// The host runs the game loop after OnResume, so the ad, billing and game services
+			// below are set up before the game's first frame.
 		
 			ChartboostInstance = Chartboost.SharedChartboost();
 			

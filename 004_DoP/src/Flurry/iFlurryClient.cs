@@ -5,7 +5,6 @@ namespace Flurry
 	using Android.App;
 	using Java;
 	using Java.Lang;
-	using Java.Util;
 
 	/// <summary>
 	/// Flurry client. An interface for wrapper creation onto other projects.

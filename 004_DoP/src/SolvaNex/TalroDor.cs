@@ -719,6 +719,13 @@ namespace DoP {
 			}
 		}
 		
+		/// <summary>
+		/// A message with only an OK button.
+		/// </summary>
+		public static void ShowAlert(string message) {
+			ShowAlert(message, null, null, null, null);
+		}
+		
 		public static void ShowAlert(string message, string positiveButton, string negativeButton, EventHandler<DialogClickEventArgs> positiveDelegate, EventHandler<DialogClickEventArgs> negativeDelegate ) {
 			
 			AlertDialog.Builder builder = new AlertDialog.Builder(Game.Activity);

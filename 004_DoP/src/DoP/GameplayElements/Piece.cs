@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 using Microsoft.Xna.Framework;
 
@@ -10,14 +11,17 @@ namespace DoP.GameplayElements
 {
 	/// <summary>
 	/// A block moving along a found path. It first brightens ("painting"), then slides from node to
-	/// node, turning, speeding up and playing a landing sound.
+	/// node, turning, speeding up and playing a landing sound. It is saved field by field; a
+	/// restored piece needs SetPlayfield.
 	/// </summary>
+	[JsonObject(MemberSerialization.Fields)]
 	public class Piece
 	{
 		[JsonIgnore]
 		public Tetromino Tetromino { get { return path.Nodes[step]; } }
 
 		protected TetrominoPath path;
+		[JsonIgnore]
 		protected Grid grid;
 		protected Field<Vector3> colorField;
 		protected Field<Vector3> sourceColorField;
@@ -162,6 +166,17 @@ namespace DoP.GameplayElements
 
 			worldMatrix = new Matrix();
 			UpdateWorldMatrix();
+		}
+
+		[JsonConstructor]
+		private Piece()
+		{
+		}
+
+		[OnDeserialized]
+		private void RestoreGrid(StreamingContext context)
+		{
+			grid = path.Start.Grid;
 		}
 
 		public void SetPlayfield(Playfield thePlayfield)

@@ -6,7 +6,6 @@ namespace DoP.Helpers
 	using System.Threading;
 	
 	using Microsoft.Xna.Framework;
-	using Android.Util;
 	using Android.Views;
 	using Android.Graphics;
 	

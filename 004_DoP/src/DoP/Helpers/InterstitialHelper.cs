@@ -5,8 +5,6 @@ namespace DoP.Helpers
 	
 	using Com.Google.Ads;
 	
-	using ChartboostSDK;
-	using Playheaven;	
 	using DoP.States;
 
 	/// <summary>

@@ -118,7 +118,7 @@ namespace DoP.Render
                 gameplay.Playfield.ColorField,
                 gameplay.Playfield.VelocityField,
                 gameplay.Playfield.PressureField,
-                                1f,     //  fieldScale
+                                1,      //  gridGutter
                                 0.15f,  //  viscosity
                                 -.4f);  // boundaryOffsetStartValue
 
@@ -143,6 +143,7 @@ namespace DoP.Render
 
         protected override void LoadContent() {
             base.LoadContent();
+            effect.World = gameplay.PlayfieldWorld;
             primitiveBatch = new PrimitiveBatch(GraphicsDevice);
         }
 
@@ -207,7 +208,7 @@ namespace DoP.Render
                 gameplay.Playfield.ColorField,
                 gameplay.Playfield.VelocityField,
                 gameplay.Playfield.PressureField,
-                                1f,     //  fieldScale
+                                1,      //  gridGutter
                                 0.15f,  //  viscosity
                                 -.4f);  // boundaryOffsetStartValue
         }

@@ -10,8 +10,8 @@ using DoP.Other;
 namespace DoP.Sound
 {
     /// <summary>
-    /// Per-event sound lists indexed by casting SoundEvent to int; all arrays are sized 9, so the
-    /// enum must have at most nine values.
+    /// Per-event sound lists indexed by casting SoundEvent to int; the arrays are sized by
+    /// SoundEvent.Count.
     /// </summary>
     public class SoundEffects : GameComponent
     {
@@ -23,8 +23,8 @@ namespace DoP.Sound
         /// Remembers the last clip per event so events with several clips never repeat the same one
         /// twice in a row.
         /// </summary>
-        private int[] lastUsedIndex = new int[9];
-        private float[] soundEventVolume = new float[9];
+        private int[] lastUsedIndex = new int[(int)SoundEvent.Count];
+        private float[] soundEventVolume = new float[(int)SoundEvent.Count];
 
         private SoundEffectInstance deathSound;
         private float deathSoundTarget;
@@ -52,7 +52,7 @@ namespace DoP.Sound
         public SoundEffects(Game theGame)
             : base(theGame)
         {
-            soundEffects = new List<SoundEffect>[9];
+            soundEffects = new List<SoundEffect>[(int)SoundEvent.Count];
             
             instance = this;
             
@@ -103,57 +103,57 @@ namespace DoP.Sound
         public override void Initialize()
         {
             // Volume is the per-event level, multiplied by the global effects volume when played.
-            soundEventVolume[(int)SoundEvent.MinoTouch] = 0.15f;
+            soundEventVolume[(int)SoundEvent.PlayButton] = 0.15f;
 
-            soundEffects[(int)SoundEvent.MinoTouch] = new List<SoundEffect>();
-            soundEffects[(int)SoundEvent.MinoTouch].Add(Game.Content.Load<SoundEffect>("Button 5"));
+            soundEffects[(int)SoundEvent.PlayButton] = new List<SoundEffect>();
+            soundEffects[(int)SoundEvent.PlayButton].Add(Game.Content.Load<SoundEffect>("Button 5"));
 
             soundEventVolume[(int)SoundEvent.Button] = 0.8f;
 
             soundEffects[(int)SoundEvent.Button] = new List<SoundEffect>();
             soundEffects[(int)SoundEvent.Button].Add(Game.Content.Load<SoundEffect>("Button 2"));
 #region touchEvents
-            soundEventVolume[(int)SoundEvent.TouchFail] = 0.6f;
+            soundEventVolume[(int)SoundEvent.FailTouch] = 0.6f;
 
-            soundEffects[(int)SoundEvent.TouchFail] = new List<SoundEffect>();
-            soundEffects[(int)SoundEvent.TouchFail].Add(Game.Content.Load<SoundEffect>("Touch fail"));
+            soundEffects[(int)SoundEvent.FailTouch] = new List<SoundEffect>();
+            soundEffects[(int)SoundEvent.FailTouch].Add(Game.Content.Load<SoundEffect>("Touch fail"));
 
-            soundEventVolume[(int)SoundEvent.TouchNormal] = 0.2f;
+            soundEventVolume[(int)SoundEvent.MinoTouch] = 0.2f;
 
-            soundEffects[(int)SoundEvent.TouchNormal] = new List<SoundEffect>();
+            soundEffects[(int)SoundEvent.MinoTouch] = new List<SoundEffect>();
             for(int i=0; i<4; ++i)
             {
-                soundEffects[(int)SoundEvent.TouchNormal].Add(Game.Content.Load<SoundEffect>(String.Format("Touch {0}", i+1)));
+                soundEffects[(int)SoundEvent.MinoTouch].Add(Game.Content.Load<SoundEffect>(String.Format("Touch {0}", i+1)));
             }
 
-            soundEventVolume[(int)SoundEvent.TouchSpecial] = 0.3f;
+            soundEventVolume[(int)SoundEvent.GoldMinoTouch] = 0.3f;
 
-            soundEffects[(int)SoundEvent.TouchSpecial] = new List<SoundEffect>();
-            soundEffects[(int)SoundEvent.TouchSpecial].Add(Game.Content.Load<SoundEffect>("Special"));
+            soundEffects[(int)SoundEvent.GoldMinoTouch] = new List<SoundEffect>();
+            soundEffects[(int)SoundEvent.GoldMinoTouch].Add(Game.Content.Load<SoundEffect>("Special"));
 #endregion
 #region lastcheckevents
-            soundEventVolume[(int)SoundEvent.LeveledUp] = 1f;
+            soundEventVolume[(int)SoundEvent.GoldMinoFail] = 1f;
             // Left empty; playback returns early when an event has no clips.
-            soundEffects[(int)SoundEvent.LeveledUp] = new List<SoundEffect>();
+            soundEffects[(int)SoundEvent.GoldMinoFail] = new List<SoundEffect>();
 
-            soundEventVolume[(int)SoundEvent.ClearLine] = 0.4f;
+            soundEventVolume[(int)SoundEvent.ClearSingle] = 0.4f;
 
-            soundEffects[(int)SoundEvent.ClearLine] = new List<SoundEffect>();
+            soundEffects[(int)SoundEvent.ClearSingle] = new List<SoundEffect>();
 
             for (int i = 0; i < 4; ++i)
             {
-                soundEffects[(int)SoundEvent.ClearLine].Add(Game.Content.Load<SoundEffect>(string.Format("Line {0}", i + 1)));
+                soundEffects[(int)SoundEvent.ClearSingle].Add(Game.Content.Load<SoundEffect>(string.Format("Line {0}", i + 1)));
             }
 
-            soundEventVolume[(int)SoundEvent.NoMoves] = 0.8f;
+            soundEventVolume[(int)SoundEvent.Collision] = 0.8f;
 
-            soundEffects[(int)SoundEvent.NoMoves] = new List<SoundEffect>();
-            soundEffects[(int)SoundEvent.NoMoves].Add(Game.Content.Load<SoundEffect>("Thunder"));
+            soundEffects[(int)SoundEvent.Collision] = new List<SoundEffect>();
+            soundEffects[(int)SoundEvent.Collision].Add(Game.Content.Load<SoundEffect>("Thunder"));
 
-            soundEventVolume[(int)SoundEvent.Place] = 1f;
+            soundEventVolume[(int)SoundEvent.Contract] = 1f;
 
-            soundEffects[(int)SoundEvent.Place] = new List<SoundEffect>();
-            soundEffects[(int)SoundEvent.Place].Add(Game.Content.Load<SoundEffect>("Wind"));
+            soundEffects[(int)SoundEvent.Contract] = new List<SoundEffect>();
+            soundEffects[(int)SoundEvent.Contract].Add(Game.Content.Load<SoundEffect>("Wind"));
 #endregion
             // Started at zero and looped; Update starts and stops it as its volume crosses zero.
             deathSound = Game.Content.Load<SoundEffect>("Waterfall").CreateInstance();
@@ -210,8 +210,6 @@ namespace DoP.Sound
         {
             if (!soundEnabled) { return; }
 
-            // Events whose list was never created throw here; PlayButton is not set up in
-            // Initialize.
             if (soundEffects[(int)theEvent].Count == 0)
             {
                 return;
@@ -243,8 +241,8 @@ namespace DoP.Sound
         {
             if (!soundEnabled) { return; }
             // Count must be 1 to 4 to match the four loaded line sounds.
-            SoundEffect effect = soundEffects[(int)SoundEvent.ClearLine][(int)(count - 1)];
-            float baseVolume = soundEventVolume[(int)SoundEvent.ClearLine];
+            SoundEffect effect = soundEffects[(int)SoundEvent.ClearSingle][(int)(count - 1)];
+            float baseVolume = soundEventVolume[(int)SoundEvent.ClearSingle];
             // Raises base volume toward 1 with each extra line, e.g. 0.4 at one line, 0.8 at
             // three.
             baseVolume += (1 - baseVolume) / 3 * (count - 1);

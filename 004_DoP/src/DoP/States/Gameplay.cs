@@ -748,6 +748,7 @@ namespace DoP.States
 				fallingPieces.AddRange(saveData.FallingPieces);
 			}
 			foreach (Piece piece in fallingPieces) {
+				piece.SetPlayfield(playfield);
 				renderer.AddPiece(piece);
 			}
 			// The saved index must stay at or below FallingPieces.Count, or the falling loop reads

@@ -1,3 +1,4 @@
+using Artificial;
 using Artificial.Mirage;
 using DoP.Data;
 using DoP.Other;

@@ -66,7 +66,7 @@ namespace DoP.States
 			menuSprites = new SpriteLoader(Game,(talroDor as TalroDor).MenuContent, "MainMenu");
 			Menu.buttonShineTime = 0.07f;
 			
-			Music.PlayForModeGameState(MusicMode.Menu);
+			Music.PlayForModeGameState(MusicMode.Menu, null);
 			Music.MusicEnabled(SoundEffects.SoundEnabled());
 			
 			backgroundImageName = "menu_bcg";
@@ -455,7 +455,7 @@ namespace DoP.States
 			// the parent's width is needed below.
 			if(cubeRoot == null || cubeRoot.Parent == null)
 				return;
-			var angle = Everywhere.Random.Float() * (float)Math.PI + (float)Math.PI / 2 + lastWobbleAngle;
+			var angle = Artificial.Everywhere.Random.Float() * (float)Math.PI + (float)Math.PI / 2 + lastWobbleAngle;
 			cubeRoot.X = cubeRoot.Parent.Width * 0.5f + (float)Math.Cos(angle) * wobbleAmplitude;
 			cubeRoot.Y = cubeRootY + (float)Math.Sin(angle) * wobbleAmplitude;
 			lastWobbleAngle = angle;

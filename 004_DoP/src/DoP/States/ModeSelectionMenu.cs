@@ -388,7 +388,7 @@ namespace DoP.States
 			this.shareButton.ScaleOnTouch = true;
 			this.shareButton.TouchReleased += delegate(object t) {
 				DOATracker.SharedTracker.TrackEvent ("ShareButton");
-				SocialUtils.Share (TalroDorActivity.CurrentActivity.ApplicationContext, "Dream of Pixels is beautiful! Check it out! http://studio.example/TalroDor/", null);
+				SocialUtils.Share (TalroDorActivity.CurrentActivity.ApplicationContext, "Dream of Pixels is beautiful! Check it out! http://studio.example/TalroDor/", (string)null);
 			};
 			this.bannerView = new AMView (this.talroDor);
 			base.AddSubviewToScreen (this.bannerView);

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
-using Android.Database;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 using Android.OS;
 using Com.Lannoto.Google.Billing;
-using Java.Interop;
 using Microsoft.Xna.Framework;
 
 using Newtonsoft.Json;

@@ -43,7 +43,7 @@ namespace LannoTo.Collections
                 }
             };
             var userStore = IsolatedStorageFile.GetUserStoreForApplication();
-            stream = userStore.OpenFile(filename, FileMode.OpenOrCreate);
+            stream = userStore.OpenFile(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
             writter = new BsonWriter(stream);
             BsonReader binaryReader = new BsonReader(stream);
 

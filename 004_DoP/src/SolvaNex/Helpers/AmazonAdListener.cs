@@ -3,8 +3,6 @@ using System;
 using Artificial.Everywhere;
 using Com.Amazon.Device.Ads;
 
-using Java.Net;
-using Java.Lang.Reflect;
 
 namespace DoP.Helpers
 {

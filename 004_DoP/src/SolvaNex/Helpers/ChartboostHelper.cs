@@ -3,8 +3,6 @@ using Android.Views;
 
 using Artificial.Everywhere;
 using Com.Chartboost.Sdk;
-using Java.Net;
-using Java.Lang.Reflect;
 
 namespace DoP.Helpers
 {

@@ -598,54 +598,54 @@ namespace DoP.Render
                     switch (thisGridCellType)
                     {
                         case 1111: // Left Bottom Right Top
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[0], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[0], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 1110: // Left Bottom Right
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[1], col, -MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[1], col, -MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 1101: // Left Bottom Top
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[1], col, MathHelper.Pi, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[1], col, MathHelper.Pi, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 1100: // Left Bottom
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[2], col, -MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[2], col, -MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 1011: // Left Right Top
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[1], col, MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[1], col, MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 1010: // Left Right
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[3], col, MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[3], col, MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 1001: // Left Top
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[2], col, MathHelper.Pi, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[2], col, MathHelper.Pi, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 1000: // Left
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[4], col, -MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[4], col, -MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 111: // Bottom Right Top
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[1], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[1], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 110: // Bottom Right
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[2], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[2], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 101: // Bottom Top
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[3], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[3], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 100: // Bottom
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[4], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[4], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 11: // Right Top
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[2], col, MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[2], col, MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 10: // Right
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[4], col, MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[4], col, MathHelper.Pi * 0.5f, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         case 1: // Top
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[4], col, MathHelper.Pi, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[4], col, MathHelper.Pi, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                         // Reached only when no neighbour flag is set, since every other
                         // combination has a case.
                         default:
-                            spriteBatch.Draw(this.squareTexture, position, boundaryRectangles[5], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
+                            spriteBatch.Draw(squareTexture, position, boundaryRectangles[5], col, 0, boundaryOrigin, scale, SpriteEffects.None, 0);
                             break;
                     }
                 }

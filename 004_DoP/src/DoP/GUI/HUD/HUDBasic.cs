@@ -16,6 +16,7 @@ using DoP.ProgressTracking;
 using DoP.Analytics;
 using DoP.Other;
 
+using Artificial;
 using Artificial.Everywhere;
 using Artificial.Mirage;
 
@@ -45,7 +46,7 @@ namespace DoP.GUI.HUD
 		protected Action stackEmptyHandler;
 
 		private static List<String> tetrominoSpriteNames;
-		public List<String> TetrominoSpriteNames {
+		public static List<String> TetrominoSpriteNames {
 			get { return HUDBasic.tetrominoSpriteNames; }
 		}
 

@@ -780,7 +780,7 @@ namespace DoP.GUI.HUD
 				{
 					DOATracker.SharedTracker.TrackEvent("ShareButton");
 					// For performance levels lower than normal, no image should be taken.
-					Android.Graphics.Bitmap screenShot = (PerformanceProfile.CurrentPerformance >= PerformanceLevel.Normal) ? (Android.Graphics.Bitmap)gameplay.Screenshoot()  : null;
+					Android.Graphics.Bitmap screenShot = (PerformanceProfile.CurrentPerformance >= Performance.Medium) ? (Android.Graphics.Bitmap)gameplay.Screenshoot()  : null;
 					SocialUtils.Share(TalroDorActivity.CurrentActivity.ApplicationContext, "Dream of Pixels is beautiful! Check it out! http://studio.example/TalroDor/", screenShot);
 				};
 			}

@@ -1,0 +1,38 @@
+// Stand-in for the Android host: what Android's ActivityThread and MonoGame's Android game view do
+// for the game's activity, and no more. It creates DoP.TalroDorActivity, calls its lifecycle
+// (create, start, resume), runs the game loop on this thread until the game ends (Kill, or the
+// window closes), then pauses, stops and destroys the activity. The mouse stands in for touch,
+// the Escape key for the device's Back button (BackButton.cs).
+namespace Host
+{
+	using Microsoft.Xna.Framework.Input.Touch;
+
+	/// <summary>
+	/// TalroDorActivity as the host sees it: the game it created, whose loop the host drives.
+	/// </summary>
+	public class HostActivity : DoP.TalroDorActivity
+	{
+		public DoP.TalroDor Game
+		{
+			get { return talrodor; }
+		}
+	}
+
+	public static class Program
+	{
+		public static void Main(string[] args)
+		{
+			var activity = new HostActivity();
+			activity.PerformCreate(null);
+			activity.PerformStart();
+			activity.PerformResume();
+			// The touch panel belongs to the game's window, so it is set once the game exists.
+			TouchPanel.EnableMouseTouchPoint = true;
+			BackButton.Attach(activity.Game);
+			activity.Game.Run();
+			activity.PerformPause();
+			activity.PerformStop();
+			activity.PerformDestroy();
+		}
+	}
+}

@@ -1,0 +1,68 @@
+// Stand-in for the members only MonoGame's Android build has (MonoGame.Framework.Android):
+// AndroidGameActivity, the static Game.Activity, and the game window as an Android View with an Id.
+// The game itself runs on the real MonoGame.Framework.DesktopGL.
+namespace Microsoft.Xna.Framework
+{
+	using Android.App;
+	using Android.Views;
+
+	public class AndroidGameActivity : Activity
+	{
+	}
+
+	public static class AndroidGameMembers
+	{
+		static Activity activity;
+
+		extension(Game)
+		{
+			public static Activity Activity
+			{
+				get { return activity; }
+				set { activity = value; }
+			}
+		}
+
+		extension(GameWindow window)
+		{
+			public int Id
+			{
+				get { return GameWindowView.Of(window).Id; }
+				set { GameWindowView.Of(window).Id = value; }
+			}
+		}
+	}
+
+	/// <summary>
+	/// The View that stands for the game window; its size is the window's.
+	/// </summary>
+	public class GameWindowView : View
+	{
+		public static GameWindowView Current;
+
+		GameWindowView(GameWindow window)
+		{
+			Window = window;
+		}
+
+		public GameWindow Window { get; private set; }
+		public int Id { get; set; }
+
+		public override int Width
+		{
+			get { return Window.ClientBounds.Width; }
+		}
+
+		public override int Height
+		{
+			get { return Window.ClientBounds.Height; }
+		}
+
+		public static GameWindowView Of(GameWindow window)
+		{
+			if (Current == null || Current.Window != window)
+				Current = new GameWindowView(window);
+			return Current;
+		}
+	}
+}
