@@ -1,8 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
-using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
@@ -11,8 +8,8 @@ namespace DoP.Tests
 {
 	/// <summary>
 	/// One real MonoGame Game with a GraphicsDevice (under Xvfb), shared by the tests of the
-	/// "Graphics" collection. MonoGame must be used from the thread that built the game, so the game
-	/// lives on its own thread and tests run their code there through Invoke.
+	/// "Graphics" collection. It lives on the GameThread, and tests run their code there through
+	/// Invoke.
 	/// </summary>
 	public class GraphicsFixture : IDisposable
 	{
@@ -24,70 +21,24 @@ namespace DoP.Tests
 			}
 		}
 
-		private readonly Thread thread;
-		private readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
-
 		public Game Game { get; private set; }
 
 		public GraphicsFixture()
 		{
-			Exception error = null;
-			ManualResetEventSlim ready = new ManualResetEventSlim();
-			thread = new Thread(() =>
+			GameThread.Run(() =>
 			{
-				try
-				{
-					Game = new TestGame();
-					// One frame initialises the game and creates the GraphicsDevice.
-					Game.RunOneFrame();
-				}
-				catch (Exception e)
-				{
-					error = e;
-				}
-				ready.Set();
-				foreach (Action action in work.GetConsumingEnumerable())
-				{
-					action();
-				}
-				if (Game != null)
-				{
-					Game.Dispose();
-				}
+				Game = new TestGame();
+				// One frame initialises the game and creates the GraphicsDevice.
+				Game.RunOneFrame();
 			});
-			thread.IsBackground = true;
-			thread.Start();
-			ready.Wait();
-			if (error != null)
-			{
-				ExceptionDispatchInfo.Capture(error).Throw();
-			}
 		}
 
 		/// <summary>
-		/// Runs the action on the game's thread and rethrows what it throws.
+		/// Runs the action on the game thread and rethrows what it throws.
 		/// </summary>
 		public void Invoke(Action<Game> action)
 		{
-			ExceptionDispatchInfo caught = null;
-			ManualResetEventSlim done = new ManualResetEventSlim();
-			work.Add(() =>
-			{
-				try
-				{
-					action(Game);
-				}
-				catch (Exception e)
-				{
-					caught = ExceptionDispatchInfo.Capture(e);
-				}
-				done.Set();
-			});
-			done.Wait();
-			if (caught != null)
-			{
-				caught.Throw();
-			}
+			GameThread.Run(() => action(Game));
 		}
 
 		/// <summary>
@@ -105,8 +56,7 @@ namespace DoP.Tests
 
 		public void Dispose()
 		{
-			work.CompleteAdding();
-			thread.Join();
+			GameThread.Run(() => Game.Dispose());
 		}
 	}
 

@@ -1,0 +1,148 @@
+using System;
+using System.IO.IsolatedStorage;
+using System.Reflection;
+using Artificial.Mirage;
+using DoP.ProgressTracking;
+using DoP.States;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Input.Touch;
+using Xunit;
+
+namespace DoP.Tests
+{
+	/// <summary>
+	/// The game started as the host starts it (Host.Program: TalroDorActivity's create, start and
+	/// resume), driven frame by frame on the test's own thread, with touches fed to the game
+	/// window's TouchPanel and the Back stand-in pressed as a player would.
+	/// </summary>
+	public sealed class GameHost : IDisposable
+	{
+		public readonly Host.HostActivity Activity;
+		public readonly TalroDor Game;
+
+		public GameState State
+		{
+			get { return Game.Transition.CurrentState; }
+		}
+
+		/// <summary>
+		/// Plays a job on the game thread, in a game started as below, ended when the job returns.
+		/// </summary>
+		public static void Play(Action<GameHost> job, bool fresh = true, bool benchmarked = true)
+		{
+			GameThread.Run(() =>
+			{
+				using (GameHost host = new GameHost(fresh, benchmarked))
+				{
+					job(host);
+				}
+			});
+		}
+
+		/// <summary>
+		/// Starts the game. fresh: a new install (no progress, no save); benchmarked: the
+		/// first-run benchmark counts as done, so the loader goes on to the main menu.
+		/// </summary>
+		public GameHost(bool fresh = true, bool benchmarked = true)
+		{
+			// A new process would build the tracker anew from its stores.
+			typeof(DOPProgressTracker).GetField("progressTracker", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			if (fresh)
+			{
+				IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
+				foreach (string file in store.GetFileNames("*"))
+				{
+					store.DeleteFile(file);
+				}
+			}
+			if (benchmarked)
+			{
+				DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "applicationdidrunbenchmark");
+			}
+			// MonoGame shuts the audio device when a game is disposed and opens it once a process;
+			// a later game in this process has it opened again.
+			FieldInfo audioState = typeof(SoundEffect).GetField("_systemState", BindingFlags.Static | BindingFlags.NonPublic);
+			audioState.SetValue(null, Enum.ToObject(audioState.FieldType, 0));
+			SoundEffect.Initialize();
+			Activity = new Host.HostActivity();
+			Activity.PerformCreate(null);
+			Activity.PerformStart();
+			Activity.PerformResume();
+			Game = Activity.Game;
+			Host.BackButton.Attach(Game);
+		}
+
+		public void Frames(int count)
+		{
+			for (int i = 0; i < count; i++)
+			{
+				Game.RunOneFrame();
+			}
+		}
+
+		/// <summary>
+		/// Runs frames until the condition holds (and the transition has ended), at most for the
+		/// given seconds of real time.
+		/// </summary>
+		public void RunUntil(Func<bool> condition, double seconds = 30)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!(condition() && Game.Transition.ActiveState == Game.Transition.CurrentState && !Game.Transition.OpacityAnimation.Animating))
+			{
+				Assert.True(DateTime.Now < end, "Timed out in state " + State);
+				Game.RunOneFrame();
+			}
+			Frames(2);
+		}
+
+		public T RunUntilState<T>(double seconds = 30) where T : GameState
+		{
+			RunUntil(() => State is T, seconds);
+			return (T)State;
+		}
+
+		/// <summary>
+		/// Presses and releases a finger on the middle of the view.
+		/// </summary>
+		public void Tap(AMView view)
+		{
+			Artificial.Everywhere.RectangleF bounds = view.GlobalInputBounds;
+			Tap(new Vector2(bounds.X + bounds.Width / 2, bounds.Y + bounds.Height / 2));
+		}
+
+		public void Tap(Vector2 position)
+		{
+			Touch(TouchLocationState.Pressed, position);
+			Frames(1);
+			Touch(TouchLocationState.Released, position);
+			Frames(2);
+		}
+
+		public void Touch(TouchLocationState state, Vector2 position)
+		{
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+			object panelState = typeof(GameWindow).GetField("TouchPanelState", flags).GetValue(Game.Window);
+			panelState.GetType().GetMethod("AddEvent", flags, null, new Type[] { typeof(int), typeof(TouchLocationState), typeof(Vector2) }, null)
+				.Invoke(panelState, new object[] { 1, state, position });
+		}
+
+		public void Back()
+		{
+			Host.BackButton.Press();
+			Frames(2);
+		}
+
+		/// <summary>
+		/// What Android does when the game leaves the screen and ends: pause, stop, destroy.
+		/// </summary>
+		public void Dispose()
+		{
+			Activity.PerformPause();
+			Activity.PerformStop();
+			Activity.PerformDestroy();
+			Game.Dispose();
+			Android.App.AlertDialog.Answer = null;
+		}
+	}
+}
