@@ -16,6 +16,20 @@ namespace Host
 		{
 			get { return talrodor; }
 		}
+
+		/// <summary>
+		/// The device's screen: a portrait phone screen, shown here as a window of that size (a
+		/// desktop full screen would be the landscape monitor).
+		/// </summary>
+		protected override void OnCreate(Android.OS.Bundle bundle)
+		{
+			base.OnCreate(bundle);
+			var graphics = (Microsoft.Xna.Framework.GraphicsDeviceManager)talrodor.Services.GetService(typeof(Microsoft.Xna.Framework.IGraphicsDeviceManager));
+			graphics.IsFullScreen = false;
+			graphics.PreferredBackBufferWidth = talrodor.ScreenWidth;
+			graphics.PreferredBackBufferHeight = talrodor.ScreenHeight;
+			graphics.ApplyChanges();
+		}
 	}
 
 	public static class Program

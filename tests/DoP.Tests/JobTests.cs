@@ -11,13 +11,21 @@ namespace DoP.Tests
 	public class JobTests
 	{
 		[Fact]
-		public void StartShowsTheLoaderThenTheMainMenu()
+		public void StartSetsUpTheServicesAndShowsTheLoaderThenTheMainMenu()
 		{
+			Flurry.FlurryClient.Lines.Clear();
 			GameHost.Play(host =>
 			{
+				// Before the first frame: billing, game services, ads and analytics are up.
+				Assert.NotNull(LannoTo.Billing.BillingProvider.Instance);
+				Assert.NotNull(LannoTo.Services.GamerServices.Instance);
+				Assert.NotNull(TalroDorActivity.ChartboostInstance);
+				Assert.NotNull(TalroDorActivity.PlayhavenInstance);
+				Assert.Contains(Flurry.FlurryClient.Lines, line => line.StartsWith("session start"));
 				host.Frames(2);
 				Assert.IsType<Loader>(host.State);
 				host.RunUntilState<MainMenu>();
+				Assert.NotNull(host.Game.AdmobHelper);
 			});
 		}
 

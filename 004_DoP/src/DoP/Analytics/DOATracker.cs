@@ -7,8 +7,8 @@ namespace DoP.Analytics
 	using Flurry;
 
 	/// <summary>
-	/// The game's analytics front. Events go to the Flurry client handed in through Client; with
-	/// no client they are only written to the console.
+	/// The game's analytics front. Events go to the Flurry client (the SDK's FlurryClient unless
+	/// another is set through Client); with no client they are only written to the console.
 	/// </summary>
 	public class DOATracker
 	{
@@ -21,14 +21,12 @@ namespace DoP.Analytics
 				if (sharedTracker == null)
 				{
 					sharedTracker = new DOATracker();
+					sharedTracker.Client = new FlurryClient();
 				}
 				return sharedTracker;
 			}
 		}
 
-		/// <summary>
-		/// Set by the host before OnStart.
-		/// </summary>
 		public IFlurryClient Client { get; set; }
 
 		private Activity activity;
