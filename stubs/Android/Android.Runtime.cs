@@ -1,7 +1,8 @@
 // Stand-in for Android.Runtime of Xamarin.Android (Mono.Android.dll): the JNI plumbing the binding
 // classes (001, 002, 003) call, the Register attribute, the unhandled-exception event and the
 // resource id hook. No Java VM exists on this host: a call on the Java side answers null/false/0,
-// as a service that is not signed in and has sold nothing, and prints what it was asked.
+// as a service that is not signed in and has sold nothing, and prints and keeps (JNIEnv.Calls) what
+// it was asked.
 namespace Android.Runtime
 {
 	using System;
@@ -34,12 +35,13 @@ namespace Android.Runtime
 
 	public struct JValue
 	{
-		public JValue(bool value) { }
-		public JValue(int value) { }
-		public JValue(long value) { }
-		public JValue(float value) { }
-		public JValue(IntPtr value) { }
-		public JValue(IJavaObject value) { }
+		internal readonly object Value;
+		public JValue(bool value) { Value = value; }
+		public JValue(int value) { Value = value; }
+		public JValue(long value) { Value = value; }
+		public JValue(float value) { Value = value; }
+		public JValue(IntPtr value) { Value = value; }
+		public JValue(IJavaObject value) { Value = value; }
 	}
 
 	public static class JNINativeWrapper
@@ -64,10 +66,22 @@ namespace Android.Runtime
 			return (IntPtr)names.Count;
 		}
 
-		static T Ask<T>(IntPtr id, T answer)
+		/// <summary>
+		/// The calls asked so far, oldest first, as "name(signature) arguments" with strings in quotes.
+		/// </summary>
+		public static readonly List<string> Calls = new List<string>();
+
+		static string Name(object id)
 		{
-			int i = (int)id;
-			Console.WriteLine("[JNI] {0} -> {1}", i > 0 && i <= names.Count ? names[i - 1] : "?", (object)answer ?? "null");
+			int i = id is IntPtr ? (int)(IntPtr)id : 0;
+			return i > 0 && i <= names.Count ? names[i - 1] : i == 0 ? "null" : "?";
+		}
+
+		static T Ask<T>(IntPtr id, T answer, params JValue[] args)
+		{
+			string call = Name(id) + (args.Length == 0 ? "" : " " + string.Join(", ", Array.ConvertAll(args, a => a.Value is IntPtr ? Name(a.Value) : a.Value)));
+			Calls.Add(call);
+			Console.WriteLine("[JNI] {0} -> {1}", call, (object)answer ?? "null");
 			return answer;
 		}
 
@@ -88,17 +102,17 @@ namespace Android.Runtime
 		public static void FinishCreateInstance(IntPtr instance, IntPtr jclass, IntPtr constructorId, params JValue[] args) { }
 		public static void FinishCreateInstance(IntPtr instance, string signature, params JValue[] args) { }
 
-		public static void CallVoidMethod(IntPtr o, IntPtr methodId, params JValue[] args) { Ask(methodId, "void"); }
-		public static void CallNonvirtualVoidMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { Ask(methodId, "void"); }
-		public static void CallStaticVoidMethod(IntPtr c, IntPtr methodId, params JValue[] args) { Ask(methodId, "void"); }
-		public static bool CallBooleanMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(methodId, false); }
-		public static bool CallNonvirtualBooleanMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, false); }
-		public static int CallIntMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(methodId, 0); }
-		public static int CallNonvirtualIntMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, 0); }
-		public static int CallStaticIntMethod(IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, 0); }
-		public static IntPtr CallObjectMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(methodId, IntPtr.Zero); }
-		public static IntPtr CallNonvirtualObjectMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, IntPtr.Zero); }
-		public static IntPtr CallStaticObjectMethod(IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, IntPtr.Zero); }
+		public static void CallVoidMethod(IntPtr o, IntPtr methodId, params JValue[] args) { Ask(methodId, "void", args); }
+		public static void CallNonvirtualVoidMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { Ask(methodId, "void", args); }
+		public static void CallStaticVoidMethod(IntPtr c, IntPtr methodId, params JValue[] args) { Ask(methodId, "void", args); }
+		public static bool CallBooleanMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(methodId, false, args); }
+		public static bool CallNonvirtualBooleanMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, false, args); }
+		public static int CallIntMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(methodId, 0, args); }
+		public static int CallNonvirtualIntMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, 0, args); }
+		public static int CallStaticIntMethod(IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, 0, args); }
+		public static IntPtr CallObjectMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(methodId, IntPtr.Zero, args); }
+		public static IntPtr CallNonvirtualObjectMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, IntPtr.Zero, args); }
+		public static IntPtr CallStaticObjectMethod(IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, IntPtr.Zero, args); }
 
 		public static bool GetBooleanField(IntPtr o, IntPtr fieldId) { return Ask(fieldId, false); }
 		public static int GetIntField(IntPtr o, IntPtr fieldId) { return Ask(fieldId, 0); }
@@ -109,7 +123,7 @@ namespace Android.Runtime
 		public static void SetField(IntPtr o, IntPtr fieldId, IntPtr value) { Ask(fieldId, value); }
 		public static void SetStaticField(IntPtr c, IntPtr fieldId, IntPtr value) { Ask(fieldId, value); }
 
-		public static IntPtr NewString(string text) { return IntPtr.Zero; }
+		public static IntPtr NewString(string text) { return text == null ? IntPtr.Zero : Id("\"" + text + "\""); }
 		public static string GetString(IntPtr value, JniHandleOwnership transfer) { return null; }
 		public static IntPtr ToLocalJniHandle(IJavaObject value) { return IntPtr.Zero; }
 		public static void DeleteLocalRef(IntPtr handle) { }

@@ -13,7 +13,9 @@ namespace Host
 	{
 		const string Sdl = "libSDL2-2.0.so.0";
 		[DllImport(Sdl)] static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
+		[DllImport(Sdl)] static extern int SDL_JoystickDetachVirtual(int deviceIndex);
 		[DllImport(Sdl)] static extern IntPtr SDL_JoystickOpen(int deviceIndex);
+		[DllImport(Sdl)] static extern void SDL_JoystickClose(IntPtr joystick);
 		[DllImport(Sdl)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
 		[DllImport(Sdl)] static extern void SDL_JoystickUpdate();
 		[DllImport(Sdl)] static extern IntPtr SDL_GameControllerOpen(int deviceIndex);
@@ -25,6 +27,7 @@ namespace Host
 		}
 
 		static IntPtr joystick;
+		static int index;
 		static int back;
 		static bool pressRequested;
 		bool wasDown;
@@ -34,14 +37,21 @@ namespace Host
 		}
 
 		/// <summary>
-		/// Plugs the virtual controller in (once a process) and adds the component that presses
-		/// it; call after the game is constructed (SDL is up).
+		/// Plugs the virtual controller in and adds the component that presses it; call after the
+		/// game is constructed (SDL is up). A game disposed before (a test's) closed the pads, so
+		/// the controller is plugged in anew for the next one to find as it starts.
 		/// </summary>
 		public static void Attach(Game game)
 		{
+			if (joystick != IntPtr.Zero)
+			{
+				SDL_JoystickClose(joystick);
+				SDL_JoystickDetachVirtual(index);
+				joystick = IntPtr.Zero;
+			}
 			if (joystick == IntPtr.Zero)
 			{
-				int index = SDL_JoystickAttachVirtual(1, 0, 15, 0);
+				index = SDL_JoystickAttachVirtual(1, 0, 15, 0);
 				if (index < 0)
 					return;
 				back = SDL_GameControllerGetBindForButton(SDL_GameControllerOpen(index), 4).Button;

@@ -5,6 +5,9 @@
 // the Escape key for the device's Back button (BackButton.cs).
 namespace Host
 {
+	using System.Reflection;
+	using Microsoft.Xna.Framework;
+	using Microsoft.Xna.Framework.Input;
 	using Microsoft.Xna.Framework.Input.Touch;
 
 	/// <summary>
@@ -32,6 +35,33 @@ namespace Host
 		}
 	}
 
+	/// <summary>
+	/// MonoGame's desktop platform hands no mouse input to the touch panel, whatever
+	/// EnableMouseTouchPoint says, so the left button is fed to it here as the one finger.
+	/// </summary>
+	class MouseTouch : GameComponent
+	{
+		const BindingFlags Flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		bool down;
+
+		public MouseTouch(Game game) : base(game)
+		{
+		}
+
+		public override void Update(GameTime gameTime)
+		{
+			MouseState mouse = Mouse.GetState();
+			bool pressed = mouse.LeftButton == ButtonState.Pressed;
+			if (pressed || down)
+			{
+				object panel = typeof(GameWindow).GetField("TouchPanelState", Flags).GetValue(Game.Window);
+				panel.GetType().GetMethod("AddEvent", Flags, null, new[] { typeof(int), typeof(TouchLocationState), typeof(Vector2), typeof(bool) }, null)
+					.Invoke(panel, new object[] { 1, !pressed ? TouchLocationState.Released : down ? TouchLocationState.Moved : TouchLocationState.Pressed, new Vector2(mouse.X, mouse.Y), true });
+			}
+			down = pressed;
+		}
+	}
+
 	public static class Program
 	{
 		public static void Main(string[] args)
@@ -43,6 +73,7 @@ namespace Host
 			// The touch panel belongs to the game's window, so it is set once the game exists.
 			TouchPanel.EnableMouseTouchPoint = true;
 			BackButton.Attach(activity.Game);
+			activity.Game.Components.Add(new MouseTouch(activity.Game));
 			activity.Game.Run();
 			activity.PerformPause();
 			activity.PerformStop();

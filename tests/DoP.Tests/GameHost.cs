@@ -46,8 +46,10 @@ namespace DoP.Tests
 		/// </summary>
 		public GameHost(bool fresh = true, bool benchmarked = true)
 		{
-			// A new process would build the tracker anew from its stores.
+			// A new process would build the tracker anew from its stores, and load the fonts for its
+			// own game.
 			typeof(DOPProgressTracker).GetField("progressTracker", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+			typeof(DoP.Other.Fonts).GetField("instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 			if (fresh)
 			{
 				IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();

@@ -300,6 +300,8 @@ namespace DoP {
 				// with the ad.
 				admob.OnSizeChanged += UpdateScreen;
 				Components.Add(admob);
+				// Lays the game out under the placeholder until an ad reports its own size.
+				UpdateScreen();
 			}
 						
 		}
@@ -913,6 +915,8 @@ namespace DoP {
 		public void Destroy () {
 			//Ads:
 			if (admob != null) {
+				// The screen may already be unloaded (Exit), so the removal must not lay it out.
+				admob.OnSizeChanged -= UpdateScreen;
 				admob.RemoveAdAds();
 			}
 			admob = null;

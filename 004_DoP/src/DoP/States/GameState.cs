@@ -49,8 +49,10 @@ namespace DoP.States
 
 		public void RemoveAllSubviewsFromScreen()
 		{
+			// TalroDor.Destroy lets go of the screen before it clears the components.
 			foreach (AMView view in screenViews) {
-				talroDor.Screen.Subviews.Remove(view);
+				if (talroDor.Screen != null)
+					talroDor.Screen.Subviews.Remove(view);
 			}
 			screenViews.Clear();
 		}

@@ -79,6 +79,10 @@ namespace DoP.States
 		protected override void LoadContent()
 		{
 			TalroDor.UnlockModes ();     
+			// The level the benchmark kept is the quality of every later start.
+			int benchmarkScore = DOPProgressTracker.SharedTracker.GeneralScoreForKey ("benchmarkscore");
+			if (benchmarkScore > 0)
+				DoP.Helpers.PerformanceProfile.SetPerformance ((DoP.Helpers.Performance)benchmarkScore, false);
 			splash = new AMImage(Game, talroDor.SpriteBatch);
 			splash.DrawOrder = 10000; 
 

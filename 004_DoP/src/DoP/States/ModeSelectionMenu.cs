@@ -320,7 +320,7 @@ namespace DoP.States
 				}
 			}
 			// Title and description change only for unlocked modes. For locked ones, the banner
-			// handler below sets the banner title instead.
+			// handler below sets the banner title and the unlock hint instead.
 			this.slideView.SwipeEnd += delegate(object sender) {
 				int current = slideView.CurrentView;
 				bool currentAvailable = mAvailable [current];
@@ -439,6 +439,7 @@ namespace DoP.States
 				bool currentAvailable = this.mAvailable [current];
 				if (!currentAvailable) {
 					this.bannerTitle.Text = modeTitles [current];
+					this.bannerDescription.Text = lockedDescriptions [current];
 					// Only animates when switching from the mode view. Moving between two locked
 					// cards just updates the title.
 					if (this.bannerView.Parent == null) {

@@ -1,0 +1,185 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Artificial.Mirage;
+using DoP.Helpers;
+using DoP.ProgressTracking;
+using DoP.Sound;
+using DoP.States;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using Microsoft.Xna.Framework.Media;
+using Xunit;
+
+namespace DoP.Tests
+{
+	/// <summary>
+	/// Jobs 3, 10, 11, 12 and 20: the main menu, settings, credits and more-games screens, and the
+	/// device Back button, driven as a player taps them.
+	/// </summary>
+	[Collection("Game")]
+	public class MenuJobTests
+	{
+		/// <summary>
+		/// A view the state keeps in a field (states hold their buttons privately).
+		/// </summary>
+		static T View<T>(object state, string field) where T : AMView
+		{
+			for (Type type = state.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (info != null)
+					return (T)info.GetValue(state);
+			}
+			throw new MissingFieldException(state.GetType().Name, field);
+		}
+
+		/// <summary>
+		/// The main menu once its intro has faded the buttons in and they take touches.
+		/// </summary>
+		static MainMenu ReadyMainMenu(GameHost host)
+		{
+			MainMenu menu = host.RunUntilState<MainMenu>();
+			host.RunUntil(() => View<AMView>(menu, "moreGamesButton").AllowInput && View<AMView>(menu, "settingsButton").AllowInput && View<AMView>(menu, "playButton").AllowInput, 10);
+			return menu;
+		}
+
+		static SettingsMenu OpenSettings(GameHost host)
+		{
+			host.Tap(View<AMView>(ReadyMainMenu(host), "settingsButton"));
+			return host.RunUntilState<SettingsMenu>();
+		}
+
+		/// <summary>
+		/// A finger takes the slider's handle and drags it along the track to the fraction given.
+		/// </summary>
+		static void Drag(GameHost host, AMSlider slider, float fraction)
+		{
+			AMView track = (AMView)slider.Subviews.First();
+			AMView handle = (AMView)track.Subviews.First();
+			Artificial.Everywhere.RectangleF start = handle.GlobalInputBounds, bounds = track.GlobalInputBounds;
+			Vector2 from = new Vector2(start.X + start.Width / 2, start.Y + start.Height / 2);
+			Vector2 to = new Vector2(bounds.X + bounds.Width * fraction, from.Y);
+			host.Touch(TouchLocationState.Pressed, from);
+			host.Frames(1);
+			for (int i = 1; i <= 4; i++)
+			{
+				host.Touch(TouchLocationState.Moved, Vector2.Lerp(from, to, i / 4f));
+				host.Frames(1);
+			}
+			host.Touch(TouchLocationState.Released, to);
+			host.Frames(2);
+			// A snapping slider reports its value when the handle has slid onto its step.
+			host.RunUntil(() => !handle.XAnimation.Animating, 5);
+		}
+
+		[Fact]
+		public void MainMenuButtonsLeadWhereTheirCodeSays()
+		{
+			GameHost.Play(host =>
+			{
+				MainMenu menu = ReadyMainMenu(host);
+				host.Tap(View<AMView>(menu, "moreGamesButton"));
+				Assert.Contains("more_games", Android.Content.Context.LastStartedIntent.Data.ToString());
+				host.Tap(View<AMView>(OpenSettings(host), "backButton"));
+				host.Tap(View<AMView>(ReadyMainMenu(host), "playButton"));
+				host.RunUntilState<ModeSelectionMenu>();
+			});
+		}
+
+		[Fact]
+		public void SettingsTakeEffectPersistAndResetReplaysTheBenchmark()
+		{
+			GameHost.Play(host =>
+			{
+				SettingsMenu settings = OpenSettings(host);
+				Drag(host, View<AMSlider>(settings, "soundSlider"), 0.02f);
+				Drag(host, View<AMSlider>(settings, "musicSlider"), 0.02f);
+				Assert.Equal(0, SoundEffects.Instance.GlobalVolume);
+				Assert.Equal(0, MediaPlayer.Volume);
+				// Above the measured level the game asks first; the second change is not asked.
+				Android.App.AlertDialog.Answer = d => "Yes";
+				Drag(host, View<AMSlider>(settings, "graphicsSlider"), 0.98f);
+				Assert.Equal(Performance.High, PerformanceProfile.CurrentPerformance);
+				Drag(host, View<AMSlider>(settings, "graphicsSlider"), 0.02f);
+				Assert.Equal(Performance.VeryLow, PerformanceProfile.CurrentPerformance);
+			});
+			GameHost.Play(host =>
+			{
+				Assert.Equal(0, SoundEffects.Instance.GlobalVolume);
+				Assert.Equal(0, Music.Instance.GlobalVolume);
+				DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "PRO_STATUS");
+				SettingsMenu settings = OpenSettings(host);
+				Android.App.AlertDialog.Answer = d => "Yes";
+				host.Tap(View<AMView>(settings, "resetProgress"));
+				Android.App.AlertDialog.Answer = null;
+				host.RunUntilState<BenchmarkMenu>();
+				host.RunUntilState<MainMenu>();
+				Assert.Equal(0, DOPProgressTracker.SharedTracker.GeneralScoreForKey("PRO_STATUS"));
+				Assert.Equal(1, DOPProgressTracker.SharedTracker.GeneralScoreForKey("applicationdidrunbenchmark"));
+				Assert.Equal(1, SoundEffects.Instance.GlobalVolume);
+			}, fresh: false);
+		}
+
+		[Fact]
+		public void CreditsScrollAndBackReturnsToSettings()
+		{
+			GameHost.Play(host =>
+			{
+				host.Tap(View<AMView>(OpenSettings(host), "creditsButton"));
+				CreditsMenu credits = host.RunUntilState<CreditsMenu>();
+				AMScrollView scroll = View<AMScrollView>(credits, "scrollView");
+				Assert.True(scroll.Subviews.Count > 10, "credits.txt lines");
+				float y = scroll.Y;
+				host.Frames(60);
+				Assert.True(scroll.Y < y, "scrolls");
+				host.Tap(View<AMView>(credits, "backButton"));
+				host.RunUntilState<SettingsMenu>();
+			});
+		}
+
+		[Fact]
+		public void MoreGamesShowsItsImageAndBackReturnsToTheMainMenu()
+		{
+			GameHost.Play(host =>
+			{
+				ReadyMainMenu(host);
+				host.Game.Transition.StartTransitionToState(host.Game.GetState(DOPGameState.MoreGames));
+				MoreGamesMenu menu = host.RunUntilState<MoreGamesMenu>();
+				Assert.Contains(host.Game.Screen.Subviews.OfType<AMImage>(), image => image.Width == 25 && image.Texture.Name.Contains("more-games"));
+				host.Tap(View<AMView>(menu, "backButton"));
+				host.RunUntilState<MainMenu>();
+			});
+		}
+
+		[Fact]
+		public void BackLeadsAsBackButtonPressedSaysAndYesQuits()
+		{
+			GameHost.Play(host =>
+			{
+				host.Tap(View<AMView>(ReadyMainMenu(host), "playButton"));
+				host.RunUntilState<ModeSelectionMenu>();
+				host.Back();
+				host.Tap(View<AMView>(OpenSettings(host), "creditsButton"));
+				host.RunUntilState<CreditsMenu>();
+				host.Back();
+				host.RunUntilState<MainMenu>();
+				host.Game.Transition.StartTransitionToState(host.Game.GetState(DOPGameState.PuzzleGameMenu));
+				host.RunUntilState<PuzzleGameMenu>();
+				host.Back();
+				host.RunUntilState<ModeSelectionMenu>();
+				host.Back();
+				ReadyMainMenu(host);
+				bool exiting = false;
+				host.Game.Exiting += delegate { exiting = true; };
+				Android.App.AlertDialog.Answer = d => "No";
+				host.Back();
+				Assert.Contains("quit", Android.App.AlertDialog.LastShown.Message);
+				Assert.False(exiting);
+				Android.App.AlertDialog.Answer = d => "Yes";
+				host.Back();
+				Assert.True(exiting);
+			});
+		}
+	}
+}

@@ -1,0 +1,281 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Android.Content;
+using Android.Runtime;
+using Artificial.Mirage;
+using Com.Chartboost.Sdk;
+using Com.Crashlytics.Android;
+using Com.Google.Ads;
+using Com.Lannoto.Google.Billing;
+using Com.LannoTo.Playhaven;
+using DoP.GUI;
+using DoP.GUI.HUD;
+using DoP.ProgressTracking;
+using DoP.Sound;
+using DoP.States;
+using Flurry;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input.Touch;
+using Microsoft.Xna.Framework.Media;
+using Xunit;
+
+namespace DoP.Tests
+{
+	/// <summary>
+	/// Jobs 15-19 and 21 (sound and music, the full version, ads, game services, sharing,
+	/// analytics and crash reports), driven as a player drives them and read off the game's own
+	/// players and the host and vendor stand-ins.
+	/// </summary>
+	[Collection("Game")]
+	public class ServiceJobTests
+	{
+		static T Field<T>(object owner, string name)
+		{
+			for (Type type = owner.GetType(); type != null; type = type.BaseType) {
+				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+				if (field != null) {
+					return (T)field.GetValue(owner);
+				}
+			}
+			return default(T);
+		}
+
+		static MainMenu ToMainMenu(GameHost host, string signInAnswer = "No")
+		{
+			Android.App.AlertDialog.Answer = d => signInAnswer;
+			MainMenu menu = host.RunUntilState<MainMenu>();
+			// The intro animation lets the buttons take touches one after another.
+			host.RunUntil(() => Field<AMView>(menu, "googleSigninButton").AllowInput);
+			return menu;
+		}
+
+		static void Wait(GameHost host, double seconds)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			host.RunUntil(() => DateTime.Now > end);
+		}
+
+		static ModeSelectionMenu ToModes(GameHost host, int mode)
+		{
+			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(mode, "lastSelectedMode");
+			host.Tap(Field<AMView>(host.State, "playButton"));
+			ModeSelectionMenu modes = host.RunUntilState<ModeSelectionMenu>();
+			host.Frames(30);
+			return modes;
+		}
+
+		static ClassicGameplay PlayClassic(GameHost host)
+		{
+			ToMainMenu(host);
+			host.Tap(Field<AMView>(ToModes(host, 1), "playButton"));
+			return host.RunUntilState<ClassicGameplay>();
+		}
+
+		/// <summary>
+		/// Pause button, then the pause menu fully shown.
+		/// </summary>
+		static AMContainer Pause(GameHost host, Gameplay game)
+		{
+			host.Tap((AMView)game.Hud.Hud.ViewForKey("pause"));
+			Wait(host, 1.5);
+			return game.Hud.PauseMenu;
+		}
+
+		static int MinoTouchClip()
+		{
+			return Field<int[]>(SoundEffects.Instance, "lastUsedIndex")[(int)SoundEvent.MinoTouch];
+		}
+
+		/// <summary>
+		/// Touches the first screen point over a piece the player may move; true when that played
+		/// the mino-touch sound (a clip other than the last of its four).
+		/// </summary>
+		static bool TouchSounded(GameHost host, Gameplay game)
+		{
+			int before = MinoTouchClip();
+			DoP.Players.Player player = Field<DoP.Players.Player>(game, "player");
+			for (int y = 0; y < host.Game.Window.ClientBounds.Height; y += 6) {
+				for (int x = 0; x < host.Game.Window.ClientBounds.Width; x += 6) {
+					Point cell = player.CoordinateOfTouchLocationZ(new TouchLocation(1, TouchLocationState.Pressed, new Vector2(x, y)), 0f);
+					if (game.TetrominoSelection.Paths.Exists(path => path.Start.CoversCoordinate(cell))) {
+						host.Tap(new Vector2(x, y));
+						return MinoTouchClip() != before;
+					}
+				}
+			}
+			return false;
+		}
+
+		[Fact]
+		public void MusicFollowsTheStateAndSoundsFollowEventsUntilSwitchedOff()
+		{
+			GameHost.Play(host =>
+			{
+				ToMainMenu(host);
+				host.RunUntil(() => Music.CurrentSong() == "Random Logic" && MediaPlayer.State == MediaState.Playing);
+				host.Tap(Field<AMView>(ToModes(host, 1), "playButton"));
+				ClassicGameplay game = host.RunUntilState<ClassicGameplay>();
+				host.RunUntil(() => Music.CurrentSong() == (DoP.Other.DateHelper.IsChristmas() ? "Snowflake Gift" : "Driftwood") && MediaPlayer.State == MediaState.Playing);
+				Assert.True(TouchSounded(host, game));
+
+				// Pause > "Sound: Off" > Resume: music fades out and touches stay silent.
+				AMContainer pause = Pause(host, game);
+				host.Tap((AMView)pause.ViewForKey("soundButton"));
+				Assert.False(SoundEffects.SoundEnabled());
+				Assert.Equal(0, DOPProgressTracker.SharedTracker.GeneralScoreForKey("soundfxenabled"));
+				host.Tap((AMView)pause.ViewForKey("resumeButton"));
+				host.RunUntil(() => MediaPlayer.State != MediaState.Playing, 10);
+				Assert.False(TouchSounded(host, game));
+				game.EndGame();
+				host.Frames(120);
+				Assert.NotEqual(MediaState.Playing, MediaPlayer.State);
+			});
+		}
+
+		[Fact]
+		public void TheFullVersionUnlocksOnlyWhenTheBillingAnswersPaid()
+		{
+			Flurry.FlurryClient.Lines.Clear();
+			GameHost.Play(host =>
+			{
+				ToMainMenu(host);
+				AMView banner = Field<AMView>(host.Game, "bannerImage");
+				host.Tap(banner);
+				Assert.Contains("InAppPurchaseFailed", FlurryClient.Lines);
+				Assert.Equal(0, DOPProgressTracker.SharedTracker.GeneralScoreForKey("UNLOCKED_FULL_VERSION"));
+				Assert.Equal(0, DOPProgressTracker.SharedTracker.GeneralScoreForKey("PRO_STATUS"));
+				Assert.NotNull(host.Game.AdmobHelper);
+				try {
+					IabHelper.TestAnswersPaid = true;
+					host.Tap(banner);
+				} finally {
+					IabHelper.TestAnswersPaid = false;
+				}
+				Assert.Contains("InAppPurchaseSuccessful", FlurryClient.Lines);
+				Assert.Null(host.Game.AdmobHelper);
+				Assert.DoesNotContain(banner, host.Game.Screen.Subviews.Cast<object>());
+				Assert.Equal(new[] { true, true, true, true, true, true }, Field<List<bool>>(ToModes(host, 3), "mAvailable"));
+			});
+		}
+
+		[Fact]
+		public void AdsReachTheirStandInsUntilTheFullVersionIsBought()
+		{
+			Chartboost.Interstitials.Clear();
+			PlayhavenHelper.Placements.Clear();
+			AdView.Requests.Clear();
+			GameHost.Play(host =>
+			{
+				ClassicGameplay game = PlayClassic(host);
+				Assert.NotEmpty(AdView.Requests);
+				game.EndGame();
+				host.Frames(10);
+				Assert.Equal(new[] { "bootup", "mainmenu", "modeselectionmenu", "gameplayend" }, Chartboost.Interstitials);
+				Assert.Equal(Chartboost.Interstitials, PlayhavenHelper.Placements);
+				try {
+					IabHelper.TestAnswersPaid = true;
+					host.Tap(Field<AMView>(host.Game, "bannerImage"));
+				} finally {
+					IabHelper.TestAnswersPaid = false;
+				}
+				game.Restart();
+				host.Frames(10);
+				game.EndGame();
+				host.Frames(10);
+				Assert.Equal(4, Chartboost.Interstitials.Count);
+			});
+			int banners = AdView.Requests.Count;
+			GameHost.Play(host =>
+			{
+				ToMainMenu(host);
+				Assert.Equal(4, Chartboost.Interstitials.Count);
+				Assert.Equal(banners, AdView.Requests.Count);
+				Assert.Null(host.Game.AdmobHelper);
+			}, fresh: false);
+		}
+
+		[Fact]
+		public void SignInScoresAndLeaderboardsReachTheGameServices()
+		{
+			JNIEnv.Calls.Clear();
+			GameHost.Play(host =>
+			{
+				// The first main menu asks to sign in; Yes signs in.
+				MainMenu menu = ToMainMenu(host, "Yes");
+				Assert.Contains("signIn()V", JNIEnv.Calls);
+				JNIEnv.Calls.Clear();
+				host.Tap(Field<AMView>(menu, "googleSigninButton"));
+				Assert.Contains("signIn()V", JNIEnv.Calls);
+				JNIEnv.Calls.Clear();
+				host.Tap(Field<AMView>(ToModes(host, 1), "googleSigninButton"));
+				Assert.Contains("signIn()V", JNIEnv.Calls);
+				host.Tap(Field<AMView>(host.State, "playButton"));
+				ClassicGameplay game = host.RunUntilState<ClassicGameplay>();
+				JNIEnv.Calls.Clear();
+				game.EndGame();
+				Assert.Contains("submitScore(Ljava/lang/String;J)Z \"CLASSIC_LEADERBOARD_ID\", 0", JNIEnv.Calls);
+				Assert.Contains("submitScore(Ljava/lang/String;J)Z \"CLASSIC_ROWS_LEADERBOARD_ID\", 0", JNIEnv.Calls);
+			});
+		}
+
+		[Fact]
+		public void UrlShareAndMailReachTheHost()
+		{
+			GameHost.Play(host =>
+			{
+				MainMenu menu = ToMainMenu(host);
+				host.Tap(Field<AMView>(menu, "moreGamesButton"));
+				Assert.Equal(Intent.ActionView, Context.LastStartedIntent.Action);
+				Assert.StartsWith("http://news.zalmevel.net/more_games/", Context.LastStartedIntent.Data.ToString());
+
+				PuzzleGameMenu puzzles = null;
+				host.Tap(Field<AMView>(ToModes(host, 2), "playButton"));
+				puzzles = host.RunUntilState<PuzzleGameMenu>();
+				AMSlideView pages = Field<AMSlideView>(puzzles, "slideView");
+				pages.AnimateToView(pages.Subviews.Count - 1);
+				host.Frames(60);
+				AMView endPage = (AMView)pages.Subviews[pages.Subviews.Count - 1];
+				host.Tap(endPage.Subviews.OfType<DOPShineButton>().ElementAt(2));
+				Intent mail = (Intent)Context.LastStartedIntent.Extras["android.intent.extra.INTENT"];
+				Assert.Equal(Intent.ActionSendto, mail.Action);
+				Assert.Equal("Hey! I want to get notified when you add more puzzles!", mail.Extras[Intent.ExtraText]);
+			});
+			GameHost.Play(host =>
+			{
+				ClassicGameplay game = PlayClassic(host);
+				host.Tap((AMView)Pause(host, game).ViewForKey("shareButton"));
+				Intent share = Context.LastStartedIntent;
+				Assert.Equal(Intent.ActionSend, share.Action);
+				Assert.StartsWith("Dream of Pixels is beautiful!", (string)share.Extras[Intent.ExtraText]);
+				Assert.Equal("image/jpeg", share.Type);
+				Assert.True(share.Extras.ContainsKey(Intent.ExtraStream));
+			});
+		}
+
+		[Fact]
+		public void EventsReachTheAnalyticsAndACrashIsReportedWithStateAndComponents()
+		{
+			FlurryClient.Lines.Clear();
+			Crashlytics.Lines.Clear();
+			GameHost.Play(host =>
+			{
+				ClassicGameplay game = PlayClassic(host);
+				Assert.Contains("MainMenu (timed)", FlurryClient.Lines);
+				Assert.Contains("PlayButton", FlurryClient.Lines);
+				Assert.Contains("end ModeSelectionMenu", FlurryClient.Lines);
+				Assert.Contains("Start", Crashlytics.Lines);
+
+				Delegate raiser = (Delegate)typeof(AndroidEnvironment).GetField("UnhandledExceptionRaiser", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+				raiser.DynamicInvoke(null, new RaiseThrowableEventArgs(new InvalidOperationException("test crash")));
+				Assert.Contains("active_state = " + game, Crashlytics.Lines);
+				Assert.Contains(Crashlytics.Lines, line => line.StartsWith("components: = ") && line.Contains(typeof(Music).FullName));
+				Assert.Contains(Crashlytics.Lines, line => line.StartsWith("playfield = "));
+				Assert.Contains(Crashlytics.Lines, line => line.StartsWith("Exception: System.InvalidOperationException: test crash"));
+				Assert.Contains(FlurryClient.Lines, line => line.StartsWith("ExceptionCrash"));
+				Assert.Contains("error InvalidOperationException: test crash (System.InvalidOperationException)", FlurryClient.Lines);
+			});
+		}
+	}
+}
