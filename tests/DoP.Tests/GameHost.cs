@@ -129,6 +129,86 @@ namespace DoP.Tests
 				.Invoke(panelState, new object[] { 1, state, position });
 		}
 
+		/// <summary>
+		/// A field of a game object, public or not, declared on its class or a base class (the
+		/// states keep their buttons in fields).
+		/// </summary>
+		public static T Field<T>(object owner, string name)
+		{
+			for (Type type = owner.GetType(); type != null; type = type.BaseType)
+			{
+				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (field != null)
+				{
+					return (T)field.GetValue(owner);
+				}
+			}
+			throw new MissingFieldException(owner.GetType().Name, name);
+		}
+
+		/// <summary>
+		/// The main menu once its intro has brought the buttons in and they take touches.
+		/// </summary>
+		public MainMenu ReadyMainMenu()
+		{
+			MainMenu menu = RunUntilState<MainMenu>();
+			AMView play = Field<AMView>(menu, "playButton");
+			float y = -1;
+			RunUntil(() =>
+			{
+				float was = y;
+				y = play.GlobalInputBounds.Y;
+				return was == y && play.AllowInput && Field<AMView>(menu, "settingsButton").AllowInput
+					&& Field<AMView>(menu, "moreGamesButton").AllowInput && Field<AMView>(menu, "googleSigninButton").AllowInput;
+			});
+			return menu;
+		}
+
+		/// <summary>
+		/// Main menu > play, the carousel opening on the given card.
+		/// </summary>
+		public ModeSelectionMenu OpenModes(int mode)
+		{
+			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(mode, "lastSelectedMode");
+			Tap(Field<AMView>(ReadyMainMenu(), "playButton"));
+			ModeSelectionMenu modes = RunUntilState<ModeSelectionMenu>();
+			Frames(30);
+			return modes;
+		}
+
+		/// <summary>
+		/// Classic (the loader unlocks it at every start), started from its card's play button.
+		/// </summary>
+		public ClassicGameplay StartClassic()
+		{
+			Tap(Field<AMView>(OpenModes(1), "playButton"));
+			ClassicGameplay game = RunUntilState<ClassicGameplay>();
+			Frames(30);
+			return game;
+		}
+
+		/// <summary>
+		/// Touches the first screen point over an offered piece (over a cell the filter takes), as
+		/// a finger would.
+		/// </summary>
+		public void TouchPiece(Gameplay game, Predicate<Point> wanted = null)
+		{
+			DoP.Players.Player player = Field<DoP.Players.Player>(game, "player");
+			for (int y = 0; y < Game.Window.ClientBounds.Height; y += 4)
+			{
+				for (int x = 0; x < Game.Window.ClientBounds.Width; x += 4)
+				{
+					Point cell = player.CoordinateOfTouchLocationZ(new TouchLocation(1, TouchLocationState.Pressed, new Vector2(x, y)), 0f);
+					if ((wanted == null || wanted(cell)) && game.TetrominoSelection.Paths.Exists(path => path.Start.CoversCoordinate(cell)))
+					{
+						Tap(new Vector2(x, y));
+						return;
+					}
+				}
+			}
+			throw new InvalidOperationException("No piece to touch");
+		}
+
 		public void Back()
 		{
 			Host.BackButton.Press();

@@ -10,6 +10,7 @@ using DoP.States;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
+using static DoP.Tests.GameHost;
 
 namespace DoP.Tests
 {
@@ -19,66 +20,9 @@ namespace DoP.Tests
 	[Collection("Game")]
 	public class GameJobTests
 	{
-		static T Field<T>(object owner, string name)
-		{
-			for (Type type = owner.GetType(); type != null; type = type.BaseType) {
-				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (field != null) {
-					return (T)field.GetValue(owner);
-				}
-			}
-			throw new MissingFieldException(owner.GetType().Name, name);
-		}
-
 		static AMView View(AMContainer container, string key)
 		{
 			return (AMView)container.ViewForKey(key);
-		}
-
-		/// <summary>
-		/// Main menu > play, the carousel opening on the given card.
-		/// </summary>
-		static ModeSelectionMenu OpenModes(GameHost host, int mode)
-		{
-			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(mode, "lastSelectedMode");
-			// The play button flies in under the ad banner; it is touched once it stands still.
-			AMView play = Field<AMView>(host.RunUntilState<MainMenu>(), "playButton");
-			float y = -1;
-			host.RunUntil(() => { float was = y; y = play.GlobalInputBounds.Y; return was == y; });
-			host.Tap(play);
-			ModeSelectionMenu modes = host.RunUntilState<ModeSelectionMenu>();
-			host.Frames(30);
-			return modes;
-		}
-
-		/// <summary>
-		/// Classic (the loader unlocks it at every start), started from its card's play button.
-		/// </summary>
-		static ClassicGameplay StartClassic(GameHost host)
-		{
-			host.Tap(Field<AMView>(OpenModes(host, 1), "playButton"));
-			ClassicGameplay game = host.RunUntilState<ClassicGameplay>();
-			host.Frames(30);
-			return game;
-		}
-
-		/// <summary>
-		/// Touches the first screen point over the wanted cell of an offered piece, as a finger
-		/// would.
-		/// </summary>
-		static void TouchPiece(GameHost host, Gameplay game, Predicate<Point> wanted)
-		{
-			DoP.Players.Player player = Field<DoP.Players.Player>(game, "player");
-			for (int y = 0; y < host.Game.Window.ClientBounds.Height; y += 4) {
-				for (int x = 0; x < host.Game.Window.ClientBounds.Width; x += 4) {
-					Point cell = player.CoordinateOfTouchLocationZ(new TouchLocation(1, TouchLocationState.Pressed, new Vector2(x, y)), 0f);
-					if (wanted(cell) && game.TetrominoSelection.Paths.Exists(path => path.Start.CoversCoordinate(cell))) {
-						host.Tap(new Vector2(x, y));
-						return;
-					}
-				}
-			}
-			throw new InvalidOperationException("No piece to touch");
 		}
 
 		[Fact]
@@ -86,7 +30,7 @@ namespace DoP.Tests
 		{
 			GameHost.Play(host =>
 			{
-				ModeSelectionMenu modes = OpenModes(host, 3);
+				ModeSelectionMenu modes = host.OpenModes(3);
 				AMSlideView carousel = Field<AMSlideView>(modes, "slideView");
 				AMView modeView = Field<AMView>(modes, "modeView");
 				Assert.Equal(new[] { true, true, true, false, false, false }, Field<List<bool>>(modes, "mAvailable"));
@@ -121,7 +65,7 @@ namespace DoP.Tests
 		{
 			GameHost.Play(host =>
 			{
-				ClassicGameplay game = StartClassic(host);
+				ClassicGameplay game = host.StartClassic();
 				Playfield field = game.Playfield;
 				Grid grid = field.Grid;
 				Assert.NotEmpty(game.TetrominoSelection.Paths);
@@ -148,7 +92,7 @@ namespace DoP.Tests
 						grid.Clear(new Point(x, only.Y));
 					}
 				}
-				TouchPiece(host, game, cell => cell == only);
+				host.TouchPiece(game, cell => cell == only);
 				host.RunUntil(() => game.Lines > 0, 10);
 				Assert.Equal(1, game.TetrominosMined);
 				Assert.True(game.Score > 0);
@@ -161,7 +105,7 @@ namespace DoP.Tests
 						if ((x + y) % 2 == 0) grid.Fill(new Point(x, y)); else grid.Clear(new Point(x, y));
 					}
 				}
-				TouchPiece(host, game, cell => true);
+				host.TouchPiece(game, cell => true);
 				host.RunUntil(() => game.IsFinished, 10);
 				Assert.True(Field<DoP.GUI.DeathGUI>(game.Hud, "deathGUI").IsVisible);
 				// Then the popups (best score, upgrade), each continued, and the game-over screen.
@@ -181,10 +125,10 @@ namespace DoP.Tests
 		{
 			GameHost.Play(host =>
 			{
-				ClassicGameplay game = StartClassic(host);
+				ClassicGameplay game = host.StartClassic();
 				HUDBasic hud = game.Hud;
 				AMContainer menu = hud.PauseMenu;
-				TouchPiece(host, game, cell => true);
+				host.TouchPiece(game, cell => true);
 				host.RunUntil(() => game.TetrominosMined == 1 && View(hud.Hud, "pause").Opacity == 1, 5);
 
 				host.Tap(View(hud.Hud, "pause"));
@@ -214,10 +158,10 @@ namespace DoP.Tests
 			List<bool> board = new List<bool>();
 			GameHost.Play(host =>
 			{
-				ClassicGameplay game = StartClassic(host);
-				TouchPiece(host, game, cell => true);
+				ClassicGameplay game = host.StartClassic();
+				host.TouchPiece(game, cell => true);
 				host.RunUntil(() => game.TetrominosMined == 1, 5);
-				TouchPiece(host, game, cell => true);
+				host.TouchPiece(game, cell => true);
 				host.RunUntil(() => game.TetrominosMined == 2, 5);
 				score = game.Score;
 				mined = game.TetrominosMined;

@@ -10,6 +10,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
+using static DoP.Tests.GameHost;
 
 namespace DoP.Tests
 {
@@ -20,33 +21,9 @@ namespace DoP.Tests
 	[Collection("Game")]
 	public class MenuJobTests
 	{
-		/// <summary>
-		/// A view the state keeps in a field (states hold their buttons privately).
-		/// </summary>
-		static T View<T>(object state, string field) where T : AMView
-		{
-			for (Type type = state.GetType(); type != null; type = type.BaseType)
-			{
-				FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (info != null)
-					return (T)info.GetValue(state);
-			}
-			throw new MissingFieldException(state.GetType().Name, field);
-		}
-
-		/// <summary>
-		/// The main menu once its intro has faded the buttons in and they take touches.
-		/// </summary>
-		static MainMenu ReadyMainMenu(GameHost host)
-		{
-			MainMenu menu = host.RunUntilState<MainMenu>();
-			host.RunUntil(() => View<AMView>(menu, "moreGamesButton").AllowInput && View<AMView>(menu, "settingsButton").AllowInput && View<AMView>(menu, "playButton").AllowInput, 10);
-			return menu;
-		}
-
 		static SettingsMenu OpenSettings(GameHost host)
 		{
-			host.Tap(View<AMView>(ReadyMainMenu(host), "settingsButton"));
+			host.Tap(Field<AMView>(host.ReadyMainMenu(), "settingsButton"));
 			return host.RunUntilState<SettingsMenu>();
 		}
 
@@ -78,11 +55,11 @@ namespace DoP.Tests
 		{
 			GameHost.Play(host =>
 			{
-				MainMenu menu = ReadyMainMenu(host);
-				host.Tap(View<AMView>(menu, "moreGamesButton"));
+				MainMenu menu = host.ReadyMainMenu();
+				host.Tap(Field<AMView>(menu, "moreGamesButton"));
 				Assert.Contains("more_games", Android.Content.Context.LastStartedIntent.Data.ToString());
-				host.Tap(View<AMView>(OpenSettings(host), "backButton"));
-				host.Tap(View<AMView>(ReadyMainMenu(host), "playButton"));
+				host.Tap(Field<AMView>(OpenSettings(host), "backButton"));
+				host.Tap(Field<AMView>(host.ReadyMainMenu(), "playButton"));
 				host.RunUntilState<ModeSelectionMenu>();
 			});
 		}
@@ -93,15 +70,15 @@ namespace DoP.Tests
 			GameHost.Play(host =>
 			{
 				SettingsMenu settings = OpenSettings(host);
-				Drag(host, View<AMSlider>(settings, "soundSlider"), 0.02f);
-				Drag(host, View<AMSlider>(settings, "musicSlider"), 0.02f);
+				Drag(host, Field<AMSlider>(settings, "soundSlider"), 0.02f);
+				Drag(host, Field<AMSlider>(settings, "musicSlider"), 0.02f);
 				Assert.Equal(0, SoundEffects.Instance.GlobalVolume);
 				Assert.Equal(0, MediaPlayer.Volume);
 				// Above the measured level the game asks first; the second change is not asked.
 				Android.App.AlertDialog.Answer = d => "Yes";
-				Drag(host, View<AMSlider>(settings, "graphicsSlider"), 0.98f);
+				Drag(host, Field<AMSlider>(settings, "graphicsSlider"), 0.98f);
 				Assert.Equal(Performance.High, PerformanceProfile.CurrentPerformance);
-				Drag(host, View<AMSlider>(settings, "graphicsSlider"), 0.02f);
+				Drag(host, Field<AMSlider>(settings, "graphicsSlider"), 0.02f);
 				Assert.Equal(Performance.VeryLow, PerformanceProfile.CurrentPerformance);
 			});
 			GameHost.Play(host =>
@@ -111,7 +88,7 @@ namespace DoP.Tests
 				DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "PRO_STATUS");
 				SettingsMenu settings = OpenSettings(host);
 				Android.App.AlertDialog.Answer = d => "Yes";
-				host.Tap(View<AMView>(settings, "resetProgress"));
+				host.Tap(Field<AMView>(settings, "resetProgress"));
 				Android.App.AlertDialog.Answer = null;
 				host.RunUntilState<BenchmarkMenu>();
 				host.RunUntilState<MainMenu>();
@@ -126,14 +103,14 @@ namespace DoP.Tests
 		{
 			GameHost.Play(host =>
 			{
-				host.Tap(View<AMView>(OpenSettings(host), "creditsButton"));
+				host.Tap(Field<AMView>(OpenSettings(host), "creditsButton"));
 				CreditsMenu credits = host.RunUntilState<CreditsMenu>();
-				AMScrollView scroll = View<AMScrollView>(credits, "scrollView");
+				AMScrollView scroll = Field<AMScrollView>(credits, "scrollView");
 				Assert.True(scroll.Subviews.Count > 10, "credits.txt lines");
 				float y = scroll.Y;
 				host.Frames(60);
 				Assert.True(scroll.Y < y, "scrolls");
-				host.Tap(View<AMView>(credits, "backButton"));
+				host.Tap(Field<AMView>(credits, "backButton"));
 				host.RunUntilState<SettingsMenu>();
 			});
 		}
@@ -143,11 +120,11 @@ namespace DoP.Tests
 		{
 			GameHost.Play(host =>
 			{
-				ReadyMainMenu(host);
+				host.ReadyMainMenu();
 				host.Game.Transition.StartTransitionToState(host.Game.GetState(DOPGameState.MoreGames));
 				MoreGamesMenu menu = host.RunUntilState<MoreGamesMenu>();
 				Assert.Contains(host.Game.Screen.Subviews.OfType<AMImage>(), image => image.Width == 25 && image.Texture.Name.Contains("more-games"));
-				host.Tap(View<AMView>(menu, "backButton"));
+				host.Tap(Field<AMView>(menu, "backButton"));
 				host.RunUntilState<MainMenu>();
 			});
 		}
@@ -157,10 +134,10 @@ namespace DoP.Tests
 		{
 			GameHost.Play(host =>
 			{
-				host.Tap(View<AMView>(ReadyMainMenu(host), "playButton"));
+				host.Tap(Field<AMView>(host.ReadyMainMenu(), "playButton"));
 				host.RunUntilState<ModeSelectionMenu>();
 				host.Back();
-				host.Tap(View<AMView>(OpenSettings(host), "creditsButton"));
+				host.Tap(Field<AMView>(OpenSettings(host), "creditsButton"));
 				host.RunUntilState<CreditsMenu>();
 				host.Back();
 				host.RunUntilState<MainMenu>();
@@ -169,7 +146,7 @@ namespace DoP.Tests
 				host.Back();
 				host.RunUntilState<ModeSelectionMenu>();
 				host.Back();
-				ReadyMainMenu(host);
+				host.ReadyMainMenu();
 				bool exiting = false;
 				host.Game.Exiting += delegate { exiting = true; };
 				Android.App.AlertDialog.Answer = d => "No";

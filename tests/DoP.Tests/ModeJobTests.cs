@@ -11,6 +11,7 @@ using DoP.States;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Xunit;
+using static DoP.Tests.GameHost;
 
 namespace DoP.Tests
 {
@@ -21,55 +22,12 @@ namespace DoP.Tests
 	[Collection("Game")]
 	public class ModeJobTests
 	{
-		static T Field<T>(object owner, string name)
-		{
-			for (Type type = owner.GetType(); type != null; type = type.BaseType) {
-				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-				if (field != null) {
-					return (T)field.GetValue(owner);
-				}
-			}
-			throw new MissingFieldException(owner.GetType().Name, name);
-		}
-
-		/// <summary>
-		/// Main menu > play, the carousel opening on the given card.
-		/// </summary>
-		static ModeSelectionMenu OpenModes(GameHost host, int mode)
-		{
-			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(mode, "lastSelectedMode");
-			MainMenu menu = host.RunUntilState<MainMenu>();
-			host.Frames(60);
-			host.Tap(Field<AMView>(menu, "playButton"));
-			ModeSelectionMenu modes = host.RunUntilState<ModeSelectionMenu>();
-			host.Frames(30);
-			return modes;
-		}
-
-		/// <summary>
-		/// Touches the first screen point over a piece the player may move, as a finger would.
-		/// </summary>
-		static void MineAPiece(GameHost host, Gameplay game)
-		{
-			DoP.Players.Player player = Field<DoP.Players.Player>(game, "player");
-			for (int y = 0; y < host.Game.Window.ClientBounds.Height; y += 6) {
-				for (int x = 0; x < host.Game.Window.ClientBounds.Width; x += 6) {
-					Point cell = player.CoordinateOfTouchLocationZ(new TouchLocation(1, TouchLocationState.Pressed, new Vector2(x, y)), 0f);
-					if (game.TetrominoSelection.Paths.Exists(path => path.Start.CoversCoordinate(cell))) {
-						host.Tap(new Vector2(x, y));
-						return;
-					}
-				}
-			}
-			Assert.Fail("No piece to touch");
-		}
-
 		[Fact]
 		public void ProNightmareShatteredStayLockedUntilTheFullVersionIsBoughtThenRunTheirOwnRules()
 		{
 			GameHost.Play(host =>
 			{
-				ModeSelectionMenu modes = OpenModes(host, 3);
+				ModeSelectionMenu modes = host.OpenModes(3);
 				Assert.Equal(new[] { false, false, false }, Field<List<bool>>(modes, "mAvailable").GetRange(3, 3));
 				Assert.NotNull(Field<AMView>(modes, "bannerView").Parent);
 				host.Tap(Field<AMView>(modes, "buyFullVersion"));
@@ -104,7 +62,7 @@ namespace DoP.Tests
 						Assert.IsType<HUDTime>(game.Hud);
 						Assert.Null(game.Hud.Hud.ViewForKey("score"));
 						AMLabel clock = (AMLabel)game.Hud.Hud.ViewForKey("time");
-						MineAPiece(host, game);
+						host.TouchPiece(game);
 						host.RunUntil(() => game.Time > 1.0, 10);
 						Assert.StartsWith("0:01:", clock.Text);
 					}
@@ -125,10 +83,10 @@ namespace DoP.Tests
 			TextWriter console = Console.Out;
 			GameHost.Play(host =>
 			{
-				OpenModes(host, 1);
+				host.OpenModes(1);
 				host.Tap(Field<AMView>(host.State, "playButton"));
 				Gameplay game = host.RunUntilState<ClassicGameplay>();
-				MineAPiece(host, game);
+				host.TouchPiece(game);
 				host.Frames(60);
 				score = game.Score;
 				Console.SetOut(printed);

@@ -20,6 +20,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
+using static DoP.Tests.GameHost;
 
 namespace DoP.Tests
 {
@@ -31,46 +32,16 @@ namespace DoP.Tests
 	[Collection("Game")]
 	public class ServiceJobTests
 	{
-		static T Field<T>(object owner, string name)
-		{
-			for (Type type = owner.GetType(); type != null; type = type.BaseType) {
-				FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-				if (field != null) {
-					return (T)field.GetValue(owner);
-				}
-			}
-			return default(T);
-		}
-
 		static MainMenu ToMainMenu(GameHost host, string signInAnswer = "No")
 		{
 			Android.App.AlertDialog.Answer = d => signInAnswer;
-			MainMenu menu = host.RunUntilState<MainMenu>();
-			// The intro animation lets the buttons take touches one after another.
-			host.RunUntil(() => Field<AMView>(menu, "googleSigninButton").AllowInput);
-			return menu;
+			return host.ReadyMainMenu();
 		}
 
 		static void Wait(GameHost host, double seconds)
 		{
 			DateTime end = DateTime.Now.AddSeconds(seconds);
 			host.RunUntil(() => DateTime.Now > end);
-		}
-
-		static ModeSelectionMenu ToModes(GameHost host, int mode)
-		{
-			DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(mode, "lastSelectedMode");
-			host.Tap(Field<AMView>(host.State, "playButton"));
-			ModeSelectionMenu modes = host.RunUntilState<ModeSelectionMenu>();
-			host.Frames(30);
-			return modes;
-		}
-
-		static ClassicGameplay PlayClassic(GameHost host)
-		{
-			ToMainMenu(host);
-			host.Tap(Field<AMView>(ToModes(host, 1), "playButton"));
-			return host.RunUntilState<ClassicGameplay>();
 		}
 
 		/// <summary>
@@ -95,17 +66,8 @@ namespace DoP.Tests
 		static bool TouchSounded(GameHost host, Gameplay game)
 		{
 			int before = MinoTouchClip();
-			DoP.Players.Player player = Field<DoP.Players.Player>(game, "player");
-			for (int y = 0; y < host.Game.Window.ClientBounds.Height; y += 6) {
-				for (int x = 0; x < host.Game.Window.ClientBounds.Width; x += 6) {
-					Point cell = player.CoordinateOfTouchLocationZ(new TouchLocation(1, TouchLocationState.Pressed, new Vector2(x, y)), 0f);
-					if (game.TetrominoSelection.Paths.Exists(path => path.Start.CoversCoordinate(cell))) {
-						host.Tap(new Vector2(x, y));
-						return MinoTouchClip() != before;
-					}
-				}
-			}
-			return false;
+			host.TouchPiece(game);
+			return MinoTouchClip() != before;
 		}
 
 		[Fact]
@@ -115,7 +77,7 @@ namespace DoP.Tests
 			{
 				ToMainMenu(host);
 				host.RunUntil(() => Music.CurrentSong() == "Random Logic" && MediaPlayer.State == MediaState.Playing);
-				host.Tap(Field<AMView>(ToModes(host, 1), "playButton"));
+				host.Tap(Field<AMView>(host.OpenModes(1), "playButton"));
 				ClassicGameplay game = host.RunUntilState<ClassicGameplay>();
 				host.RunUntil(() => Music.CurrentSong() == (DoP.Other.DateHelper.IsChristmas() ? "Snowflake Gift" : "Driftwood") && MediaPlayer.State == MediaState.Playing);
 				Assert.True(TouchSounded(host, game));
@@ -156,7 +118,7 @@ namespace DoP.Tests
 				Assert.Contains("InAppPurchaseSuccessful", FlurryClient.Lines);
 				Assert.Null(host.Game.AdmobHelper);
 				Assert.DoesNotContain(banner, host.Game.Screen.Subviews.Cast<object>());
-				Assert.Equal(new[] { true, true, true, true, true, true }, Field<List<bool>>(ToModes(host, 3), "mAvailable"));
+				Assert.Equal(new[] { true, true, true, true, true, true }, Field<List<bool>>(host.OpenModes(3), "mAvailable"));
 			});
 		}
 
@@ -168,7 +130,7 @@ namespace DoP.Tests
 			AdView.Requests.Clear();
 			GameHost.Play(host =>
 			{
-				ClassicGameplay game = PlayClassic(host);
+				ClassicGameplay game = host.StartClassic();
 				Assert.NotEmpty(AdView.Requests);
 				game.EndGame();
 				host.Frames(10);
@@ -209,7 +171,7 @@ namespace DoP.Tests
 				host.Tap(Field<AMView>(menu, "googleSigninButton"));
 				Assert.Contains("signIn()V", JNIEnv.Calls);
 				JNIEnv.Calls.Clear();
-				host.Tap(Field<AMView>(ToModes(host, 1), "googleSigninButton"));
+				host.Tap(Field<AMView>(host.OpenModes(1), "googleSigninButton"));
 				Assert.Contains("signIn()V", JNIEnv.Calls);
 				host.Tap(Field<AMView>(host.State, "playButton"));
 				ClassicGameplay game = host.RunUntilState<ClassicGameplay>();
@@ -231,7 +193,7 @@ namespace DoP.Tests
 				Assert.StartsWith("http://news.zalmevel.net/more_games/", Context.LastStartedIntent.Data.ToString());
 
 				PuzzleGameMenu puzzles = null;
-				host.Tap(Field<AMView>(ToModes(host, 2), "playButton"));
+				host.Tap(Field<AMView>(host.OpenModes(2), "playButton"));
 				puzzles = host.RunUntilState<PuzzleGameMenu>();
 				AMSlideView pages = Field<AMSlideView>(puzzles, "slideView");
 				pages.AnimateToView(pages.Subviews.Count - 1);
@@ -244,7 +206,7 @@ namespace DoP.Tests
 			});
 			GameHost.Play(host =>
 			{
-				ClassicGameplay game = PlayClassic(host);
+				ClassicGameplay game = host.StartClassic();
 				host.Tap((AMView)Pause(host, game).ViewForKey("shareButton"));
 				Intent share = Context.LastStartedIntent;
 				Assert.Equal(Intent.ActionSend, share.Action);
@@ -261,7 +223,7 @@ namespace DoP.Tests
 			Crashlytics.Lines.Clear();
 			GameHost.Play(host =>
 			{
-				ClassicGameplay game = PlayClassic(host);
+				ClassicGameplay game = host.StartClassic();
 				Assert.Contains("MainMenu (timed)", FlurryClient.Lines);
 				Assert.Contains("PlayButton", FlurryClient.Lines);
 				Assert.Contains("end ModeSelectionMenu", FlurryClient.Lines);

@@ -22,8 +22,9 @@ namespace DoP.GameplayElements
 		public static readonly Grid[,] Masks;
 
 		/// <summary>
-		/// Far corner of the rectangle of shifts TetrominoPool tries for a blocked turn. Each is the
-		/// corner that covers most kick tests of the standard rotation system for that turn.
+		/// Far corner of the rectangle of shifts TetrominoPool tries for a blocked turn: the first,
+		/// sideways kick test of the standard rotation system for that turn. A kick never shifts a
+		/// piece up or down, so a kicked turn never stands in for moving down.
 		/// </summary>
 		public static readonly Point[,] SpecialRotationOffsetClockwise;
 		public static readonly Point[,] SpecialRotationOffsetCounterClockwise;
@@ -45,11 +46,11 @@ namespace DoP.GameplayElements
 			new [] { "ZZ...ZZ.........", "..Z..ZZ..Z......", "....ZZ...ZZ.....", ".Z..ZZ..Z......." },
 		};
 
-		// Kick corners per standard state (0, R, 2, L), Y up.
-		static readonly Point[] kickClockwise = { new Point(-1, -2), new Point(1, 2), new Point(1, -2), new Point(-1, 2) };
-		static readonly Point[] kickCounterClockwise = { new Point(1, -2), new Point(1, 2), new Point(-1, -2), new Point(-1, 2) };
-		static readonly Point[] kickClockwiseI = { new Point(-2, -1), new Point(-1, 2), new Point(2, 1), new Point(1, -2) };
-		static readonly Point[] kickCounterClockwiseI = { new Point(-1, 2), new Point(2, 1), new Point(1, -2), new Point(-2, -1) };
+		// Kicks per standard state (0, R, 2, L).
+		static readonly Point[] kickClockwise = { new Point(-1, 0), new Point(1, 0), new Point(1, 0), new Point(-1, 0) };
+		static readonly Point[] kickCounterClockwise = { new Point(1, 0), new Point(1, 0), new Point(-1, 0), new Point(-1, 0) };
+		static readonly Point[] kickClockwiseI = { new Point(-2, 0), new Point(-1, 0), new Point(2, 0), new Point(1, 0) };
+		static readonly Point[] kickCounterClockwiseI = { new Point(-1, 0), new Point(2, 0), new Point(1, 0), new Point(-2, 0) };
 
 		static TetrominoData()
 		{

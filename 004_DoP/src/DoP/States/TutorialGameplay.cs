@@ -30,6 +30,12 @@ namespace DoP.States
 			} else {
 				playfield = new Playfield(Game, 15, 8);
 			}
+			// The board starts full, as each goal's Reset leaves it, so the first setup finds a piece.
+			for (int y = 1; y <= playfield.Height; y++) {
+				for (int x = 1; x <= playfield.Width; x++) {
+					playfield.Grid.Fill(new Point(x, y));
+				}
+			}
 			playfield.Grid.RowFloated += new Grid.RowFloatedDelegate(RowFloatedOnGridEventArgs);
 			playfield.CollisionEvent += new Playfield.PlayfieldCollisionDelegate(PlayfieldCollisionFromEventArgs);
 			goldTetromino = new Tetromino();
@@ -90,9 +96,6 @@ namespace DoP.States
 			player = newPlayer;
 			player.Gameplay = this;
 			Game.Components.Add(player);
-			if (InputStatus != null) {
-				InputStatus(this, player is TouchControlHumanPlayer);
-			}
 		}
 
 		/// <summary>

@@ -1,6 +1,7 @@
 namespace DoP.Tutorials
 {
 	using System;
+	using System.Linq;
 	using Microsoft.Xna.Framework;
 	using DoP.States;
 	using DoP.GameplayElements;
@@ -88,6 +89,24 @@ namespace DoP.Tutorials
 			Gameplay.GoalUpdatedPlayfield();
 
 			Gameplay.Hud.DisplaySkipTutorialButton(canSkipTutorial);
+		}
+
+		/// <summary>
+		/// Carves the gaps every new game starts with (as ClassicGameplay.SetUpInitialGameState does):
+		/// the recorded demo was made on that board, whose bottom row holds just its first piece.
+		/// </summary>
+		protected void ClearStartingGaps()
+		{
+			Grid grid = Gameplay.Playfield.Grid;
+			for (int x = 1; x <= 5; x++) {
+				grid.Clear(new Point(x, 1));
+			}
+			grid.Clear(new Point(1, 2));
+			grid.Clear(new Point(2, 2));
+			if (bigPlayfield) {
+				grid.Clear(new Point(9, 1));
+				grid.Clear(new Point(10, 1));
+			}
 		}
 
 		public virtual void Finish()
@@ -182,7 +201,9 @@ namespace DoP.Tutorials
 		{
 			base.Reset();
 			Gameplay.VerticalOffset = 2;
-			Gameplay.ShowHints(hints);
+			// ShowHints wants each hint in another rotation, so it is asked for no more than the
+			// piece's paths offer (an O, or a T on the full board, has one); else it never returns.
+			Gameplay.ShowHints(Math.Min(hints, Gameplay.TetrominoSelection.Paths.Select(p => p.Start.Rotation).Distinct().Count()));
 			Gameplay.Hud.EmphasizeCurrentPiece();
 		}
 

@@ -137,12 +137,15 @@ namespace DoP.Tutorials
 		{
 			if (player != null) 
 			{
+				// A reset after a death replaces the player; the old one must stop answering piece changes.
+				player.Finish();
 				player = null;
 			}
 			completed = false;
 			
 			
 			base.Reset();
+			ClearStartingGaps();
 			
 			// The cleared cells differ by playfield size so the recorded moves fit the grid.
 			Gameplay.Playfield.Grid.Clear(new Point(5,1));

@@ -283,7 +283,7 @@ namespace DoP.GUI.HUD
 				skipTutorialButton.AllowInput = true;
 				skipTutorialButton.OpacityAnimation.AnimateToDurationTransitionCompletion(1f, HUDBasic.popupFadeInDuration, TransitionCurve.EaseInSine);
 			}
-			else {
+			else if (!display) {
 				if (skipTutorialButton == null) {
 					return;
 				}
