@@ -1,8 +1,8 @@
 // Stand-in for Android.Content, Android.Content.PM and Android.Content.Res of Xamarin.Android
-// (Mono.Android.dll): Context, Intent, the package manager and the screen configuration. No other
-// app is installed on this host: StartActivity prints the intent it was handed (action, data, type,
-// extras) and keeps it in Context.LastStartedIntent; QueryIntentActivities finds nothing unless a
-// test lists apps in PackageManager.Activities.
+// (Mono.Android.dll): Context, Intent, the package manager and the screen configuration of a
+// 480x800 hdpi phone. StartActivity prints the intent it was handed (action, data, type, extras)
+// and keeps it in Context.LastStartedIntent; QueryIntentActivities lists, for SEND, the Twitter
+// and Facebook apps of PackageManager.Activities.
 namespace Android.Content
 {
 	using System;
@@ -147,14 +147,18 @@ namespace Android.Content.PM
 	public class PackageManager
 	{
 		/// <summary>
-		/// The activities this host lists for an intent: no other app is installed here, so none
-		/// unless a test adds some.
+		/// The apps the stood-in phone has installed that take a SEND intent: a Twitter and a
+		/// Facebook app.
 		/// </summary>
-		public static readonly List<ResolveInfo> Activities = new List<ResolveInfo>();
+		public static readonly List<ResolveInfo> Activities = new List<ResolveInfo>
+		{
+			new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = "com.twitter.android", Name = "com.twitter.android.ComposerActivity" } },
+			new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = "com.facebook.katana", Name = "com.facebook.katana.ShareActivity" } }
+		};
 
 		public IList<ResolveInfo> QueryIntentActivities(Intent intent, int flags)
 		{
-			return new List<ResolveInfo>(Activities);
+			return intent.Action == Intent.ActionSend ? new List<ResolveInfo>(Activities) : new List<ResolveInfo>();
 		}
 	}
 }
@@ -184,8 +188,13 @@ namespace Android.Content.Res
 	public class Configuration
 	{
 		/// <summary>
-		/// Android's size class (in dp, one pixel per dp here) of the window the host made for the
-		/// game: xlarge from 960x720, large from 640x480, normal from 470x320, else small.
+		/// The stood-in phone's density: hdpi, 1.5 pixels per dp, as a 480x800 phone has.
+		/// </summary>
+		public const float Density = 1.5f;
+
+		/// <summary>
+		/// Android's size class (in dp) of the window the host made for the game: xlarge from
+		/// 960x720, large from 640x480, normal from 470x320, else small.
 		/// </summary>
 		public ScreenLayout ScreenLayout
 		{
@@ -194,7 +203,7 @@ namespace Android.Content.Res
 				if (GameWindowView.Current == null)
 					return ScreenLayout.SizeNormal;
 				Rectangle b = GameWindowView.Current.Window.ClientBounds;
-				int large = System.Math.Max(b.Width, b.Height), small = System.Math.Min(b.Width, b.Height);
+				float large = System.Math.Max(b.Width, b.Height) / Density, small = System.Math.Min(b.Width, b.Height) / Density;
 				if (large >= 960 && small >= 720) return ScreenLayout.SizeXlarge;
 				if (large >= 640 && small >= 480) return ScreenLayout.SizeLarge;
 				if (large >= 470 && small >= 320) return ScreenLayout.SizeNormal;

@@ -1,7 +1,38 @@
 // Stand-in for Android.OS and Android.Net of Xamarin.Android (Mono.Android.dll): Bundle, the
-// external storage directory (the user's home folder here), IParcelable and Uri.
+// external storage directory (the user's home folder here), IParcelable, Uri and the main thread's
+// message queue.
 namespace Android.OS
 {
+	using System;
+	using System.Collections.Generic;
+
+	/// <summary>
+	/// The UI thread's message queue: what the Java side posts to it runs when the host's game loop
+	/// next turns (the host runs RunPending every frame).
+	/// </summary>
+	public static class MainLooper
+	{
+		static readonly Queue<Action> messages = new Queue<Action>();
+
+		public static void Post(Action message)
+		{
+			lock (messages)
+				messages.Enqueue(message);
+		}
+
+		public static void RunPending()
+		{
+			Action[] pending;
+			lock (messages)
+			{
+				pending = messages.ToArray();
+				messages.Clear();
+			}
+			foreach (Action message in pending)
+				message();
+		}
+	}
+
 	public interface IParcelable : Android.Runtime.IJavaObject
 	{
 	}

@@ -1,12 +1,13 @@
 // Stand-in for Android.Runtime of Xamarin.Android (Mono.Android.dll): the JNI plumbing the binding
 // classes (001, 002, 003) call, the Register attribute, the unhandled-exception event and the
 // resource id hook. No Java VM exists on this host: a call on the Java side answers null/false/0,
-// as a service that is not signed in and has sold nothing, and prints and keeps (JNIEnv.Calls) what
-// it was asked.
+// as a service that has sold nothing, and prints and keeps (JNIEnv.Calls) what it was asked; the
+// Java classes stood in by JavaClasses.cs answer as their Java code does.
 namespace Android.Runtime
 {
 	using System;
 	using System.Collections.Generic;
+	using System.Reflection;
 
 	public interface IJavaObject
 	{
@@ -24,11 +25,18 @@ namespace Android.Runtime
 	{
 		public RegisterAttribute(string name)
 		{
+			Name = name;
 		}
 
-		public RegisterAttribute(string name, string signature, string connector)
+		public RegisterAttribute(string name, string signature, string connector) : this(name)
 		{
+			Signature = signature;
+			Connector = connector;
 		}
+
+		public string Name { get; private set; }
+		public string Signature { get; private set; }
+		public string Connector { get; private set; }
 
 		public bool DoNotGenerateAcw { get; set; }
 	}
@@ -59,6 +67,7 @@ namespace Android.Runtime
 	public static class JNIEnv
 	{
 		static readonly List<string> names = new List<string>();
+		static readonly Dictionary<IntPtr, string> methods = new Dictionary<IntPtr, string>();
 
 		static IntPtr Id(string name)
 		{
@@ -77,8 +86,12 @@ namespace Android.Runtime
 			return i > 0 && i <= names.Count ? names[i - 1] : i == 0 ? "null" : "?";
 		}
 
-		static T Ask<T>(IntPtr id, T answer, params JValue[] args)
+		static T Ask<T>(IntPtr o, IntPtr id, T answer, params JValue[] args)
 		{
+			string method;
+			Func<IntPtr, object> java;
+			if (methods.TryGetValue(id, out method) && JavaClasses.Methods.TryGetValue(method, out java))
+				answer = (T)(java(o) ?? answer);
 			string call = Name(id) + (args.Length == 0 ? "" : " " + string.Join(", ", Array.ConvertAll(args, a => a.Value is IntPtr ? Name(a.Value) : a.Value)));
 			Calls.Add(call);
 			Console.WriteLine("[JNI] {0} -> {1}", call, (object)answer ?? "null");
@@ -92,41 +105,73 @@ namespace Android.Runtime
 			return cachedJniClassHandle;
 		}
 
-		public static IntPtr GetMethodID(IntPtr kls, string name, string signature) { return Id(name + signature); }
+		public static IntPtr GetMethodID(IntPtr kls, string name, string signature)
+		{
+			IntPtr id = Id(name + signature);
+			methods[id] = Name(kls) + "." + name + signature;
+			return id;
+		}
+
 		public static IntPtr GetStaticMethodID(IntPtr kls, string name, string signature) { return Id(name + signature); }
 		public static IntPtr GetFieldID(IntPtr kls, string name, string signature) { return Id(name + ":" + signature); }
 		public static IntPtr GetStaticFieldID(IntPtr kls, string name, string signature) { return Id(name + ":" + signature); }
 
-		public static IntPtr StartCreateInstance(IntPtr jclass, IntPtr constructorId, params JValue[] args) { return Ask(constructorId, IntPtr.Zero); }
-		public static IntPtr StartCreateInstance(Type type, string signature, params JValue[] args) { return Ask(Id(type.Name + ".<init>" + signature), IntPtr.Zero); }
+		public static IntPtr StartCreateInstance(IntPtr jclass, IntPtr constructorId, params JValue[] args) { return Ask(IntPtr.Zero, constructorId, IntPtr.Zero); }
+
+		/// <summary>
+		/// The Java object of a managed subclass: a handle its peer is found by (Java.Lang.Object.GetObject).
+		/// </summary>
+		public static IntPtr StartCreateInstance(Type type, string signature, params JValue[] args) { return Ask(IntPtr.Zero, Id(type.Name + ".<init>" + signature), Id(type.Name)); }
 		public static void FinishCreateInstance(IntPtr instance, IntPtr jclass, IntPtr constructorId, params JValue[] args) { }
 		public static void FinishCreateInstance(IntPtr instance, string signature, params JValue[] args) { }
 
-		public static void CallVoidMethod(IntPtr o, IntPtr methodId, params JValue[] args) { Ask(methodId, "void", args); }
-		public static void CallNonvirtualVoidMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { Ask(methodId, "void", args); }
-		public static void CallStaticVoidMethod(IntPtr c, IntPtr methodId, params JValue[] args) { Ask(methodId, "void", args); }
-		public static bool CallBooleanMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(methodId, false, args); }
-		public static bool CallNonvirtualBooleanMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, false, args); }
-		public static int CallIntMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(methodId, 0, args); }
-		public static int CallNonvirtualIntMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, 0, args); }
-		public static int CallStaticIntMethod(IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, 0, args); }
-		public static IntPtr CallObjectMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(methodId, IntPtr.Zero, args); }
-		public static IntPtr CallNonvirtualObjectMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, IntPtr.Zero, args); }
-		public static IntPtr CallStaticObjectMethod(IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(methodId, IntPtr.Zero, args); }
+		public static void CallVoidMethod(IntPtr o, IntPtr methodId, params JValue[] args) { Ask(o, methodId, "void", args); }
+		public static void CallNonvirtualVoidMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { Ask(o, methodId, "void", args); }
+		public static void CallStaticVoidMethod(IntPtr c, IntPtr methodId, params JValue[] args) { Ask(IntPtr.Zero, methodId, "void", args); }
+		public static bool CallBooleanMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(o, methodId, false, args); }
+		public static bool CallNonvirtualBooleanMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(o, methodId, false, args); }
+		public static int CallIntMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(o, methodId, 0, args); }
+		public static int CallNonvirtualIntMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(o, methodId, 0, args); }
+		public static int CallStaticIntMethod(IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(IntPtr.Zero, methodId, 0, args); }
+		public static IntPtr CallObjectMethod(IntPtr o, IntPtr methodId, params JValue[] args) { return Ask(o, methodId, IntPtr.Zero, args); }
+		public static IntPtr CallNonvirtualObjectMethod(IntPtr o, IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(o, methodId, IntPtr.Zero, args); }
+		public static IntPtr CallStaticObjectMethod(IntPtr c, IntPtr methodId, params JValue[] args) { return Ask(IntPtr.Zero, methodId, IntPtr.Zero, args); }
 
-		public static bool GetBooleanField(IntPtr o, IntPtr fieldId) { return Ask(fieldId, false); }
-		public static int GetIntField(IntPtr o, IntPtr fieldId) { return Ask(fieldId, 0); }
-		public static IntPtr GetObjectField(IntPtr o, IntPtr fieldId) { return Ask(fieldId, IntPtr.Zero); }
-		public static IntPtr GetStaticObjectField(IntPtr c, IntPtr fieldId) { return Ask(fieldId, IntPtr.Zero); }
-		public static void SetField(IntPtr o, IntPtr fieldId, bool value) { Ask(fieldId, value); }
-		public static void SetField(IntPtr o, IntPtr fieldId, int value) { Ask(fieldId, value); }
-		public static void SetField(IntPtr o, IntPtr fieldId, IntPtr value) { Ask(fieldId, value); }
-		public static void SetStaticField(IntPtr c, IntPtr fieldId, IntPtr value) { Ask(fieldId, value); }
+		public static bool GetBooleanField(IntPtr o, IntPtr fieldId) { return Ask(o, fieldId, false); }
+		public static int GetIntField(IntPtr o, IntPtr fieldId) { return Ask(o, fieldId, 0); }
+		public static IntPtr GetObjectField(IntPtr o, IntPtr fieldId) { return Ask(o, fieldId, IntPtr.Zero); }
+		public static IntPtr GetStaticObjectField(IntPtr c, IntPtr fieldId) { return Ask(IntPtr.Zero, fieldId, IntPtr.Zero); }
+		public static void SetField(IntPtr o, IntPtr fieldId, bool value) { Ask(o, fieldId, value); }
+		public static void SetField(IntPtr o, IntPtr fieldId, int value) { Ask(o, fieldId, value); }
+		public static void SetField(IntPtr o, IntPtr fieldId, IntPtr value) { Ask(o, fieldId, value); }
+		public static void SetStaticField(IntPtr c, IntPtr fieldId, IntPtr value) { Ask(IntPtr.Zero, fieldId, value); }
 
 		public static IntPtr NewString(string text) { return text == null ? IntPtr.Zero : Id("\"" + text + "\""); }
 		public static string GetString(IntPtr value, JniHandleOwnership transfer) { return null; }
 		public static IntPtr ToLocalJniHandle(IJavaObject value) { return IntPtr.Zero; }
 		public static void DeleteLocalRef(IntPtr handle) { }
+
+		/// <summary>
+		/// Java calling a method of its object that the managed peer's class registered ([Register]
+		/// with a connector), as the Java class of a managed subclass hands such calls to its peer.
+		/// </summary>
+		public static void CallBack(IntPtr o, string name, string signature)
+		{
+			object peer = Java.Lang.Object.GetObject<Java.Lang.Object>(o, JniHandleOwnership.DoNotTransfer);
+			const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			for (Type type = peer.GetType(); type != null; type = type.BaseType)
+			{
+				foreach (MethodInfo method in type.GetMethods(all))
+				{
+					RegisterAttribute register = method.GetCustomAttribute<RegisterAttribute>(false);
+					if (register != null && register.Name == name && register.Signature == signature)
+					{
+						((Delegate)type.GetMethod(register.Connector, all).Invoke(null, null)).DynamicInvoke(IntPtr.Zero, o);
+						return;
+					}
+				}
+			}
+		}
 	}
 
 	public class RaiseThrowableEventArgs : EventArgs

@@ -1,8 +1,10 @@
 // Stand-in for the Android host: what Android's ActivityThread and MonoGame's Android game view do
 // for the game's activity, and no more. It creates DoP.TalroDorActivity, calls its lifecycle
-// (create, start, resume), runs the game loop on this thread until the game ends (Kill, or the
-// window closes), then pauses, stops and destroys the activity. The mouse stands in for touch,
-// the Escape key for the device's Back button (BackButton.cs).
+// (create, start, resume), runs the game loop and the UI thread's messages on this thread until
+// the game ends (Kill, or the window closes). As the game exits, while it still runs, the activity
+// is paused and stopped, as Android does when the player leaves; once the game has ended, it is
+// destroyed. The mouse stands in for touch, the Escape key for the device's Back button
+// (BackButton.cs).
 namespace Host
 {
 	using System.Reflection;
@@ -32,6 +34,27 @@ namespace Host
 			graphics.PreferredBackBufferWidth = talrodor.ScreenWidth;
 			graphics.PreferredBackBufferHeight = talrodor.ScreenHeight;
 			graphics.ApplyChanges();
+			talrodor.Components.Add(new UiThread(talrodor));
+			talrodor.Exiting += delegate
+			{
+				PerformPause();
+				PerformStop();
+			};
+		}
+	}
+
+	/// <summary>
+	/// The UI thread's turn in each frame: the messages posted to it (Android.OS.MainLooper) run.
+	/// </summary>
+	class UiThread : GameComponent
+	{
+		public UiThread(Game game) : base(game)
+		{
+		}
+
+		public override void Update(GameTime gameTime)
+		{
+			Android.OS.MainLooper.RunPending();
 		}
 	}
 
@@ -75,8 +98,6 @@ namespace Host
 			BackButton.Attach(activity.Game);
 			activity.Game.Components.Add(new MouseTouch(activity.Game));
 			activity.Game.Run();
-			activity.PerformPause();
-			activity.PerformStop();
 			activity.PerformDestroy();
 		}
 	}

@@ -1,6 +1,7 @@
 // Stand-in for the Java.Lang binding of Xamarin.Android (Mono.Android.dll): the managed peers of
-// java.lang.Object, Throwable, Exception and Boolean. No Java VM exists on this host, so a peer
-// has no Java object behind it: its Handle stays IntPtr.Zero.
+// java.lang.Object, Throwable, Exception and Boolean. No Java VM exists on this host: a peer's
+// Handle is IntPtr.Zero, but for a managed subclass's Java object (JNIEnv.StartCreateInstance),
+// by which GetObject finds the peer again.
 namespace Java.Lang
 {
 	using System;
@@ -8,6 +9,8 @@ namespace Java.Lang
 
 	public class Object : IJavaObject, IDisposable
 	{
+		static readonly System.Collections.Generic.Dictionary<IntPtr, IJavaObject> peers = new System.Collections.Generic.Dictionary<IntPtr, IJavaObject>();
+
 		public Object()
 		{
 		}
@@ -32,19 +35,22 @@ namespace Java.Lang
 		protected void SetHandle(IntPtr value, JniHandleOwnership transfer)
 		{
 			Handle = value;
+			if (value != IntPtr.Zero)
+				peers[value] = this;
 		}
 
 		/// <summary>
-		/// The peer of a Java handle: with no Java VM there is none.
+		/// The peer of a Java handle: the managed object whose handle it is, if any.
 		/// </summary>
 		public static T GetObject<T>(IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
 		{
-			return null;
+			IJavaObject peer;
+			return peers.TryGetValue(handle, out peer) ? peer as T : null;
 		}
 
 		public static T GetObject<T>(IntPtr jnienv, IntPtr handle, JniHandleOwnership transfer) where T : class, IJavaObject
 		{
-			return null;
+			return GetObject<T>(handle, transfer);
 		}
 
 		public void Dispose()

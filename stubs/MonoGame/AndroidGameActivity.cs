@@ -3,11 +3,26 @@
 // The game itself runs on the real MonoGame.Framework.DesktopGL.
 namespace Microsoft.Xna.Framework
 {
+	using System.Reflection;
 	using Android.App;
 	using Android.Views;
 
 	public class AndroidGameActivity : Activity
 	{
+		/// <summary>
+		/// As MonoGame's Android activity does, a paused activity deactivates its game: the game's
+		/// platform is no longer active, which raises Game.Deactivated once (a focus loss takes the
+		/// same path on the desktop).
+		/// </summary>
+		protected override void OnPause()
+		{
+			base.OnPause();
+			const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+			Game game = (Game)typeof(Game).GetProperty("Instance", flags).GetValue(null);
+			object platform = game == null ? null : typeof(Game).GetField("Platform", flags).GetValue(game);
+			if (platform != null)
+				platform.GetType().GetProperty("IsActive").SetValue(platform, false);
+		}
 	}
 
 	public static class AndroidGameMembers

@@ -20,6 +20,7 @@ namespace DoP.Tests
 	{
 		public readonly Host.HostActivity Activity;
 		public readonly TalroDor Game;
+		bool exited;
 
 		public GameState State
 		{
@@ -72,6 +73,7 @@ namespace DoP.Tests
 			Activity.PerformStart();
 			Activity.PerformResume();
 			Game = Activity.Game;
+			Game.Exiting += delegate { exited = true; };
 			Host.BackButton.Attach(Game);
 		}
 
@@ -152,14 +154,15 @@ namespace DoP.Tests
 		public MainMenu ReadyMainMenu()
 		{
 			MainMenu menu = RunUntilState<MainMenu>();
-			AMView play = Field<AMView>(menu, "playButton");
+			AMView play = Field<AMView>(menu, "playButton"), signIn = Field<AMView>(menu, "googleSigninButton");
 			float y = -1;
 			RunUntil(() =>
 			{
 				float was = y;
 				y = play.GlobalInputBounds.Y;
+				// Signed in, the leaderboards button stands in the sign-in button's place.
 				return was == y && play.AllowInput && Field<AMView>(menu, "settingsButton").AllowInput
-					&& Field<AMView>(menu, "moreGamesButton").AllowInput && Field<AMView>(menu, "googleSigninButton").AllowInput;
+					&& Field<AMView>(menu, "moreGamesButton").AllowInput && (signIn.Parent != null ? signIn : Field<AMView>(menu, "googleGamesButton")).AllowInput;
 			});
 			return menu;
 		}
@@ -216,12 +219,25 @@ namespace DoP.Tests
 		}
 
 		/// <summary>
-		/// What Android does when the game leaves the screen and ends: pause, stop, destroy.
+		/// The player closes the window: the game exits at the end of its frame, which pauses and
+		/// stops the activity (Host.HostActivity), as the host's loop does on the window's close.
+		/// </summary>
+		public void CloseWindow()
+		{
+			Game.Exit();
+			Frames(1);
+		}
+
+		/// <summary>
+		/// The game ends as the host ends it: its window closed (unless it has exited already), then
+		/// the activity destroyed.
 		/// </summary>
 		public void Dispose()
 		{
-			Activity.PerformPause();
-			Activity.PerformStop();
+			if (!exited)
+			{
+				CloseWindow();
+			}
 			Activity.PerformDestroy();
 			Game.Dispose();
 			Android.App.AlertDialog.Answer = null;

@@ -170,12 +170,12 @@ namespace DoP.Tests
 						board.Add(game.Playfield.Grid.Cells[y][x].Full);
 					}
 				}
-				// Leaving the screen deactivates the game (MonoGame raises Deactivated as Android pauses the activity).
+				// Closing the window pauses the activity, which deactivates the game: it pauses and saves.
 				IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
 				store.DeleteFile("lastgameplaysave");
-				typeof(Game).GetMethod("OnDeactivated", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(host.Game, new object[] { host.Game, EventArgs.Empty });
+				host.CloseWindow();
 				Assert.True(game.Paused);
-				host.RunUntil(() => store.FileExists("lastgameplaysave"), 5);
+				Assert.True(System.Threading.SpinWait.SpinUntil(() => store.FileExists("lastgameplaysave"), 5000));
 				System.Threading.Thread.Sleep(500);
 			});
 			GameHost.Play(host =>

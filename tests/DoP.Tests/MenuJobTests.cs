@@ -134,6 +134,13 @@ namespace DoP.Tests
 		{
 			GameHost.Play(host =>
 			{
+				// Back on the loader asks to quit, as on the main menu.
+				Android.App.AlertDialog.Answer = d => "No";
+				Android.App.AlertDialog.LastShown = null;
+				host.Frames(1);
+				host.Back();
+				Assert.IsType<Loader>(host.State);
+				Assert.Contains("quit", Android.App.AlertDialog.LastShown.Message);
 				host.Tap(Field<AMView>(host.ReadyMainMenu(), "playButton"));
 				host.RunUntilState<ModeSelectionMenu>();
 				host.Back();

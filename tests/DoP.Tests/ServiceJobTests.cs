@@ -164,21 +164,34 @@ namespace DoP.Tests
 			JNIEnv.Calls.Clear();
 			GameHost.Play(host =>
 			{
-				// The first main menu asks to sign in; Yes signs in.
+				// The first main menu asks to sign in; Yes signs in, and the leaderboards button takes the sign-in button's place.
 				MainMenu menu = ToMainMenu(host, "Yes");
 				Assert.Contains("signIn()V", JNIEnv.Calls);
-				JNIEnv.Calls.Clear();
-				host.Tap(Field<AMView>(menu, "googleSigninButton"));
-				Assert.Contains("signIn()V", JNIEnv.Calls);
-				JNIEnv.Calls.Clear();
-				host.Tap(Field<AMView>(host.OpenModes(1), "googleSigninButton"));
-				Assert.Contains("signIn()V", JNIEnv.Calls);
-				host.Tap(Field<AMView>(host.State, "playButton"));
+				AMView leaderboards = Field<AMView>(menu, "googleGamesButton");
+				host.RunUntil(() => leaderboards.Parent != null, 5);
+				Assert.Null(Field<AMView>(menu, "googleSigninButton").Parent);
+				host.Tap(leaderboards);
+				Assert.Contains("showLeaderboards(Ljava/lang/String;)V null", JNIEnv.Calls);
+				ModeSelectionMenu modes = host.OpenModes(1);
+				host.Tap(Field<AMView>(modes, "leaderboardsButton"));
+				Assert.Contains("showLeaderboards(Ljava/lang/String;)V \"CLASSIC_LEADERBOARD_ID\"", JNIEnv.Calls);
+				host.Tap(Field<AMView>(modes, "achivementsButton"));
+				Assert.Contains("showAchievements()V", JNIEnv.Calls);
+				host.Tap(Field<AMView>(modes, "playButton"));
 				ClassicGameplay game = host.RunUntilState<ClassicGameplay>();
 				JNIEnv.Calls.Clear();
 				game.EndGame();
 				Assert.Contains("submitScore(Ljava/lang/String;J)Z \"CLASSIC_LEADERBOARD_ID\", 0", JNIEnv.Calls);
 				Assert.Contains("submitScore(Ljava/lang/String;J)Z \"CLASSIC_ROWS_LEADERBOARD_ID\", 0", JNIEnv.Calls);
+				Assert.Contains(JNIEnv.Calls, c => c.StartsWith("unlockAchievement(Ljava/lang/String;I)Z \"ACHIEVEMENT_ID_GAMEPLAYS_COUNT\""));
+			});
+			GameHost.Play(host =>
+			{
+				// Nothing signs in by itself: the sign-in button signs in.
+				MainMenu menu = ToMainMenu(host);
+				Assert.Null(Field<AMView>(menu, "googleGamesButton").Parent);
+				host.Tap(Field<AMView>(menu, "googleSigninButton"));
+				host.RunUntil(() => Field<AMView>(menu, "googleGamesButton").Parent != null, 5);
 			});
 		}
 

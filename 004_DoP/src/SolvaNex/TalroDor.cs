@@ -582,6 +582,8 @@ namespace DoP {
 				return DOPGameState.MoreGames;
 			} else if (state is SettingsMenu) {
 				return DOPGameState.SettingsMenu;
+			} else if (state is Loader) {
+				return DOPGameState.Loader;
 			} else {
 				return DOPGameState.None;
 			}

@@ -89,6 +89,7 @@ namespace DoP.Sound
             {
                 currentSong = loading;
                 loadingSong = LoadSongi(loading);
+                MediaPlayer.Play(loadingSong);
                 MediaPlayer.Volume = globalVolume;
             }
 
@@ -201,7 +202,9 @@ namespace DoP.Sound
 
         public static void RemoveGameState(DoP.States.GameState gameState)
         {
-            instance.RemoveGameStatei(gameState);
+            // A game closed mid-play is destroyed after its content (and so Music) was unloaded.
+            if (instance != null)
+                instance.RemoveGameStatei(gameState);
         }
 
         public void RemoveGameStatei(DoP.States.GameState gameState)

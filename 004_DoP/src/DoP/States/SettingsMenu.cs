@@ -43,7 +43,7 @@ namespace DoP.States
 
         public override void Initialize()
         {
-            DOATracker.SharedTracker.EnterState("MoreGameMenu");
+            DOATracker.SharedTracker.EnterState("SettingsMenu");
 
             LoadContentWithStarsBackground();
             AddBackButtonAndTitle("Settings");
