@@ -2,12 +2,14 @@
 // for the game's activity, and no more. It creates DoP.TalroDorActivity, calls its lifecycle
 // (create, start, resume), runs the game loop and the UI thread's messages on this thread until
 // the game ends (Kill, or the window closes). As the game exits, while it still runs, the activity
-// is paused and stopped, as Android does when the player leaves; once the game has ended, it is
-// destroyed. The mouse stands in for touch, the Escape key for the device's Back button
-// (BackButton.cs).
+// is paused and stopped, as Android does when the player leaves; once the game has ended and the
+// work its pause set going is done, it is destroyed. The mouse stands in for touch, the Escape key
+// for the device's Back button (BackButton.cs).
 namespace Host
 {
+	using System;
 	using System.Reflection;
+	using System.Threading;
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Input;
 	using Microsoft.Xna.Framework.Input.Touch;
@@ -17,6 +19,8 @@ namespace Host
 	/// </summary>
 	public class HostActivity : DoP.TalroDorActivity
 	{
+		int busyBeforePause;
+
 		public DoP.TalroDor Game
 		{
 			get { return talrodor; }
@@ -37,9 +41,30 @@ namespace Host
 			talrodor.Components.Add(new UiThread(talrodor));
 			talrodor.Exiting += delegate
 			{
+				busyBeforePause = BusyPoolThreads();
 				PerformPause();
 				PerformStop();
 			};
+		}
+
+		/// <summary>
+		/// Android destroys a stopped activity later, not at once: what the game set going as it was
+		/// paused (its save, on the thread pool) finishes first, within five seconds.
+		/// </summary>
+		public void DestroyOncePausedWorkIsDone()
+		{
+			DateTime end = DateTime.Now.AddSeconds(5);
+			while ((ThreadPool.PendingWorkItemCount > 0 || BusyPoolThreads() > busyBeforePause) && DateTime.Now < end)
+				Thread.Sleep(10);
+			PerformDestroy();
+		}
+
+		static int BusyPoolThreads()
+		{
+			int max, available, io;
+			ThreadPool.GetMaxThreads(out max, out io);
+			ThreadPool.GetAvailableThreads(out available, out io);
+			return max - available;
 		}
 	}
 
@@ -98,7 +123,7 @@ namespace Host
 			BackButton.Attach(activity.Game);
 			activity.Game.Components.Add(new MouseTouch(activity.Game));
 			activity.Game.Run();
-			activity.PerformDestroy();
+			activity.DestroyOncePausedWorkIsDone();
 		}
 	}
 }

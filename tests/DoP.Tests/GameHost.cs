@@ -230,7 +230,7 @@ namespace DoP.Tests
 
 		/// <summary>
 		/// The game ends as the host ends it: its window closed (unless it has exited already), then
-		/// the activity destroyed.
+		/// the activity destroyed once the work its pause set going is done.
 		/// </summary>
 		public void Dispose()
 		{
@@ -238,7 +238,7 @@ namespace DoP.Tests
 			{
 				CloseWindow();
 			}
-			Activity.PerformDestroy();
+			Activity.DestroyOncePausedWorkIsDone();
 			Game.Dispose();
 			Android.App.AlertDialog.Answer = null;
 		}

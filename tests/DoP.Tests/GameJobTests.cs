@@ -171,12 +171,9 @@ namespace DoP.Tests
 					}
 				}
 				// Closing the window pauses the activity, which deactivates the game: it pauses and saves.
-				IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication();
-				store.DeleteFile("lastgameplaysave");
+				IsolatedStorageFile.GetUserStoreForApplication().DeleteFile("lastgameplaysave");
 				host.CloseWindow();
 				Assert.True(game.Paused);
-				Assert.True(System.Threading.SpinWait.SpinUntil(() => store.FileExists("lastgameplaysave"), 5000));
-				System.Threading.Thread.Sleep(500);
 			});
 			GameHost.Play(host =>
 			{
