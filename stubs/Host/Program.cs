@@ -9,7 +9,6 @@ namespace Host
 {
 	using System;
 	using System.Reflection;
-	using System.Threading;
 	using Microsoft.Xna.Framework;
 	using Microsoft.Xna.Framework.Input;
 	using Microsoft.Xna.Framework.Input.Touch;
@@ -19,8 +18,6 @@ namespace Host
 	/// </summary>
 	public class HostActivity : DoP.TalroDorActivity
 	{
-		int busyBeforePause;
-
 		public DoP.TalroDor Game
 		{
 			get { return talrodor; }
@@ -41,7 +38,6 @@ namespace Host
 			talrodor.Components.Add(new UiThread(talrodor));
 			talrodor.Exiting += delegate
 			{
-				busyBeforePause = BusyPoolThreads();
 				PerformPause();
 				PerformStop();
 			};
@@ -49,22 +45,12 @@ namespace Host
 
 		/// <summary>
 		/// Android destroys a stopped activity later, not at once: what the game set going as it was
-		/// paused (its save, on the thread pool) finishes first, within five seconds.
+		/// paused (its save) finishes first, within five seconds.
 		/// </summary>
 		public void DestroyOncePausedWorkIsDone()
 		{
-			DateTime end = DateTime.Now.AddSeconds(5);
-			while ((ThreadPool.PendingWorkItemCount > 0 || BusyPoolThreads() > busyBeforePause) && DateTime.Now < end)
-				Thread.Sleep(10);
+			PausedWork.WaitUntilDone(TimeSpan.FromSeconds(5));
 			PerformDestroy();
-		}
-
-		static int BusyPoolThreads()
-		{
-			int max, available, io;
-			ThreadPool.GetMaxThreads(out max, out io);
-			ThreadPool.GetAvailableThreads(out available, out io);
-			return max - available;
 		}
 	}
 

@@ -3,16 +3,26 @@
 // The game itself runs on the real MonoGame.Framework.DesktopGL.
 namespace Microsoft.Xna.Framework
 {
+	using System;
+	using System.Collections.Generic;
 	using System.Reflection;
+	using System.Threading;
+	using System.Threading.Tasks;
 	using Android.App;
 	using Android.Views;
 
 	public class AndroidGameActivity : Activity
 	{
 		/// <summary>
+		/// The work the game set going as it was paused (its save): Android destroys a stopped
+		/// activity only later, so the host lets this finish first.
+		/// </summary>
+		public static readonly PausedWorkScheduler PausedWork = new PausedWorkScheduler();
+
+		/// <summary>
 		/// As MonoGame's Android activity does, a paused activity deactivates its game: the game's
 		/// platform is no longer active, which raises Game.Deactivated once (a focus loss takes the
-		/// same path on the desktop).
+		/// same path on the desktop). The tasks its handlers start go through PausedWork.
 		/// </summary>
 		protected override void OnPause()
 		{
@@ -21,7 +31,44 @@ namespace Microsoft.Xna.Framework
 			Game game = (Game)typeof(Game).GetProperty("Instance", flags).GetValue(null);
 			object platform = game == null ? null : typeof(Game).GetField("Platform", flags).GetValue(game);
 			if (platform != null)
-				platform.GetType().GetProperty("IsActive").SetValue(platform, false);
+			{
+				Task deactivate = new Task(() => platform.GetType().GetProperty("IsActive").SetValue(platform, false));
+				deactivate.RunSynchronously(PausedWork);
+				deactivate.GetAwaiter().GetResult();
+			}
+		}
+	}
+
+	/// <summary>
+	/// Runs tasks on the thread pool, as the default scheduler does, and knows when they are done.
+	/// </summary>
+	public class PausedWorkScheduler : TaskScheduler
+	{
+		int unfinished;
+
+		protected override void QueueTask(Task task)
+		{
+			Interlocked.Increment(ref unfinished);
+			ThreadPool.QueueUserWorkItem(delegate
+			{
+				TryExecuteTask(task);
+				Interlocked.Decrement(ref unfinished);
+			});
+		}
+
+		protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued)
+		{
+			return !taskWasPreviouslyQueued && TryExecuteTask(task);
+		}
+
+		protected override IEnumerable<Task> GetScheduledTasks()
+		{
+			return null;
+		}
+
+		public void WaitUntilDone(TimeSpan most)
+		{
+			SpinWait.SpinUntil(() => Volatile.Read(ref unfinished) == 0, most);
 		}
 	}
 

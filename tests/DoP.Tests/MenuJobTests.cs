@@ -86,7 +86,8 @@ namespace DoP.Tests
 				Assert.Equal(0, SoundEffects.Instance.GlobalVolume);
 				Assert.Equal(0, Music.Instance.GlobalVolume);
 				DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "PRO_STATUS");
-				SettingsMenu settings = OpenSettings(host);
+				// Closed on the settings, the game starts there again.
+				SettingsMenu settings = host.RunUntilState<SettingsMenu>();
 				Android.App.AlertDialog.Answer = d => "Yes";
 				host.Tap(Field<AMView>(settings, "resetProgress"));
 				Android.App.AlertDialog.Answer = null;
