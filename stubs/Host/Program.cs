@@ -2,9 +2,9 @@
 // for the game's activity, and no more. It creates DoP.TalroDorActivity, calls its lifecycle
 // (create, start, resume), runs the game loop and the UI thread's messages on this thread until
 // the game ends (Kill, or the window closes). As the game exits, while it still runs, the activity
-// is paused and stopped, as Android does when the player leaves; once the game has ended and the
-// work its pause set going is done, it is destroyed. The mouse stands in for touch, the Escape key
-// for the device's Back button (BackButton.cs).
+// is paused (the save its pause sets going done first) and stopped, as Android does when the player
+// leaves; once the game has ended, it is destroyed. The mouse stands in for touch, the Escape key for
+// the device's Back button (BackButton.cs).
 namespace Host
 {
 	using System;
@@ -36,21 +36,14 @@ namespace Host
 			graphics.PreferredBackBufferHeight = talrodor.ScreenHeight;
 			graphics.ApplyChanges();
 			talrodor.Components.Add(new UiThread(talrodor));
+			// Android tears nothing down while a paused activity's work (the game's save) runs;
+			// MonoGame unloads the content right after Exiting, so that work finishes first.
 			talrodor.Exiting += delegate
 			{
 				PerformPause();
+				PausedWork.WaitUntilDone(TimeSpan.FromSeconds(5));
 				PerformStop();
 			};
-		}
-
-		/// <summary>
-		/// Android destroys a stopped activity later, not at once: what the game set going as it was
-		/// paused (its save) finishes first, within five seconds.
-		/// </summary>
-		public void DestroyOncePausedWorkIsDone()
-		{
-			PausedWork.WaitUntilDone(TimeSpan.FromSeconds(5));
-			PerformDestroy();
 		}
 	}
 
@@ -109,7 +102,7 @@ namespace Host
 			BackButton.Attach(activity.Game);
 			activity.Game.Components.Add(new MouseTouch(activity.Game));
 			activity.Game.Run();
-			activity.DestroyOncePausedWorkIsDone();
+			activity.PerformDestroy();
 		}
 	}
 }

@@ -14,8 +14,8 @@ namespace Microsoft.Xna.Framework
 	public class AndroidGameActivity : Activity
 	{
 		/// <summary>
-		/// The work the game set going as it was paused (its save): Android destroys a stopped
-		/// activity only later, so the host lets this finish first.
+		/// The work the game set going as it was paused (its save): Android tears nothing down while
+		/// it runs, so the host lets it finish before the game's content is unloaded.
 		/// </summary>
 		public static readonly PausedWorkScheduler PausedWork = new PausedWorkScheduler();
 

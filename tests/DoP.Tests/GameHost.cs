@@ -192,17 +192,20 @@ namespace DoP.Tests
 
 		/// <summary>
 		/// Touches the first screen point over an offered piece (over a cell the filter takes), as
-		/// a finger would.
+		/// a finger would: 8 pixels inside the cell, which still holds it while the field rises or
+		/// the camera shakes.
 		/// </summary>
 		public void TouchPiece(Gameplay game, Predicate<Point> wanted = null)
 		{
 			DoP.Players.Player player = Field<DoP.Players.Player>(game, "player");
+			Func<int, int, Point> cellAt = (x, y) => player.CoordinateOfTouchLocationZ(new TouchLocation(1, TouchLocationState.Pressed, new Vector2(x, y)), 0f);
 			for (int y = 0; y < Game.Window.ClientBounds.Height; y += 4)
 			{
 				for (int x = 0; x < Game.Window.ClientBounds.Width; x += 4)
 				{
-					Point cell = player.CoordinateOfTouchLocationZ(new TouchLocation(1, TouchLocationState.Pressed, new Vector2(x, y)), 0f);
-					if ((wanted == null || wanted(cell)) && game.TetrominoSelection.Paths.Exists(path => path.Start.CoversCoordinate(cell)))
+					Point cell = cellAt(x, y);
+					if ((wanted == null || wanted(cell)) && game.TetrominoSelection.Paths.Exists(path => path.Start.CoversCoordinate(cell))
+						&& cellAt(x - 8, y) == cell && cellAt(x + 8, y) == cell && cellAt(x, y - 8) == cell && cellAt(x, y + 8) == cell)
 					{
 						Tap(new Vector2(x, y));
 						return;
@@ -230,7 +233,7 @@ namespace DoP.Tests
 
 		/// <summary>
 		/// The game ends as the host ends it: its window closed (unless it has exited already), then
-		/// the activity destroyed once the work its pause set going is done.
+		/// the activity destroyed.
 		/// </summary>
 		public void Dispose()
 		{
@@ -238,7 +241,7 @@ namespace DoP.Tests
 			{
 				CloseWindow();
 			}
-			Activity.DestroyOncePausedWorkIsDone();
+			Activity.PerformDestroy();
 			Game.Dispose();
 			Android.App.AlertDialog.Answer = null;
 		}
