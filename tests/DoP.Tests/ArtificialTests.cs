@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Artificial;
 using Artificial.Control;
 using Artificial.Everywhere;
@@ -48,6 +49,24 @@ namespace DoP.Tests
 
 			Assert.False(first);
 			Assert.Equal(1, value.Value);
+		}
+
+		[Fact]
+		public void ACopyGoesOnInStepAndAResetStopsTheAnimation()
+		{
+			AnimatableFloat value = new AnimatableFloat(0);
+			value.AnimateToDurationTransitionCompletion(10, 1);
+			value.UpdateWithElapsed(0.5);
+			AnimatableFloat copy = new AnimatableFloat();
+			copy.ResetStateToCompletion(value, null);
+			value.UpdateWithElapsed(0.25);
+			copy.UpdateWithElapsed(0.25);
+			Assert.Equal(value.Value, copy.Value);
+
+			value.ResetValueTo(3);
+			value.UpdateWithElapsed(0.1);
+			Assert.Equal(3, value.Value);
+			Assert.False(value.Animating);
 		}
 	}
 
@@ -122,6 +141,48 @@ namespace DoP.Tests
 
 				RectangleF bounds = child.GlobalInputBounds;
 				Assert.Equal(new Vector4(5, 15, 20, 10), new Vector4(bounds.X, bounds.Y, bounds.Width, bounds.Height));
+
+				// Half a turn about its origin puts the view up and left of it, at the same size.
+				AMView turned = View(game, 100, 100, 40, 20);
+				turned.Rotation = MathHelper.Pi;
+				turned.SetInputBoundsFromDimensions();
+				bounds = turned.GlobalInputBounds;
+				Assert.Equal(new[] { 60f, 80f, 40f, 20f }, new[] { bounds.X, bounds.Y, bounds.Width, bounds.Height }.Select(v => (float)Math.Round(v, 3)));
+			});
+		}
+
+		class BoundingView : AMBoundingView
+		{
+			public BoundingView(Game game, RectangleF bounds) : base(game, bounds) { }
+			public bool Renders { get { return render; } }
+		}
+
+		[Fact]
+		public void ABoundingViewDrawsWhileItOverlapsItsBounds()
+		{
+			fixture.Invoke(game =>
+			{
+				// Larger than the bounds on every side, so neither corner lies inside them.
+				BoundingView page = new BoundingView(game, new RectangleF(0, 0, 100, 100)) { X = -50, Y = -50, Width = 200, Height = 200 };
+				page.UpdateLocalTransform();
+				Assert.True(page.Renders);
+				page.X = 150;
+				page.UpdateLocalTransform();
+				Assert.False(page.Renders);
+			});
+		}
+
+		[Fact]
+		public void AnUnloadedViewStillInItsParentUpdates()
+		{
+			fixture.Invoke(game =>
+			{
+				AMView parent = View(game, 0, 0, 100, 50);
+				AMView child = View(game, 0, 0, 20, 10);
+				parent.Subviews.Add(child);
+				parent.Initialize();
+				child.Unload();
+				parent.Update(new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(1 / 60.0)));
 			});
 		}
 
@@ -154,6 +215,14 @@ namespace DoP.Tests
 				Frame(helper, root);
 				Assert.Single(TouchPanelHelper.GetTouchesTargetedToView(above));
 				Assert.Single(TouchPanelHelper.GetTouchesTargetedToView(below));
+
+				// A child that takes the touch keeps it from the views below its passthrough parent.
+				AMView inner = View(game, 10, 10, 50, 50);
+				above.Subviews.Add(inner);
+				inner.SetInputBoundsFromDimensions();
+				Frame(helper, root);
+				Assert.Single(TouchPanelHelper.GetTouchesTargetedToView(inner));
+				Assert.Null(TouchPanelHelper.GetTouchesTargetedToView(below));
 
 				fixture.Touch(1, TouchLocationState.Released, new Vector2(75, 75));
 				Frame(helper, root);
@@ -205,6 +274,75 @@ namespace DoP.Tests
 
 				Assert.Equal(0.5f, slider.SliderValue, 3);
 				Assert.True(changes > 0);
+			});
+		}
+
+		[Fact]
+		public void AButtonShowsItsOnViewOnlyWhilePressed()
+		{
+			fixture.Invoke(game =>
+			{
+				AMView root = View(game, 0, 0, 400, 400);
+				AMView on = View(game, 0, 0, 20, 20);
+				AMButton button = new AMButton(game, View(game, 0, 0, 20, 20), on) { X = 10, Y = 10, InputBounds = new RectangleF(0, 0, 20, 20) };
+				root.Subviews.Add(button);
+				root.Initialize();
+				TouchPanelHelper helper = new TouchPanelHelper(game);
+				TouchPanelHelper.SetView(root);
+				Assert.DoesNotContain(on, button.Subviews.Cast<object>());
+
+				foreach (float hideDelay in new[] { 0f, 0.5f })
+				{
+					button.HideDelay = hideDelay;
+					fixture.Touch(4, TouchLocationState.Pressed, new Vector2(20, 20));
+					Frame(helper, root);
+					Assert.Single(button.Subviews.Cast<object>(), v => v == on);
+					fixture.Touch(4, TouchLocationState.Released, new Vector2(20, 20));
+					Frame(helper, root);
+					Assert.DoesNotContain(on, button.Subviews.Cast<object>());
+				}
+			});
+		}
+
+		[Fact]
+		public void AVerticalSlideViewFollowsTheFingerThenSnapsToTheNextPage()
+		{
+			fixture.Invoke(game =>
+			{
+				AMView root = View(game, 0, 0, 400, 400);
+				AMSlideView slides = new AMSlideView(game, ScroolDirection.Vertical) { Width = 100, Height = 200, VerticalViewAlignment = VerticalAlign.Middle };
+				slides.InputBounds = new RectangleF(0, 0, 100, 200);
+				AMView first = View(game, 0, 0, 100, 200), second = View(game, 0, 0, 100, 200);
+				slides.AddView(first);
+				slides.AddView(second);
+				int limits = 0;
+				slides.SwipeLimitExceeded += sender => limits++;
+				root.Subviews.Add(slides);
+				root.Initialize();
+				TouchPanelHelper helper = new TouchPanelHelper(game);
+				TouchPanelHelper.SetView(root);
+
+				fixture.Touch(5, TouchLocationState.Pressed, new Vector2(50, 150));
+				Frame(helper, root);
+				foreach (float y in new[] { 140f, 120f, 100f })
+				{
+					fixture.Touch(5, TouchLocationState.Moved, new Vector2(50, y));
+					Frame(helper, root);
+				}
+				Frame(helper, root);
+				Assert.Equal(1, limits);
+				// Dragged up a quarter of a page: the first page's middle is 50 px above the view's.
+				Assert.Equal(50, first.Y, 3);
+
+				fixture.Touch(5, TouchLocationState.Released, new Vector2(50, 100));
+				Frame(helper, root);
+				Frame(helper, root);
+				Assert.InRange(first.Y, -99, 49);
+				for (int i = 0; i < 20; i++)
+				{
+					Frame(helper, root);
+				}
+				Assert.Equal(100, second.Y, 3);
 			});
 		}
 

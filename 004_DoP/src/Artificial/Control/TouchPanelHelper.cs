@@ -105,8 +105,8 @@ namespace Artificial.Control {
 				}
 				list.Add(touch);
 				// A view that contains the touch consumes it unless TouchPassthrough is set, so a
-				// passthrough view lets later siblings claim it too.
-				return !view.TouchPassthrough;
+				// passthrough view lets later siblings claim it too, unless a child consumed it.
+				return childConsumed || !view.TouchPassthrough;
 			}
 			return childConsumed;
 		}

@@ -80,6 +80,7 @@ namespace Artificial.Everywhere
         public void ResetStatistics()
         {
             this.startTicks = Environment.TickCount;
+            this.previousTick = this.startTicks;
             this.framesSinceStart = 0;
             fps = 0;
             // Extreme starting values let the first published rate become both minimum and

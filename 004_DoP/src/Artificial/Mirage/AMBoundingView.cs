@@ -122,11 +122,14 @@ namespace Artificial.Mirage
 			bottomRight.Y = Height;
 			Vector2.Transform(ref this.bottomRight, ref this.globalTransform, out this.bottomRight);
 
-			// An empty render rectangle means always draw. Otherwise the view draws when its
-			// transformed top-left or bottom-right corner falls inside renderBounds.
+			// An empty render rectangle means always draw. Otherwise the view draws when the
+			// rectangle between its transformed top-left and bottom-right corners overlaps
+			// renderBounds.
 			if (this.renderRectangle.IsEmpty()
-				|| this.renderBounds.ContainsVector(this.topLeft)
-				|| this.renderBounds.ContainsVector(this.bottomRight))
+				|| (this.topLeft.X <= this.renderBounds.X + this.renderBounds.Width
+					&& this.bottomRight.X >= this.renderBounds.X
+					&& this.topLeft.Y <= this.renderBounds.Y + this.renderBounds.Height
+					&& this.bottomRight.Y >= this.renderBounds.Y))
 			{
 				this.render = true;
 			}

@@ -66,15 +66,10 @@ namespace Artificial.Mirage
 			this.TouchEnd += new TouchLocationDelegate(TouchEndButton);
 			this.TouchOut += new TouchDelegate(TouchOutButton);
 
-			// A null state view is simply not added.
+			// A null state view is simply not added; the on view is added only while pressed.
 			if (off != null)
 			{
 				this.Subviews.Add(stateOff);
-			}
-
-			if (on != null)
-			{
-				this.Subviews.Add(stateOn);
 			}
 		}
 
@@ -155,7 +150,7 @@ namespace Artificial.Mirage
 				this.Subviews.Remove(stateOn);
 			}
 			else if (this.stateOn != null) {
-				this.Subviews.Add(stateOn);
+				this.Subviews.Remove(stateOn);
 			}
 
 			// touchOff fires only while the press is still active. A press already ended by

@@ -85,7 +85,7 @@ namespace Artificial.Mirage
 
 		protected Boolean animating;
 
-		protected float startTimestamp;
+		protected double startTimestamp;
 
 		protected AnimatableFloat viewProgress;
 
@@ -224,7 +224,7 @@ namespace Artificial.Mirage
 
 			// The timestamp is in seconds; it is only compared with the end time of the same swipe
 			// to get the swipe duration.
-			this.startTimestamp = Math.Abs(Environment.TickCount/1000f);
+			this.startTimestamp = Math.Abs(Environment.TickCount/1000d);
 			this.SwipeTresholdExceeded = false;
 
 			if (this.swipeStart != null)
@@ -243,8 +243,8 @@ namespace Artificial.Mirage
 			}
 
 			// This tests the offset left by earlier moves, before the current move is added, so
-			// the event fires one move late.
-			if (this.tresholdExceeded == false && this.offset.Length() > this.StartTreshold)
+			// the event fires one move late, and once a swipe.
+			if (this.SwipeTresholdExceeded == false && this.offset.Length() > this.StartTreshold)
 			{
 				if (this.swipeLimitExceeded != null)
 				{
@@ -283,8 +283,8 @@ namespace Artificial.Mirage
 			// Speed is the fraction of the page width covered per second, scaled by
 			// SpeedSensitivity and capped at SkipLimit.
 			float speed = 0;
-			float endTimestamp = Math.Abs(Environment.TickCount/1000f);
-			float time = endTimestamp-this.startTimestamp;
+			double endTimestamp = Math.Abs(Environment.TickCount/1000d);
+			float time = (float)(endTimestamp-this.startTimestamp);
 
 			if (this.direction == ScroolDirection.Horizontal)
 			{
@@ -292,7 +292,7 @@ namespace Artificial.Mirage
 			}
 			else
 			{
-				speed = (float)Math.Abs(this.offset.Y/(this.Width * time)) * this.SpeedSensitivity;
+				speed = (float)Math.Abs(this.offset.Y/(this.Height * time)) * this.SpeedSensitivity;
 			}
 			
 			if (speed > this.skipLimit)
@@ -434,10 +434,10 @@ namespace Artificial.Mirage
 			}
 
 			// The eased value is advanced before being read. While idle it follows the finger as
-			// offset.X / Width.
+			// offset.X / Width, or offset.Y / Height in vertical mode.
 			this.viewProgress.UpdateWithElapsed(gameTime.ElapsedGameTime.TotalSeconds);
 			if(!this.animating)
-                this.viewProgress.Value = this.offset.X / this.Width;
+                this.viewProgress.Value = this.direction == ScroolDirection.Horizontal ? this.offset.X / this.Width : this.offset.Y / this.Height;
 			if (this.direction == ScroolDirection.Horizontal)
 			{
                 float progress = this.viewProgress.Value;
@@ -469,9 +469,7 @@ namespace Artificial.Mirage
 			}
 			else
 			{
-        		// Vertical mode reads the raw offset directly and divides by Width, not Height, in
-        		// the same way as the speed calculation.
-        		float progress = this.offset.Y / this.Width;
+        		float progress = this.viewProgress.Value;
 
                 for (int i = 0; i < this.slideViews.Count; i += 1)
                 {
@@ -482,7 +480,7 @@ namespace Artificial.Mirage
                     slide.Opacity = this.OpacityAnimationBlock(val);
                     if(VerticalViewAlignment == VerticalAlign.Middle)
                     {
-                        slide.Y = (val*slide.Height) + (this.Width / 2);
+                        slide.Y = (val*slide.Height) + (this.Height / 2);
                     }
                     else
                     {

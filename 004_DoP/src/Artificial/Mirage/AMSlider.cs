@@ -247,7 +247,7 @@ namespace Artificial.Mirage
 
                     // While snapping is on, dragging moves the handle silently. The event is
                     // raised once, after the snap that follows release.
-                    if (snapCount < 0)
+                    if (snapCount <= 0)
                     {
                         SetSliderValue(sliderValue, true);
                     }

@@ -967,11 +967,11 @@ namespace Artificial.Mirage
 			bottomLeft = Vector2.Transform(bottomLeft, globalTransform);
 			bottomRight = Vector2.Transform(bottomRight, globalTransform);
 			
-			// The position change is represented only in the translation components
-			float top = Math.Min (topLeft.X, bottomLeft.X);
-			float right = Math.Max(topRight.X, bottomRight.X);
-			float left = Math.Min (topLeft.Y, topRight.Y);
-			float bottom = Math.Max(bottomLeft.Y, bottomRight.Y);
+			// A rotation can put any corner furthest out, so all four are compared
+			float top = Math.Min (Math.Min (topLeft.X, bottomLeft.X), Math.Min (topRight.X, bottomRight.X));
+			float right = Math.Max(Math.Max(topRight.X, bottomRight.X), Math.Max(topLeft.X, bottomLeft.X));
+			float left = Math.Min (Math.Min (topLeft.Y, topRight.Y), Math.Min (bottomLeft.Y, bottomRight.Y));
+			float bottom = Math.Max(Math.Max(bottomLeft.Y, bottomRight.Y), Math.Max(topLeft.Y, topRight.Y));
 
 			// Build the new bounds by offsetting the previous one to reflect new
 			// changes in position. Always build Bounds rect around original width/height;
@@ -1310,7 +1310,7 @@ namespace Artificial.Mirage
 			}
 
 			//discard all animatabled properties
-			animatableProperties = null;
+			animatableProperties = new List<AnimatableFloat>();
 			
 			//remove all touch delegates
 			RemoveAllEventHandlers(false);

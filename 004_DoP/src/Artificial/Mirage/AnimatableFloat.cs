@@ -132,17 +132,16 @@ namespace Artificial.Mirage
 		}
 
 		/// <summary>
-		/// This clears a pending completion without calling it and stops only if there was one, so
-		/// an animation with no completion keeps running; a given completion then becomes the
-		/// pending one.
+		/// This stops a running animation and clears a pending completion without calling it; a
+		/// given completion then becomes the pending one.
 		/// </summary>
 		public void ResetValueTo(float theValue, CompletionDelegate completion = null)
 		{
 			this.val = theValue;
+			this.stopped = true;
 			if (this.completionDelegate != null)
 			{
 				this.completionDelegate = null;
-				this.stopped = true;
 			}
 			this.completionDelegate = completion;
 		}
@@ -157,6 +156,7 @@ namespace Artificial.Mirage
 			
 			// The source's completion is not copied; the caller supplies its own.
 			this.stopped = source.stopped;
+			this.percentage = source.percentage;
 			
 			this.target = source.target;
 			this.change = source.change;
