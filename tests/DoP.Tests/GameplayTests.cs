@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using DoP.Data;
 using DoP.GameplayElements;
+using DoP.Other;
 using DoP.Players;
+using DoP.Render;
 using DoP.States;
 using DoP.Tutorials;
 using Microsoft.Xna.Framework;
@@ -222,6 +224,44 @@ namespace DoP.Tests
 			Assert.Equal(new Point(2, 3), new Point(hit.X, hit.Y));
 			Assert.True(hit.Power > 0);
 			Assert.All(playfield.Grid.Rows, row => Assert.Equal(0, row.VerticalOffset));
+		}
+
+		[Fact]
+		public void TheFluidKeepsTheColourAboveItsSolvedRowsAndAResetCloudFadesInAgain()
+		{
+			Playfield playfield = Board(
+				"####",
+				"####",
+				"####",
+				"####");
+			Fluid fluid = new Fluid(playfield.Grid, playfield.VelocityField, playfield.PressureField, playfield.ColorField, 1);
+			playfield.ColorField.Values[10][6] = new Vector3(1, 0.5f, 0);
+			fluid.UpdateWithElapsedRows(0.05f, 1);
+			Assert.Equal(new Vector3(1, 0.5f, 0), playfield.ColorField.Values[10][6]);
+
+			// A cloud that has lived its fade-in, reset in the middle of an empty board.
+			Playfield empty = Board(Enumerable.Repeat("........", 8).ToArray());
+			Cloud cloud = new Cloud(new Vector2(4, 4), Vector2.Zero, new[] { Color.White });
+			cloud.UpdateWithGameTimeGrid(new GameTime(System.TimeSpan.Zero, System.TimeSpan.FromSeconds(3)), empty.Grid);
+			cloud.ResetCloud(new Vector2(4, 4), Vector2.Zero, new[] { Color.White });
+			Assert.Equal(5, cloud.Spinners.Count);
+			cloud.PaintToFluid(new Fluid(empty.Grid, empty.VelocityField, empty.PressureField, empty.ColorField, 1));
+			Assert.All(empty.ColorField.Values, row => Assert.All(row, c => Assert.Equal(Vector3.Zero, c)));
+		}
+
+		[Fact]
+		public void TimersStayOnTheirWaveForAnyPhaseAndTurnWithTheirDirection()
+		{
+			Assert.InRange(GameTimer.TimerStatic(1, -1000.3f), -1, 1);
+			float increasing = GameTimer.TimerCyclic(1, -1000.3f, true);
+			Assert.InRange(increasing, -1, 1);
+			Assert.Equal(-increasing, GameTimer.TimerCyclic(1, -1000.3f, false), 4);
+		}
+
+		[Fact]
+		public void APlayerWithoutAGameSelectsNothing()
+		{
+			Assert.Null(new TouchControlPlayer(fixture.Game).SelectTetrominoToMine());
 		}
 
 		[Fact]

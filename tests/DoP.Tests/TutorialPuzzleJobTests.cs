@@ -85,6 +85,9 @@ namespace DoP.Tests
 				host.Tap(player.TouchLocationOfWorldPositionState(middle, TouchLocationState.Pressed).Position);
 				host.RunUntil(() => title.Text == "Well done!", 5);
 				host.RunUntil(() => tutorial.CurrentStep == 2, 5);
+				// Asked for more hints than the piece has places, it shows as many as it finds.
+				gameplay.ShowHints(gameplay.TetrominoSelection.Paths.Count + 1);
+				Assert.InRange(hints.Count, 1, gameplay.TetrominoSelection.Paths.Count);
 
 				// Skip tutorial, still shown, leads on to the mode selection.
 				SkipTutorialStaysShown(host, hud);

@@ -176,7 +176,7 @@ namespace DoP.GameplayElements
             boundaryOnVector2Field(gridWidth, gridHeight, cellsX, rows, grid, gridCell, velocityField, -1);
             // Colour is advected with the velocity from before this step's diffusion and
             // projection.
-            advectVector3Field(cellsX, rows, gridCell, grid, colorField, tempV3, velocityField, elapsed);
+            advectVector3Field(cellsX, cellsY, gridCell, grid, colorField, tempV3, velocityField, elapsed);
             // The advected result is in tempV3, and the swap makes it the live colour field.
             Field.SwapAnd(colorField, tempV3);
             advectVector2Field(cellsX, cellsY, gridCell, grid, velocityField, tempV2, velocityField, elapsed);

@@ -525,7 +525,7 @@ namespace DoP.GameplayElements
 					orphan.Bottom = Math.Min(orphan.Bottom, p.Y);
 
 					//Add other cells in the vicinity
-					if ((y < height - 1) && (cells [p.Y + 1] [p.X].Full) && (cells [p.Y + 1] [p.X].Group == 0)) {
+					if ((p.Y < height - 1) && (cells [p.Y + 1] [p.X].Full) && (cells [p.Y + 1] [p.X].Group == 0)) {
 						toProcess.Add(new Point(p.X, p.Y + 1));
 					}
 					if ((cells [p.Y - 1] [p.X].Full) && (cells [p.Y - 1] [p.X].Group == 0)) {

@@ -37,7 +37,7 @@ namespace DoP.GameplayElements
 
 		/// <summary>
 		/// Special is true if gold sits at any of the three cells near the top-left corner of the
-		/// bounding box. Top - 1 assumes a height of at least 2, and a height of 1 would be a
+		/// bounding box. Top - 1 is read only with a height of at least 2; a height of 1 is a
 		/// width-4 I.
 		/// </summary>
 		public void DetectShapeOnGrid(Grid grid)
@@ -50,7 +50,7 @@ namespace DoP.GameplayElements
 			//Check for special block
 			var cells = grid.Cells;
 			if (cells [Top] [Left].Gold
-			    || cells [Top - 1] [Left].Gold
+			    || (Top > Bottom && cells [Top - 1] [Left].Gold)
 			    || cells [Top] [Left + 1].Gold) {
 				Special = true;
 			}
@@ -117,8 +117,8 @@ namespace DoP.GameplayElements
 				string buffer = "";
 				for (int x = Left; x <= Right; x++) {
 					buffer += grid.Cells [y] [x].Full ? "#" : ".";
-					Console.WriteLine(buffer);
 				}
+				Console.WriteLine(buffer);
 			}
 		}
 	}

@@ -75,10 +75,10 @@ namespace DoP.Other
 			}
 			
 			// Timed index: at duration 2 s and time 0.5 s, 0.5*1024/2 gives sample 256, value 1. A
-			// negative sum gives a negative index and the modulo stays negative.
+			// negative sum gives a negative index, which the modulo wraps back into the table.
 			int iPercent = (int)((GameTimer.TimerGameTime + phase) * Constants.TimerTotalSamples / duration );
 			
-			return TimerSinTable[ iPercent % Constants.TimerTotalSamples ];
+			return TimerSinTable[ (iPercent % Constants.TimerTotalSamples + Constants.TimerTotalSamples) % Constants.TimerTotalSamples ];
 		}
         public static float TimerCyclic(float duration, float phase, bool directionIncreasing)
         {
@@ -92,13 +92,16 @@ namespace DoP.Other
                     sample = -GameTimer.TimerScreenshotSample - phase;
                 }
 
-                // Returns an angle in radians, not a sine value, unlike the timed path.
-                return (float)(sample / Constants.TimerTotalSamples * Math.PI * 2.0);
+                // Returns the sine value for the sample, as the timed path does.
+                return TimerSinTable[((int)sample % Constants.TimerTotalSamples + Constants.TimerTotalSamples) % Constants.TimerTotalSamples];
             }
 
             int iPercent = (int)((GameTimer.TimerGameTime + phase) * Constants.TimerTotalSamples / duration);
+            if (!directionIncreasing) {
+                iPercent = -iPercent;
+            }
 
-            return TimerSinTable[iPercent % Constants.TimerTotalSamples];
+            return TimerSinTable[(iPercent % Constants.TimerTotalSamples + Constants.TimerTotalSamples) % Constants.TimerTotalSamples];
         }
 		public static float TimerCos( float duration, float phase )
 		{

@@ -46,7 +46,9 @@ namespace DoP.Players
 			// A missing touch cancels any active selection and clears the touch history.
 			if (currentTouch == null || gameplay == null || gameplay.TetrominoSelection == null) {
 				ClearActiveAndResetTouches(true);
-				gameplay.ActivateFailTetromino(null);
+				if (gameplay != null) {
+					gameplay.ActivateFailTetromino(null);
+				}
 				return null;
 			}
 

@@ -54,12 +54,14 @@ namespace DoP.Render
         }
         
         /// <summary>
-        /// Appends five new spinners to the existing list without clearing it, and does not reset
-        /// age, so an old cloud paints at full intensity immediately.
+        /// Replaces the spinners with five new ones and restarts the age, so the cloud fades in
+        /// again as a new one does.
         /// </summary>
         public void ResetCloud(Vector2 thePosition, Vector2 theVelocity, Color[] theColors)
         {
             int velocitySign = (theVelocity.X > 0) ? 1 : -1;
+            this.spinners.Clear();
+            this.age = 0;
             
             for(int i = 0; i < 5; i++)
             {

@@ -138,7 +138,7 @@ namespace DoP.Render
 		private void RowClearedOnPlayfieldEventArgs(object sender, GridRowFloatEventArgs e)
 		{
 			// Takes the row's current glow so the flash starts at the brightness that row had.
-			Gap theRow = this.rows[e.RowIndex];
+			Gap theRow = this.rows[e.RowIndex - 1];
 			
 			Gap theGap = new Gap(e.RowIndex);
 			theGap.RowPower = theRow.RowPower;
@@ -215,8 +215,11 @@ namespace DoP.Render
 				}
 			}
 			
-			// With no live gaps, power is zero and this divides zero by zero, giving NaN.
-			averageY /= power;
+			// With no live gaps, power is zero and averageY stays 0.
+			if (power > 0)
+			{
+				averageY /= power;
+			}
 		}
 		
 		#endregion
@@ -386,6 +389,8 @@ namespace DoP.Render
             this.camera.ProjectionUpdated -= CameraProjectionUpdated;
 
             this.gameplay.VerticalOffsetChanged -= CameraWorldUpdated;
+			this.gameplay.Playfield.Grid.RowFloated -= RowFloatedOnGridEventArgs;
+			this.gameplay.Playfield.rowCleared -= RowClearedOnPlayfieldEventArgs;
 
 			base.Unload();
 		}

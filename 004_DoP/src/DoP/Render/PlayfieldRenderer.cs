@@ -256,12 +256,12 @@ namespace DoP.Render
 
         public void RepaintFromColorMap() {
             if (cloudColorMap == null) { return; }
-            for (int r = 0; r < grid.Height; r++) {
-                for (int c = 0; c < grid.Width; c++) {
+            for (int r = 1; r < grid.Height; r++) {
+                for (int c = 1; c < grid.Width; c++) {
                     if (grid.Cells[r][c].Full) {
                         // Rows are read from the end of the colour map, so row r uses entry Length
-                        // - r. For that reason r must be at least 1. Column c uses entry c - 1, so
-                        // c must be at least 1 too. Both offsets match the (c - 1, r - 1) cell
+                        // - r. For that reason r starts at 1. Column c uses entry c - 1, so c
+                        // starts at 1 too. Both offsets match the (c - 1, r - 1) cell
                         // position painted below.
                         Color temp = cloudColorMap[cloudColorMap.Length - r][c-1];
                         Painter.PaintGridCellOnColorFieldColor(new Point(c - 1, r - 1), fluid.ColorField, temp);
@@ -433,7 +433,7 @@ namespace DoP.Render
                             touchCount++;
                         }
 
-                        if (cloudColorMap != null && grid.Cells[r][c].Full) {
+                        if (cloudColorMap != null && r > 0 && c > 0 && grid.Cells[r][c].Full) {
                             // Uses the same reversed row and shifted column lookup as
                             // RepaintFromColorMap. Alpha 150 makes the mapped colour blend in
                             // while the simulation runs.

@@ -542,10 +542,10 @@ namespace DoP.Render
 				}
 				
 				// Draw cubicles parallax layers
-				if (i-2 < clouds)
+				if (i < 4 && 3-i < clouds)
 				{
-					// i = 3 and 2 map to cloud textures 0 and 1; at i = 4 this line is never
-					// reached while SkyLayers is 2 or less.
+					// i = 3 and 2 map to cloud textures 0 and 1, so one layer draws texture 0 and
+					// two layers draw both.
 					Texture2D layerTexture = cloudTextures[3-i];
 					if (layerTexture != null)
 					{
@@ -613,6 +613,10 @@ namespace DoP.Render
 			
 			primitiveBatch = null;
 			spriteBatch = null;
+			if (effect != null)
+			{
+				effect.Dispose();
+			}
 			effect = null;
 			
 			cloudTextures = null;

@@ -203,7 +203,16 @@ namespace DoP.Render
 		// MARK: Deallocation
 		public override void Unload()
 		{
+			if (camera != null)
+			{
+				camera.ViewUpdated -= CameraViewUpdated;
+				camera.ProjectionUpdated -= CameraProjectionUpdated;
+			}
 			primitiveBatch = null;
+			if (effect != null)
+			{
+				effect.Dispose();
+			}
 			effect = null;
 			base.Unload();
 		}

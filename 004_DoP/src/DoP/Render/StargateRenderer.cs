@@ -231,6 +231,10 @@ namespace DoP.Render
                 camera.ProjectionUpdated -= CameraProjectionUpdated;
             }
             this.spriteBatch = null;
+            if (this.effect != null)
+            {
+                this.effect.Dispose();
+            }
             this.effect = null;
             this.vertexArray = null;
             this.omgItsFullOfStars = null;

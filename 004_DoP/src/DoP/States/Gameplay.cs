@@ -1754,6 +1754,9 @@ namespace DoP.States
 			if (tetrominoSelection == null) {
 				return;
 			}
+			// A round that finds fewer than max hints is tried again with other random draws, once
+			// a path at most, since fewer acceptable paths than max may exist.
+			int rounds = 0;
 			do {
 				int step = 0;
 				int count = 0;
@@ -1768,8 +1771,8 @@ namespace DoP.States
 				// A path is rejected when its first step is a rotation, when it overlaps a hint
 				// already shown, or when it matches the rotation of the single hint already shown.
 				// Each accepted hint clears visited so rejected paths can be drawn again. step
-				// counts rejections without resetting, so the loop ends once that many rejections
-				// pile up.
+				// counts rejections since the last accepted hint, so the loop ends once every path
+				// has been rejected.
 				while (step < paths && count < max) {
 					
 					// Select a random path
@@ -1821,7 +1824,7 @@ namespace DoP.States
 					
 				}
 				
-			} while (hintPieces.Count < max);
+			} while (hintPieces.Count < max && ++rounds < tetrominoSelection.Paths.Count);
 		}
 		#region Hints
 		public void ClearHints()
@@ -2172,6 +2175,7 @@ namespace DoP.States
 				}
 				Android.Graphics.Bitmap bitmapImage = 
 					Android.Graphics.Bitmap.CreateBitmap(pixelsInt, renderTarget.Width, renderTarget.Height, Android.Graphics.Bitmap.Config.Argb8888);
+				renderTarget.Dispose();
 				renderTarget = null;
 				pixels = null;
 				// The progress indicator is turned off on both the success and the failure path.
@@ -2179,6 +2183,7 @@ namespace DoP.States
 				return bitmapImage;
 			} catch (Exception e) {
 				Console.WriteLine("Error creating screenshot" + e.ToString());
+				base.GraphicsDevice.SetRenderTarget(null);
 				TalroDor.ShowProgress(false);
 				return null;
 			}

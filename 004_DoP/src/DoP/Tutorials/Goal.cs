@@ -1,7 +1,6 @@
 namespace DoP.Tutorials
 {
 	using System;
-	using System.Linq;
 	using Microsoft.Xna.Framework;
 	using DoP.States;
 	using DoP.GameplayElements;
@@ -201,9 +200,7 @@ namespace DoP.Tutorials
 		{
 			base.Reset();
 			Gameplay.VerticalOffset = 2;
-			// ShowHints wants each hint in another rotation, so it is asked for no more than the
-			// piece's paths offer (an O, or a T on the full board, has one); else it never returns.
-			Gameplay.ShowHints(Math.Min(hints, Gameplay.TetrominoSelection.Paths.Select(p => p.Start.Rotation).Distinct().Count()));
+			Gameplay.ShowHints(hints);
 			Gameplay.Hud.EmphasizeCurrentPiece();
 		}
 

@@ -447,6 +447,7 @@ namespace DoP.Render
             }
 
             spriteBatch.End();
+            whitePixel.Dispose();
             GraphicsDevice.SetRenderTarget(null);
             for (int i = 0; i < 6; i++)
             {
@@ -1196,7 +1197,8 @@ namespace DoP.Render
             this.spriteBatch.Begin(SpriteSortMode.Deferred, blendState, null, null, RasterizerState.CullNone, effect);
             for (int y = gridGutter; y < gridTallness; y++)
             {
-                float verticalOffset = grid.Rows[y].VerticalOffset * 4; // will always begin as 0, indicating the row is not moving vertically.
+                // The glow is placed in cell units, so the offset is not multiplied by 4.
+                float verticalOffset = grid.Rows[y].VerticalOffset; // will always begin as 0, indicating the row is not moving vertically.
 
                 for (int x = gridGutter; x < grid.Width - gridGutter; x++)
                 {
@@ -1233,7 +1235,8 @@ namespace DoP.Render
             this.spriteBatch.Begin(SpriteSortMode.Deferred, BlendState.Additive, null, DepthStencilState.DepthRead, RasterizerState.CullNone, effect);
             for (int y = gridGutter; y < gridTallness; y++)
             {
-                float verticalOffset = grid.Rows[y].VerticalOffset * 4; // will always begin as 0, indicating the row is not moving vertically.
+                // The glow is placed in cell units, so the offset is not multiplied by 4.
+                float verticalOffset = grid.Rows[y].VerticalOffset; // will always begin as 0, indicating the row is not moving vertically.
 
                 for (int x = gridGutter; x < grid.Width - gridGutter; x++)
                 {
@@ -1263,8 +1266,15 @@ namespace DoP.Render
                 this.camera.ViewUpdated -= this.CameraViewUpdated;
                 this.camera.ProjectionUpdated -= this.CameraProjectionUpdated;
             }
-            // Textures here came from retained content or the device and are dropped rather than
-            // disposed; hasInitialized is cleared so Initialize subscribes to the camera again.
+            this.GraphicsDevice.DeviceResetting -= this.GraphicsDeviceIsReseting;
+            // Textures from retained content are dropped; the fluid texture, mask and model buffers
+            // made here are disposed. hasInitialized is cleared so Initialize subscribes to the
+            // camera again.
+            if (sideModelVertexBuffer != null) sideModelVertexBuffer.Dispose();
+            if (frontModelVertexBuffer != null) frontModelVertexBuffer.Dispose();
+            if (fluidTexture != null) fluidTexture.Dispose();
+            if (playfieldMask != null) playfieldMask.Dispose();
+            playfieldMask = null;
             spriteBatch = null;
             primitiveBatch = null;
             effect = null;
