@@ -17,6 +17,7 @@ using DoP.Sound;
 using DoP.States;
 using Flurry;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
 using Xunit;
@@ -73,27 +74,40 @@ namespace DoP.Tests
 		[Fact]
 		public void MusicFollowsTheStateAndSoundsFollowEventsUntilSwitchedOff()
 		{
+			// The first main menu switches the music on; from the next start the loader plays the loading song.
+			GameHost.Play(host => ToMainMenu(host));
 			GameHost.Play(host =>
 			{
+				host.RunUntil(() => Music.Instance != null, 10);
+				Assert.Equal("Loading", Music.CurrentSong());
+				Assert.Equal(MediaState.Playing, MediaPlayer.State);
 				ToMainMenu(host);
 				host.RunUntil(() => Music.CurrentSong() == "Random Logic" && MediaPlayer.State == MediaState.Playing);
 				host.Tap(Field<AMView>(host.OpenModes(1), "playButton"));
 				ClassicGameplay game = host.RunUntilState<ClassicGameplay>();
 				host.RunUntil(() => Music.CurrentSong() == (DoP.Other.DateHelper.IsChristmas() ? "Snowflake Gift" : "Driftwood") && MediaPlayer.State == MediaState.Playing);
 				Assert.True(TouchSounded(host, game));
+				// The danger loop sounds while the board sinks too far.
+				SoundEffectInstance danger = Field<SoundEffectInstance>(SoundEffects.Instance, "deathSound");
+				float offset = game.VerticalOffset;
+				game.VerticalOffset = -1.5f;
+				host.Frames(2);
+				Assert.Equal(SoundState.Playing, danger.State);
+				game.VerticalOffset = offset;
 
-				// Pause > "Sound: Off" > Resume: music fades out and touches stay silent.
+				// Pause > "Sound: Off" > Resume: music fades out, touches stay silent and the danger loop fades out and stops.
 				AMContainer pause = Pause(host, game);
 				host.Tap((AMView)pause.ViewForKey("soundButton"));
 				Assert.False(SoundEffects.SoundEnabled());
 				Assert.Equal(0, DOPProgressTracker.SharedTracker.GeneralScoreForKey("soundfxenabled"));
 				host.Tap((AMView)pause.ViewForKey("resumeButton"));
 				host.RunUntil(() => MediaPlayer.State != MediaState.Playing, 10);
+				host.RunUntil(() => danger.State == SoundState.Stopped, 10);
 				Assert.False(TouchSounded(host, game));
 				game.EndGame();
 				host.Frames(120);
 				Assert.NotEqual(MediaState.Playing, MediaPlayer.State);
-			});
+			}, fresh: false);
 		}
 
 		[Fact]
@@ -215,6 +229,8 @@ namespace DoP.Tests
 				host.Tap(endPage.Subviews.OfType<DOPShineButton>().ElementAt(2));
 				Intent mail = (Intent)Context.LastStartedIntent.Extras["android.intent.extra.INTENT"];
 				Assert.Equal(Intent.ActionSendto, mail.Action);
+				Assert.Equal("mailto:", mail.Data.ToString());
+				Assert.Equal(new[] { "studio@lannoto.com" }, mail.Extras[Intent.ExtraEmail]);
 				Assert.Equal("Hey! I want to get notified when you add more puzzles!", mail.Extras[Intent.ExtraText]);
 			});
 			GameHost.Play(host =>
@@ -251,6 +267,8 @@ namespace DoP.Tests
 				Assert.Contains(FlurryClient.Lines, line => line.StartsWith("ExceptionCrash"));
 				Assert.Contains("error InvalidOperationException: test crash (System.InvalidOperationException)", FlurryClient.Lines);
 			});
+			// The destroyed activity no longer takes the crashes.
+			Assert.Null(typeof(AndroidEnvironment).GetField("UnhandledExceptionRaiser", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
 		}
 	}
 }

@@ -208,6 +208,7 @@ using LannoTo.Services;
 			talrodor = null;
 			
 			// The statics are cleared so no static reference keeps this destroyed activity alive.
+			AndroidEnvironment.UnhandledExceptionRaiser -= ExceptionHandler;
 			ChartboostInstance = null;
 			Instance = null;
 			PlayhavenInstance = null;

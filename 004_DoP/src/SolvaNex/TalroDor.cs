@@ -102,25 +102,26 @@ namespace DoP {
 					SaveData data = state.CreateSaveData();
 					if (data == null) { return; }
 		
-					//Open the file
-					FileStream fileStream = storage.OpenFile(saveFile, FileMode.Create);
+					//Open the file; it is closed even when writing fails
+					using (FileStream fileStream = storage.OpenFile(saveFile, FileMode.Create)) {
 					
-					//Empty content
-					fileStream.Seek(0, SeekOrigin.Begin);
-					// FileMode.Create already truncates; the seek and zero length keep the file
-					// empty before writing even if the mode is changed later.
-					fileStream.SetLength(0);
+						//Empty content
+						fileStream.Seek(0, SeekOrigin.Begin);
+						// FileMode.Create already truncates; the seek and zero length keep the file
+						// empty before writing even if the mode is changed later.
+						fileStream.SetLength(0);
 					
-					//Write new content
-					JsonSerializer serializer = new JsonSerializer();
-					// The file is BSON, not plain JSON; LoadSaveGameData must read it back with a
-					// BsonReader and the same SaveData type.
-					BsonWriter writer = new BsonWriter(fileStream);
-					serializer.Serialize(writer, data);
+						//Write new content
+						JsonSerializer serializer = new JsonSerializer();
+						// The file is BSON, not plain JSON; LoadSaveGameData must read it back with a
+						// BsonReader and the same SaveData type.
+						BsonWriter writer = new BsonWriter(fileStream);
+						serializer.Serialize(writer, data);
 					
-					//Save
-					fileStream.Flush();
-					fileStream.Close();
+						//Save
+						fileStream.Flush();
+						fileStream.Close();
+					}
 					
 					Console.WriteLine("Saving game data");
 					
@@ -528,9 +529,8 @@ namespace DoP {
 		}
 		
 		public void SendEmail (string subject, string receiver, string message) {
-			Intent emailIntent = new Intent (Intent.ActionSendto);
-			emailIntent.SetType ("message/rfc822");
-			emailIntent.PutExtra(Android.Content.Intent.ExtraEmail, receiver);
+			Intent emailIntent = new Intent (Intent.ActionSendto, Android.Net.Uri.Parse ("mailto:"));
+			emailIntent.PutExtra(Android.Content.Intent.ExtraEmail, new string[] { receiver });
 			emailIntent.PutExtra(Android.Content.Intent.ExtraSubject, subject);
 			emailIntent.PutExtra (Intent.ExtraText, message);
 

@@ -34,8 +34,9 @@ namespace DoP.GUI
 		protected float maxBackgroundOpacity = 0.3f;
 		
 		/// <summary>
-		/// With background, the "_t" texture is the resting image and the other is the touched one;
-		/// only that variant scales on touch.
+		/// With background, the "_t" texture is the touched image and the other the resting one
+		/// (each is handed on as the constructor's other texture); only that variant scales on
+		/// touch.
 		/// </summary>
 		public static DOPShineButton Button(TalroDor game, string name, Color fontColor, float fontSize, bool background)
 		{

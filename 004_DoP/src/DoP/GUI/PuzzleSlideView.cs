@@ -163,16 +163,16 @@ namespace DoP.GUI
 		
 		protected override void AnimateToViewInTime(int vn, float time)
 		{
-			// Targets before the selected piece are redirected to it; every call uses
-			// defaultSlideTime, so the time argument, including 0, has no effect.
+			// Targets before the selected piece are redirected to it; a time of 0 jumps at once,
+			// and any other time slides over defaultSlideTime.
 			if(vn < selectedTetromino)
 			{
-				base.AnimateToViewInTime(selectedTetromino, defaultSlideTime);
+				base.AnimateToViewInTime(selectedTetromino, time == 0 ? 0 : defaultSlideTime);
 				return;
 			}
 			
 			
-			base.AnimateToViewInTime(vn, defaultSlideTime);
+			base.AnimateToViewInTime(vn, time == 0 ? 0 : defaultSlideTime);
 		}
 		
 		public override void Update(GameTime gameTime)

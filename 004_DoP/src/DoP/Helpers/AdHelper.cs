@@ -35,8 +35,8 @@ namespace DoP.Helpers
 		#endregion
 		#region Constant
 		/// <summary>
-		/// After 45 seconds on the top-priority provider, Update re-selects that same provider,
-		/// which returns early in ChangeAdProvider, so no new ad is requested.
+		/// After 45 seconds on a fallback provider, Update switches back to the top-priority one,
+		/// which requests a new ad from it.
 		/// </summary>
 		protected static float maxInactiveTime = 45.0f; // Seconds
 		/// <summary>
@@ -373,9 +373,9 @@ namespace DoP.Helpers
 				}
 			}
 			
-			// The timer only advances while the top-priority provider is active; with a fallback
+			// The timer only advances while a fallback is active; with the top-priority provider
 			// active, inactiveTime is left where it was.
-			if (currentProvider == adPriority[0] && adPriority.Count > 1) {
+			if (currentProvider != adPriority[0] && adPriority.Count > 1) {
 				inactiveTime += (float) gameTime.ElapsedGameTime.TotalSeconds;
 				if (inactiveTime > maxInactiveTime) {
 					inactiveTime = 0;

@@ -32,7 +32,8 @@ namespace DoP.Helpers
         static PuzzleHelper ()
         {
             String puzzlesJson = "Content/Puzzles/puzzles.json";
-			String v = new StreamReader(Microsoft.Xna.Framework.TitleContainer.OpenStream(puzzlesJson)).ReadToEnd();
+			String v;
+			using (StreamReader reader = new StreamReader(Microsoft.Xna.Framework.TitleContainer.OpenStream(puzzlesJson))) { v = reader.ReadToEnd(); }
 			JArray json = (JArray) JsonConvert.DeserializeObject(v);
 
 			names = new List<string>();

@@ -28,7 +28,8 @@ namespace DoP.Other
 			Dictionary<string, RectangleF> theData = new Dictionary<string, RectangleF> ();
 			// Reads the atlas JSON, "<sheet>-data.json", which holds a frames map and meta.size.
 			string textureFile = "Content/"+sheetFilename + "-data.json";
-			string v = new StreamReader(TitleContainer.OpenStream(textureFile)).ReadToEnd();
+			string v;
+			using (StreamReader reader = new StreamReader(TitleContainer.OpenStream(textureFile))) { v = reader.ReadToEnd(); }
 			JObject json = (JObject)JsonConvert.DeserializeObject(v);
 			JObject frames = (JObject)json["frames"];
 			float atlasWidth = json["meta"]["size"]["w"].Value<float>();

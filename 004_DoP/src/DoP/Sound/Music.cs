@@ -303,8 +303,9 @@ namespace DoP.Sound
             Song resumeSong = LoadSongi(resumingSong);
             // Play then Pause puts the track in the player in a paused state so a later resume has
             // something to continue.
-            MediaPlayer.Play(resumeSong);
+            MediaPlayer.Play(resumeSong, TimeSpan.FromSeconds(position));
             MediaPlayer.Pause();
+            playPositionBeforePause = position;
 
             MediaPlayer.Volume = globalVolume;
             currentSong = resumingSong;
@@ -418,6 +419,7 @@ namespace DoP.Sound
         }
         public void Destroy()
         {
+            MediaPlayer.MediaStateChanged -= MusicStateChanged;
             MediaPlayer.Stop();
             currentSong = null;
             // Clears the static instance, so static calls made after this will throw.

@@ -249,8 +249,8 @@ namespace DoP.Sound
             // Then divides by 1 + 0.5 per extra line: three lines give 0.8 / 2 = 0.4 before global
             // volume.
             float volume = 1.0f / ((count - 1) * 0.5f + 1) * baseVolume * globalVolume;
-            // Pitch rises by 1/6 per combo step past the first.
-            effect.Play(volume, (combo - 1) / 6.0f, 0);
+            // Pitch rises by 1/6 per combo step past the first, up to the highest pitch, 1.
+            effect.Play(volume, Math.Min((combo - 1) / 6.0f, 1f), 0);
         }
 
         public static void PlayMinoTouchAt(float pan)
@@ -271,7 +271,8 @@ namespace DoP.Sound
 
         public override void Update(GameTime gameTime)
         {
-            if (!soundEnabled) { return; }
+            // With sound off the danger loop fades out and stops, and the music comes back up.
+            if (!soundEnabled) { deathSoundTarget = 0; }
             
             float volume = deathSound.Volume;
             float dif = deathSoundTarget - volume;

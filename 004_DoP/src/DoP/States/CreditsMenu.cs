@@ -92,7 +92,8 @@ namespace DoP.States
 
 
 			string filepath = "Content/credits.txt";
-			string output = new System.IO.StreamReader(TitleContainer.OpenStream(filepath)).ReadToEnd();
+			string output;
+			using (System.IO.StreamReader reader = new System.IO.StreamReader(TitleContainer.OpenStream(filepath))) { output = reader.ReadToEnd(); }
 			// Line spacing is 1.8 units on small devices and 1.5 otherwise; text starts four
 			// spacings below the title.
 			float subtractFont = GUIHelper.IsDeviceSmall ? 1.8f : 1.5f;

@@ -202,6 +202,7 @@ namespace DoP.States
 		public override void TransitionOutWillComplete()
 		{
 			base.TransitionOutWillComplete();
+			splashContentManager.Unload();
 			splashContentManager = null;
 
 			splash = null;

@@ -235,7 +235,8 @@ namespace DoP.States
 			googleSigninButton.DrawOrder = 10;
 			googleSigninButton.TouchReleased += delegate {
 				DOATracker.SharedTracker.TrackEvent("GPlusSignInButton");
-                ((LannoTo.Services.GoogleGamerServices)LannoTo.Services.GamerServices.Instance).SignIn();
+                if (LannoTo.Services.GoogleGamerServices.Instance != null)
+                    LannoTo.Services.GoogleGamerServices.Instance.SignIn();
 			};
 			
             if (LannoTo.Services.GoogleGamerServices.Instance != null)
@@ -441,7 +442,8 @@ namespace DoP.States
 		public override void TransitionOutWillComplete()
 		{
 			base.TransitionOutWillComplete ();
-			((LannoTo.Services.GoogleGamerServices)LannoTo.Services.GamerServices.Instance).OnUserChanged -= GoogleServicesStatusChanged;
+			if (LannoTo.Services.GoogleGamerServices.Instance != null)
+				LannoTo.Services.GoogleGamerServices.Instance.OnUserChanged -= GoogleServicesStatusChanged;
 		}	
 		
 		/// <summary>

@@ -552,7 +552,7 @@ namespace DoP.States
             
             
             DOATracker.SharedTracker.TrackEvent("GameEnd",
-                    "PlayTime", ((int)time * 100).ToString(),
+                    "PlayTime", ((int)(time * 100)).ToString(),
                     "PuzzleNumber", CurrentPuzzleIndex.ToString(),
                     "PuzzleName", PuzzleHelper.NameForPuzzleIndex(CurrentPuzzleIndex)
                     );

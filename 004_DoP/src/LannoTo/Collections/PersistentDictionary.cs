@@ -24,7 +24,9 @@ namespace LannoTo.Collections
                 return this.data [index];
             }
             set { 
-                this.data [index] = value;
+                lock(this){
+                    this.data [index] = value;
+                }
                 Commit ();
             }
         }
@@ -76,7 +78,7 @@ namespace LannoTo.Collections
 
             lock(this){
 
-                data.Add(key, value);
+                data[key] = value;
             }
             Commit();
         }
@@ -98,7 +100,9 @@ namespace LannoTo.Collections
 
         public void Remove(TKey key)
         {
-            this.data.Remove(key);
+            lock(this){
+                this.data.Remove(key);
+            }
             Commit();
         }
 
@@ -114,7 +118,9 @@ namespace LannoTo.Collections
 
         public void Clear()
         {
-            this.data.Clear();
+            lock(this){
+                this.data.Clear();
+            }
             this.Commit();
         }
 

@@ -161,9 +161,8 @@ namespace LannoTo.Social
                 emailIntent.PutExtra(Intent.ExtraEmail, new string[] { email });
                 emailIntent.PutExtra(Intent.ExtraSubject, title);
                 emailIntent.PutExtra(Intent.ExtraText, text);
-                emailIntent.SetFlags(ActivityFlags.NewTask);
 
-                context.StartActivity(Intent.CreateChooser(emailIntent, "Send Email"));
+                context.StartActivity(Intent.CreateChooser(emailIntent, "Send Email").SetFlags(ActivityFlags.NewTask));
                 return true;
             }
             catch (Exception)

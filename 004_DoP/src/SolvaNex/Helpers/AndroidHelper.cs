@@ -11,6 +11,7 @@ namespace DoP.Helpers {
         public static Color[][] ReadPNG(string filename) {
             Stream stream3 = TitleContainer.OpenStream(filename);
             Graphics.Bitmap bitmap = Graphics.BitmapFactory.DecodeStream(stream3);
+            stream3.Dispose();
             Color[][] colorData = new Color[bitmap.Height][];
             for (int i = 0; i < bitmap.Height; i++) {
                 colorData[i] = new Color[bitmap.Width];
@@ -27,6 +28,7 @@ namespace DoP.Helpers {
         public static void ReadPNG(string filename, out Color[] colorData) {
             Stream stream3 = TitleContainer.OpenStream(filename);
             Graphics.Bitmap bitmap = Graphics.BitmapFactory.DecodeStream(stream3);
+            stream3.Dispose();
             colorData = new Color[bitmap.Height * bitmap.Width];
             for (int i = 0; i < bitmap.Height; i++) {
                 for (int j = 0; j < bitmap.Width; j++) {

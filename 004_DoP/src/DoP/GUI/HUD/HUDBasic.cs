@@ -762,7 +762,7 @@ namespace DoP.GUI.HUD
 			bcgImage.SetOriginByPercentageWidthHeight(0.5f, 0.5f);
 			processingView.Subviews.Add(bcgImage);
 			ProgressTitle = new AMLabel(base.Game, talroDor.SpriteBatch,
-									Fonts.DominicanWhiteCaps(), " Uploading...", Color.White, 2f);
+									Fonts.DominicanWhiteCaps(), title, Color.White, 2f);
 			ProgressTitle.HorizontalAlign = HorizontalAlign.Center;
 			processingView.Subviews.Add(ProgressTitle);
 			ProgressTitle.Y = ProgressTitle.Y + 1.5f;

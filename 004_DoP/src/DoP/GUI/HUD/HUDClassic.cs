@@ -997,12 +997,10 @@ namespace DoP.GUI.HUD
 		}
 		
 		/// <summary>
-		/// Logs the same MenuButton event that the parameterless overload logs again, so a tap
-		/// records it twice.
+		/// The parameterless overload logs the MenuButton event, once a tap.
 		/// </summary>
 		void MenuButtonReleased(object sender)
 		{
-			DOATracker.SharedTracker.TrackEvent("MenuButton");
 			MenuButtonReleased();
 		}
 		

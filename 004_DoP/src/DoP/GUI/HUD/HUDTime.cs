@@ -32,6 +32,10 @@ namespace DoP.GUI.HUD
 
 		void TimeChanged (Gameplay sender)
 		{
+			// The time event can arrive after Remove has nulled the label.
+			if (time == null) {
+				return;
+			}
 			time.Text = TimeToString((float)gameplay.Time);
 		}
 
@@ -93,7 +97,7 @@ namespace DoP.GUI.HUD
 			if (time == null) {
 				return;
 			}
-			time.Text = "00:00.00";
+			time.Text = TimeToString(0f);
 		}
 
 		public override void Initialize ()
@@ -117,7 +121,7 @@ namespace DoP.GUI.HUD
 			float delay = 1f;
 			float dl = 0.3f;
 			nextTetro.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, delay, 0.7f, TransitionCurve.EaseInOutSine);
-			int bl = 1;
+			int bl = 2;
 			time.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, delay, 0.7f + 1 * dl, TransitionCurve.EaseInOutSine);
 			pauseBtn.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, delay, 0.7f + bl * dl, TransitionCurve.EaseInOutSine);
 		}

@@ -160,6 +160,7 @@ namespace DoP.GUI.HUD
 			skipTutorialButton.X -= 7f;
 			skipTutorialButton.Y -= 3f;
 			skipTutorialButton.AllowInput = false;
+			skipTutorialButton.Opacity = 0f;
 			skipTutorialButton.TouchPassthrough = true;
 
 			theFinger = new TheFinger(Game);

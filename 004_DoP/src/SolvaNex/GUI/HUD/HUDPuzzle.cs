@@ -113,7 +113,7 @@ namespace DoP.GUI.HUD
 					"GameExit",
 					new string[] 
 					{
-						"PlayTime", ((int)gameplay.Time*(100)).ToString(),
+						"PlayTime", ((int)(gameplay.Time*100)).ToString(),
 						"Puzzle", gameplay.CurrentPuzzleIndex.ToString()
 					}
 					);
@@ -124,7 +124,7 @@ namespace DoP.GUI.HUD
 					"GameExit",
 					new string[] 
 					{
-						"PlayTime", ((int)gameplay.Time*(100)).ToString(),
+						"PlayTime", ((int)(gameplay.Time*100)).ToString(),
 						"Score", gameplay.Score.ToString(),
 						"Lines", gameplay.Lines.ToString(),
 						"TetrominosMined", gameplay.TetrominosMined.ToString(),
@@ -454,7 +454,7 @@ namespace DoP.GUI.HUD
 							"GameExit",
 							new string[] 
 							{
-								"PlayTime", ((int)gameplay.Time*(100)).ToString(),
+								"PlayTime", ((int)(gameplay.Time*100)).ToString(),
 								"Puzzle", gameplay.CurrentPuzzleIndex.ToString()
 							}
 							);
@@ -465,7 +465,7 @@ namespace DoP.GUI.HUD
 							"GameExit",
 							new string[] 
 							{
-								"PlayTime", ((int)gameplay.Time*(100)).ToString(),
+								"PlayTime", ((int)(gameplay.Time*100)).ToString(),
 								"Score", gameplay.Score.ToString(),
 								"Lines", gameplay.Lines.ToString(),
 								"TetrominosMined", gameplay.TetrominosMined.ToString(),
