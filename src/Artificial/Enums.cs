@@ -21,7 +21,7 @@ namespace Artificial
 	/// <summary>
 	/// Count is the number of members, not a direction.
 	/// </summary>
-	public enum ScroolDirection
+	public enum ScrollDirection
 	{
 		Horizontal = 0,
 		Vertical,

@@ -101,10 +101,10 @@ namespace DoP.Tests
 				AMView child = View(game, 0, 0, 20, 10);
 				parent.Subviews.Add(child);
 
-				child.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+				child.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 				Assert.Equal(new Vector2(40, 20), new Vector2(child.X, child.Y));
 
-				child.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);
+				child.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
 				Assert.Equal(new Vector2(80, 40), new Vector2(child.X, child.Y));
 			});
 		}
@@ -118,7 +118,7 @@ namespace DoP.Tests
 				AMView child = new AMView(game);
 				parent.Subviews.Add(child);
 
-				child.SetWidthFromParentHeight();
+				child.SetWidthHeightFromParent();
 				Assert.Equal(new Vector2(100, 50), new Vector2(child.Width, child.Height));
 
 				child.SetWidthFromParent(0.5f);
@@ -310,7 +310,7 @@ namespace DoP.Tests
 			fixture.Invoke(game =>
 			{
 				AMView root = View(game, 0, 0, 400, 400);
-				AMSlideView slides = new AMSlideView(game, ScroolDirection.Vertical) { Width = 100, Height = 200, VerticalViewAlignment = VerticalAlign.Middle };
+				AMSlideView slides = new AMSlideView(game, ScrollDirection.Vertical) { Width = 100, Height = 200, VerticalViewAlignment = VerticalAlign.Middle };
 				slides.InputBounds = new RectangleF(0, 0, 100, 200);
 				AMView first = View(game, 0, 0, 100, 200), second = View(game, 0, 0, 100, 200);
 				slides.AddView(first);

@@ -11,7 +11,7 @@ namespace Artificial.Mirage
 	/// </summary>
 	public class AMScrollView : AMView
 	{
-		protected ScroolDirection direction;
+		protected ScrollDirection direction;
 		protected Vector2 previousPos;
 		protected Vector2 dragged;
 		protected int touchID;
@@ -35,7 +35,7 @@ namespace Artificial.Mirage
 		/// <summary>
 		/// The drag distance, in the parent's units, past which a touch counts as a swipe.
 		/// </summary>
-		public float TouchTreshold { get; set; }
+		public float TouchThreshold { get; set; }
 
 		/// <summary>
 		/// How far the content moves per unit the finger moves.
@@ -43,17 +43,17 @@ namespace Artificial.Mirage
 		public float SpeedSensitivity { get; set; }
 
 		/// <summary>
-		/// True once the current (or last) drag went past TouchTreshold, so a release that ends a
+		/// True once the current (or last) drag went past TouchThreshold, so a release that ends a
 		/// swipe can be told from a tap.
 		/// </summary>
-		public bool SwipeTresholdExceeded { get; protected set; }
+		public bool SwipeThresholdExceeded { get; protected set; }
 
-		public AMScrollView(Game theGame, ScroolDirection dir)
+		public AMScrollView(Game theGame, ScrollDirection dir)
 			: base(theGame)
 		{
 			direction = dir;
 			touchID = -1;
-			TouchTreshold = 0.3f;
+			TouchThreshold = 0.3f;
 			SpeedSensitivity = 1;
 			ConstantVelocity = Vector2.Zero;
 
@@ -78,7 +78,7 @@ namespace Artificial.Mirage
 			touchID = touch.Id;
 			previousPos = PositionInParent(touch.Position);
 			dragged = Vector2.Zero;
-			SwipeTresholdExceeded = false;
+			SwipeThresholdExceeded = false;
 		}
 
 		private void DragMove(object sender, List<TouchLocation> touches)
@@ -95,11 +95,11 @@ namespace Artificial.Mirage
 				Vector2 difference = pos - previousPos;
 				previousPos = pos;
 				dragged += difference;
-				if (dragged.Length() > TouchTreshold)
+				if (dragged.Length() > TouchThreshold)
 				{
-					SwipeTresholdExceeded = true;
+					SwipeThresholdExceeded = true;
 				}
-				if (direction == ScroolDirection.Horizontal)
+				if (direction == ScrollDirection.Horizontal)
 				{
 					X += difference.X * SpeedSensitivity;
 				}
@@ -129,9 +129,9 @@ namespace Artificial.Mirage
 			float end = 0;
 			foreach (AMView view in orderedSubviews)
 			{
-				end = MathHelper.Max(end, direction == ScroolDirection.Horizontal ? view.X - view.XOrigin + view.Width : view.Y - view.YOrigin + view.Height);
+				end = MathHelper.Max(end, direction == ScrollDirection.Horizontal ? view.X - view.XOrigin + view.Width : view.Y - view.YOrigin + view.Height);
 			}
-			return direction == ScroolDirection.Horizontal ? X + end <= Width : Y + end <= Height;
+			return direction == ScrollDirection.Horizontal ? X + end <= Width : Y + end <= Height;
 		}
 
 		public override void Update(GameTime gameTime)
@@ -141,7 +141,7 @@ namespace Artificial.Mirage
 			if (ConstantVelocity != Vector2.Zero)
 			{
 				float frames = (float)gameTime.ElapsedGameTime.TotalSeconds * 60f;
-				if (direction == ScroolDirection.Horizontal)
+				if (direction == ScrollDirection.Horizontal)
 				{
 					X += ConstantVelocity.X * frames;
 				}

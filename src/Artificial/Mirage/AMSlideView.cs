@@ -67,7 +67,7 @@ namespace Artificial.Mirage
 		}
 		protected List<AMView> slideViews;
 
-		protected ScroolDirection direction;
+		protected ScrollDirection direction;
 
 		protected Vector2 difference;
 		protected Vector2 offset;
@@ -79,9 +79,9 @@ namespace Artificial.Mirage
 
 		protected float defaultAnimationTime;
 
-		protected Boolean tresholdExceeded;
+		protected Boolean thresholdExceeded;
         
-        public Boolean SwipeTresholdExceeded { get; set; }
+        public Boolean SwipeThresholdExceeded { get; set; }
 
 		protected Boolean animating;
 
@@ -107,7 +107,7 @@ namespace Artificial.Mirage
 			set { this.skipLimit = value; }
 		}
 
-		public float StartTreshold { get; set; }
+		public float StartThreshold { get; set; }
 
 		public Boolean Disabled { get; set; }
 
@@ -117,17 +117,17 @@ namespace Artificial.Mirage
 		/// The four transition blocks start as identity (full scale, full opacity, unchanged
 		/// position), so pages simply slide until other blocks are assigned.
 		/// </summary>
-		public AMSlideView(Game theGame, ScroolDirection dir) : base(theGame)
+		public AMSlideView(Game theGame, ScrollDirection dir) : base(theGame)
 		{
 			this.currentView = 0;
 			this.skipLimit = 1;
-			this.StartTreshold = 0.30f;
+			this.StartThreshold = 0.30f;
 			this.defaultAnimationTime = 0.15f;
 			this.SpeedSensitivity = 0.50f;
 			this.slideViews = new List<AMView>();
 			this.direction = dir;
 			this.Disabled = false;
-			this.SwipeTresholdExceeded = false;
+			this.SwipeThresholdExceeded = false;
 			this.offset = new Vector2(0.0f, 0.0f);
 			this.startTimestamp = -1.0f;
 			this.difference = Vector2.Zero;
@@ -135,8 +135,8 @@ namespace Artificial.Mirage
 
 			this.TouchStart += new TouchLocationDelegate(SwipeStartWithSenderTouch);
 			this.TouchOver += new TouchListDelegate(SwipeMoveWithSenderTouches);
-			this.TouchEnd += new TouchLocationDelegate(SwipeEndWidth);
-			this.TouchOut += new TouchDelegate(SwipeEndWidth);
+			this.TouchEnd += new TouchLocationDelegate(SwipeEndWithSender);
+			this.TouchOut += new TouchDelegate(SwipeEndWithSender);
 
 			this.HorizontalViewAlignment = HorizontalAlign.Left;
 			this.VerticalViewAlignment = VerticalAlign.Top;
@@ -188,7 +188,7 @@ namespace Artificial.Mirage
 		{
 			int i = this.slideViews.Count<AMView>();
 
-			if (this.direction == ScroolDirection.Horizontal)
+			if (this.direction == ScrollDirection.Horizontal)
 			{
 				view.X += (i * this.Width);
 			}
@@ -199,7 +199,7 @@ namespace Artificial.Mirage
 
 			this.slideViews.Add(view);
 			this.Subviews.Add(view);
-			view.AlignHorizontalyVerticaly(HorizontalViewAlignment, VerticalViewAlignment);
+			view.AlignHorizontallyVertically(HorizontalViewAlignment, VerticalViewAlignment);
 		}
 		
 		/// <summary>
@@ -225,7 +225,7 @@ namespace Artificial.Mirage
 			// The timestamp is in seconds; it is only compared with the end time of the same swipe
 			// to get the swipe duration.
 			this.startTimestamp = Math.Abs(Environment.TickCount/1000d);
-			this.SwipeTresholdExceeded = false;
+			this.SwipeThresholdExceeded = false;
 
 			if (this.swipeStart != null)
 			{
@@ -244,14 +244,14 @@ namespace Artificial.Mirage
 
 			// This tests the offset left by earlier moves, before the current move is added, so
 			// the event fires one move late, and once a swipe.
-			if (this.SwipeTresholdExceeded == false && this.offset.Length() > this.StartTreshold)
+			if (this.SwipeThresholdExceeded == false && this.offset.Length() > this.StartThreshold)
 			{
 				if (this.swipeLimitExceeded != null)
 				{
 					this.swipeLimitExceeded(this);
 				}
 
-				this.SwipeTresholdExceeded = true;
+				this.SwipeThresholdExceeded = true;
 			}
 
 			// Only the touch that started the swipe moves the pages; other fingers are ignored.
@@ -273,12 +273,12 @@ namespace Artificial.Mirage
 			this.difference = Vector2.Zero;
 		}
 
-		private void SwipeEndWidth(Object sender, TouchLocation touch)
+		private void SwipeEndWithSender(Object sender, TouchLocation touch)
 		{
-			this.SwipeEndWidth(null);
+			this.SwipeEndWithSender(null);
 		}
 
-		private void SwipeEndWidth(Object sender)
+		private void SwipeEndWithSender(Object sender)
 		{
 			// Speed is the fraction of the page width covered per second, scaled by
 			// SpeedSensitivity and capped at SkipLimit.
@@ -286,7 +286,7 @@ namespace Artificial.Mirage
 			double endTimestamp = Math.Abs(Environment.TickCount/1000d);
 			float time = (float)(endTimestamp-this.startTimestamp);
 
-			if (this.direction == ScroolDirection.Horizontal)
+			if (this.direction == ScrollDirection.Horizontal)
 			{
 				speed = (float)Math.Abs(this.offset.X/(this.Width * time)) * this.SpeedSensitivity;
 			}
@@ -300,7 +300,7 @@ namespace Artificial.Mirage
 				speed = this.skipLimit;
 			}
 			
-			if (this.direction == ScroolDirection.Horizontal)
+			if (this.direction == ScrollDirection.Horizontal)
 			{
 				// Pages are counted by the dragged distance: dragging -1.6 widths rounds to a
 				// prediction of +2 pages.
@@ -329,7 +329,7 @@ namespace Artificial.Mirage
 			this.startTimestamp = -1f;
 			this.difference = Vector2.Zero;
 			this.touchID = -1;
-			this.tresholdExceeded = false;
+			this.thresholdExceeded = false;
 		}
 
 		public void AnimateToView(int viewNumber)
@@ -437,8 +437,8 @@ namespace Artificial.Mirage
 			// offset.X / Width, or offset.Y / Height in vertical mode.
 			this.viewProgress.UpdateWithElapsed(gameTime.ElapsedGameTime.TotalSeconds);
 			if(!this.animating)
-                this.viewProgress.Value = this.direction == ScroolDirection.Horizontal ? this.offset.X / this.Width : this.offset.Y / this.Height;
-			if (this.direction == ScroolDirection.Horizontal)
+                this.viewProgress.Value = this.direction == ScrollDirection.Horizontal ? this.offset.X / this.Width : this.offset.Y / this.Height;
+			if (this.direction == ScrollDirection.Horizontal)
 			{
                 float progress = this.viewProgress.Value;
 

@@ -184,7 +184,7 @@ namespace Artificial.Mirage
                                                     maxSliderHeight);
 
             //set handle alignment
-            handle.AlignVerticaly(VerticalAlign.Middle);
+            handle.AlignVertically(VerticalAlign.Middle);
 
             //register input on handle and background
             handle.TouchStart += StartMoving;

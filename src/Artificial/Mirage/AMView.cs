@@ -799,7 +799,7 @@ namespace Artificial.Mirage
 		/// <param name='percentageH'>
 		/// Percentage h.
 		/// </param>
-		public void SetWidthFromParentHeight(float percentageW = 1f, float percentageH = 1f)
+		public void SetWidthHeightFromParent(float percentageW = 1f, float percentageH = 1f)
         {
 			Height = parent.Height*percentageH;
 			Width = parent.Width*percentageW;
@@ -819,7 +819,7 @@ namespace Artificial.Mirage
 		/// Aligns Horizontal X position within parent.
 		/// </summary>
 		/// <param name="align">Align.</param>
-        public void AlignHorizontaly(HorizontalAlign align)
+        public void AlignHorizontally(HorizontalAlign align)
 		{
 
 			if(parent == null)
@@ -849,7 +849,7 @@ namespace Artificial.Mirage
 		/// Aligns Vertical position within parent.
 		/// </summary>
 		/// <param name="align">Align.</param>
-        public void AlignVerticaly(VerticalAlign align)
+        public void AlignVertically(VerticalAlign align)
 		{
 			if(parent == null)
 			{
@@ -883,10 +883,10 @@ namespace Artificial.Mirage
 		/// <param name='valign'>
 		/// Valign.
 		/// </param>
-        public void AlignHorizontalyVerticaly(HorizontalAlign halign, VerticalAlign valign)
+        public void AlignHorizontallyVertically(HorizontalAlign halign, VerticalAlign valign)
 		{
-			AlignHorizontaly(halign);
-			AlignVerticaly(valign);
+			AlignHorizontally(halign);
+			AlignVertically(valign);
 		}
 		
 		private void UpdateLocalTransform(AnimatableFloat sender)

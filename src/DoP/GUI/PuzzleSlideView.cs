@@ -25,7 +25,7 @@ namespace DoP.GUI
 		
 		protected bool willChangePiece;
 		
-		public PuzzleSlideView (Game theGame) : base (theGame, ScroolDirection.Horizontal)
+		public PuzzleSlideView (Game theGame) : base (theGame, ScrollDirection.Horizontal)
 		{
 			TransitionBlock opAnim = null;
 			TransitionBlock scaleAnim = null;

@@ -56,12 +56,12 @@ namespace DoP.States
 			// title.
 			backButton.DrawOrder = 100;
 
-			scrollView = new Artificial.Mirage.AMScrollView (Game, Artificial.ScroolDirection.Vertical);
+			scrollView = new Artificial.Mirage.AMScrollView (Game, Artificial.ScrollDirection.Vertical);
 			AddSubviewToScreen (scrollView);
-			scrollView.TouchTreshold = 1;
+			scrollView.TouchThreshold = 1;
 			scrollView.SpeedSensitivity = 2;
 			scrollView.Y = 20;
-			scrollView.SetWidthFromParentHeight(1, 1);
+			scrollView.SetWidthHeightFromParent(1, 1);
 			scrollView.SetInputBoundsFromDimensions ();
 			scrollView.AddView (menuTitle);	
 
@@ -235,7 +235,7 @@ namespace DoP.States
 
 						linkButton.TouchReleased += delegate(object sender) {	
 							// A release that ends a swipe must not open the link.
-							if(scrollView.SwipeTresholdExceeded){ 
+							if(scrollView.SwipeThresholdExceeded){ 
 								return;
 							}
 							DOATracker.SharedTracker.TrackEvent ("MusicArtistWebsiteButton", new string[]{"Website", link});
@@ -307,7 +307,7 @@ namespace DoP.States
 			base.LayoutViewsToScreen ();
 
 			if (scrollView != null) {
-				scrollView.SetWidthFromParentHeight (1, 1);
+				scrollView.SetWidthHeightFromParent (1, 1);
 			}
 		}
 

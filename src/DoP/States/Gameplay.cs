@@ -235,7 +235,7 @@ namespace DoP.States
 			// touches first.
 			inputView.DrawOrder = -1; // Bellow GUI
 			AddSubviewToScreen(inputView);
-			inputView.SetWidthFromParentHeight(1.0f, 1.0f);
+			inputView.SetWidthHeightFromParent(1.0f, 1.0f);
 			inputView.SetInputBoundsFromDimensions();
 			
 			// Inverts the screen transform once so projected screen points can be mapped into GUI

@@ -229,9 +229,9 @@ namespace DoP.States
 				splash.Y = -bottomBarSize;
 				splash.Height = talroDor.Screen.Height + bottomBarSize;
 				splash.SetWidthFromAspectRatio();
-				splash.AlignHorizontaly(HorizontalAlign.Center);
+				splash.AlignHorizontally(HorizontalAlign.Center);
 			} else if (currentSplash == 0) {
-				splash.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+				splash.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 				splash.Y -= bottomBarSize;
 			}
 		}

@@ -266,7 +266,7 @@ namespace DoP.States
 			RemoveSubviewFromScreen(playButton);
 			cubeRoot.Subviews.Add(playButton);
 			
-			playButton.AlignHorizontalyVerticaly(Artificial.HorizontalAlign.Center, Artificial.VerticalAlign.Middle);
+			playButton.AlignHorizontallyVertically(Artificial.HorizontalAlign.Center, Artificial.VerticalAlign.Middle);
 			
 			cubeRoot.Y = -6;
 			cubeRoot.YAnimation.DefaultTransition = TransitionCurve.EaseOutQuad;
@@ -478,12 +478,12 @@ namespace DoP.States
 			
 			if(title != null) {
 				title.SetHeightFromAspectRatio();
-				title.AlignHorizontaly(HorizontalAlign.Center);
+				title.AlignHorizontally(HorizontalAlign.Center);
 				title.Y = titlePosition - title.Height / 2;
 			}
 			
 			if(cubeRoot != null) {
-				cubeRoot.AlignHorizontaly(HorizontalAlign.Center);
+				cubeRoot.AlignHorizontally(HorizontalAlign.Center);
 				// The zero duration snaps the root into place, and it also overrides any running
 				// intro move. For that reason the layout should not be called while the intro is
 				// playing.
@@ -493,36 +493,36 @@ namespace DoP.States
 			
 			
 			if(playButton != null) {
-				playButton.AlignHorizontaly(HorizontalAlign.Center);
+				playButton.AlignHorizontally(HorizontalAlign.Center);
 				playButton.Y = cubeRootY;
 			}
 			
 			if(infoButton != null) {
-				infoButton.AlignHorizontalyVerticaly(HorizontalAlign.Left, VerticalAlign.Bottom);
+				infoButton.AlignHorizontallyVertically(HorizontalAlign.Left, VerticalAlign.Bottom);
 				infoButton.Y -= 3.6f;
 				infoButton.X += 3.6f;
 			}
 			
 			if(moreGamesButton != null) {
-				moreGamesButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Bottom);
+				moreGamesButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Bottom);
 				moreGamesButton.Y -= 2.8f;
 			}
 			
 			if(settingsButton != null) {
-				settingsButton.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);
+				settingsButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
 				settingsButton.X -= 3.6f;
 				settingsButton.Y -= 3.6f;
 			}
 			
 			if(googleGamesButton != null) {
-				googleGamesButton.AlignHorizontalyVerticaly(HorizontalAlign.Left, VerticalAlign.Bottom);
+				googleGamesButton.AlignHorizontallyVertically(HorizontalAlign.Left, VerticalAlign.Bottom);
 				googleGamesButton.X += 3.6f;
 				googleGamesButton.Y -= 3.4f;
 			}
 			
 			if (googleSigninButton != null)
 			{
-				googleSigninButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Bottom);
+				googleSigninButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Bottom);
 				googleSigninButton.Y -= 8.5f;
 			}
 		}

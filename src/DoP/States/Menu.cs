@@ -79,7 +79,7 @@ namespace DoP.States
 			backgroundImage = menuImages.ImageByName(name);
 			AddSubviewToScreen(backgroundImage);
 			backgroundImage.DrawOrder = -10;
-			backgroundImage.SetWidthFromParentHeight(1, 1);
+			backgroundImage.SetWidthHeightFromParent(1, 1);
 		}
 
 		/// <summary>

@@ -175,7 +175,7 @@ namespace DoP.States
 			playShine.SetOriginByPercentageWidthHeight (0.5f, 0.5f);
 			this.modeView = new AMView (this.talroDor);
 			base.AddSubviewToScreen (this.modeView);
-			this.modeView.SetWidthFromParentHeight (1f, 1f);
+			this.modeView.SetWidthHeightFromParent (1f, 1f);
 			this.modeView.SetOriginByPercentageOfWidthHeight (0.5f, 0.75f);
 			this.modeView.X = this.modeView.Width * 0.5f;
 			this.modeView.Y = this.modeView.Height * 0.75f;
@@ -186,7 +186,7 @@ namespace DoP.States
 			SoundEffects.ChangeToPlayButtonSoundFor (this.playButton);
 			this.playButton.Subviews.Add (playIcon);
 			this.modeView.Subviews.Add (this.playButton);
-			this.slideView = new AMSlideView (base.Game, ScroolDirection.Horizontal);
+			this.slideView = new AMSlideView (base.Game, ScrollDirection.Horizontal);
 			this.slideView.DrawOrder = 3;
 			// Card scale by distance from centre. At x = 0 it is 0.4 + 0.8 = 1.2, and at x = π it
 			// is -0.4 + 0.8 = 0.4.
@@ -269,7 +269,7 @@ namespace DoP.States
 					// shine keeps draw order 30 and later copies get 1.
 					shineTemplate.DrawOrder = 1;
 					modeImage.Subviews.Add (modeImgShine);
-					modeImgShine.SetWidthFromParentHeight (1f, 1f);
+					modeImgShine.SetWidthHeightFromParent (1f, 1f);
 					// Only the previously selected card starts highlighted. The swipe handlers
 					// then move the highlight to whichever card ends centred.
 					modeImgShine.Opacity = ((i != lastSelectedMode) ? 0f : 1f);
@@ -283,7 +283,7 @@ namespace DoP.States
 					};
 					modeImage.TouchReleased += delegate(object sender) {
 						// A release that ends a swipe must not count as a tap.
-						if (slideView.SwipeTresholdExceeded) {
+						if (slideView.SwipeThresholdExceeded) {
 							return;
 						}
 						// Tapping the centred card starts that mode and remembers it. Tapping a
@@ -309,7 +309,7 @@ namespace DoP.States
 					modeImage.SetInputBoundsFromDimensions ();
 					modeImage.AllowInput = true;
 					modeImage.TouchReleased += delegate(object sender) {
-						if (slideView.SwipeTresholdExceeded) {
+						if (slideView.SwipeThresholdExceeded) {
 							return;
 						}
 						// Locked cards can only be scrolled to, never started.
@@ -392,7 +392,7 @@ namespace DoP.States
 			};
 			this.bannerView = new AMView (this.talroDor);
 			base.AddSubviewToScreen (this.bannerView);
-			this.bannerView.SetWidthFromParentHeight (1f, 1f);
+			this.bannerView.SetWidthHeightFromParent (1f, 1f);
 			string bannerTitleText = "BUY FULL VERSION";
 			string bannerDescriptionText = "Unlock Full version and Remove Ads";
 			// Banner labels copy the mode labels so they share font, size and colour.
@@ -410,7 +410,7 @@ namespace DoP.States
 			this.buyFullVersion.BackgroundHeight = 4f;
 			this.buyFullVersion.BackgroundWidth = 15f;
 			this.bannerView.Subviews.Add (this.buyFullVersion);
-			this.buyFullVersion.AlignHorizontalyVerticaly (HorizontalAlign.Center, VerticalAlign.Bottom);
+			this.buyFullVersion.AlignHorizontallyVertically (HorizontalAlign.Center, VerticalAlign.Bottom);
 			this.buyFullVersion.X = this.bannerView.Width * 0.5f;
 			this.buyFullVersion.Y = this.bannerModeImages.Y + this.bannerModeImages.Height + 4f;
 			this.buyFullVersion.TouchReleased += delegate(object t) {
@@ -513,17 +513,17 @@ namespace DoP.States
 			this.modeDescription.X = centerX;
 			this.modeDescription.Y = this.modeTitle.Y + 2f;
 			if (this.leaderboardsButton != null) {
-				this.leaderboardsButton.AlignHorizontalyVerticaly (HorizontalAlign.Left, VerticalAlign.Bottom);
+				this.leaderboardsButton.AlignHorizontallyVertically (HorizontalAlign.Left, VerticalAlign.Bottom);
 				this.leaderboardsButton.X += 3f;
 				this.leaderboardsButton.Y -= 3.4f;
 			}
 			if (this.achivementsButton != null) {
-				this.achivementsButton.AlignHorizontalyVerticaly (HorizontalAlign.Right, VerticalAlign.Bottom);
+				this.achivementsButton.AlignHorizontallyVertically (HorizontalAlign.Right, VerticalAlign.Bottom);
 				this.achivementsButton.X -= 3f;
 				this.achivementsButton.Y -= 3.8f;
 			}
 			if (this.googleSigninButton != null) {
-				this.googleSigninButton.AlignHorizontalyVerticaly (HorizontalAlign.Center, VerticalAlign.Bottom);
+				this.googleSigninButton.AlignHorizontallyVertically (HorizontalAlign.Center, VerticalAlign.Bottom);
 				this.googleSigninButton.Y -= 4.2f;
 			}
 			this.bannerView.Width = this.talroDor.Screen.Width;
@@ -532,7 +532,7 @@ namespace DoP.States
 			this.bannerTitle.Y = this.modeTitle.Y;
 			this.bannerDescription.X = this.modeDescription.X;
 			this.bannerDescription.Y = this.modeDescription.Y;
-			this.bannerModeImages.AlignHorizontalyVerticaly (HorizontalAlign.Center, VerticalAlign.Middle);
+			this.bannerModeImages.AlignHorizontallyVertically (HorizontalAlign.Center, VerticalAlign.Middle);
 			// Wider aspect ratios, above 1.7, leave more vertical room, so the banner images sit 4
 			// units below the description instead of 1.2.
 			float imagesOffset = (GUIHelper.ScreenAspectRatio > 1.7f) ? 4f : 1.2f;
@@ -541,7 +541,7 @@ namespace DoP.States
 			this.buyFullVersion.Y = this.bannerModeImages.Y + this.bannerModeImages.Height + 2.4f;
 			if (this.shareButton != null) {
 				this.shareButton.X = this.modeView.Width * 0.5f;
-				this.shareButton.AlignVerticaly (VerticalAlign.Bottom);
+				this.shareButton.AlignVertically (VerticalAlign.Bottom);
 				this.shareButton.Y -= 2.2f;
 			}
 		}

@@ -38,7 +38,7 @@ namespace DoP.States
             AddSubviewToScreen(moreGamesImage);
             moreGamesImage.Width = 25;
             moreGamesImage.Height = DoP.Helpers.GUIHelper.IsDeviceSmall ? 13 : 12;
-            moreGamesImage.AlignHorizontaly(HorizontalAlign.Center);
+            moreGamesImage.AlignHorizontally(HorizontalAlign.Center);
             moreGamesImage.SetOriginByPercentageOfWidthHeight(0, 0.5f);
             moreGamesImage.Y = rowY;
         }

@@ -79,9 +79,9 @@ namespace DoP.States
             // 24 or 20 icons.
             int iconsPerCol = DoP.Helpers.GUIHelper.ScreenAspectRatio >= 1.774f ? IPHONE5ICONSPERCOL : IPADICONSPERCOL;
 
-            slideView = new AMSlideView(Game, ScroolDirection.Horizontal);
+            slideView = new AMSlideView(Game, ScrollDirection.Horizontal);
             AddSubviewToScreen(slideView);
-            slideView.SetWidthFromParentHeight(1, 1);
+            slideView.SetWidthHeightFromParent(1, 1);
             slideView.SetInputBoundsFromDimensions();
             slideView.DefaultAnimationTime = 0.4f;
 
@@ -161,7 +161,7 @@ namespace DoP.States
                     puzzleImageWrapper.Subviews.Add(shineButton);
                     iconLayout.AddView(puzzleImageWrapper);
 
-                    shineButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+                    shineButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
                     if (puzzleStatus > 0)
                     {
                         Color mainColor;
@@ -206,7 +206,7 @@ namespace DoP.States
                         shineButton.TouchReleased += (data) =>
                         {
                             // A release that ends a swipe must not start a puzzle.
-                            if (slideView.SwipeTresholdExceeded)
+                            if (slideView.SwipeThresholdExceeded)
                             {
                                 return;
                             }
@@ -228,10 +228,10 @@ namespace DoP.States
 
                 }
                 slideView.AddView(boundingView);
-                boundingView.SetWidthFromParentHeight(0.98f, 0.98f);
+                boundingView.SetWidthHeightFromParent(0.98f, 0.98f);
                 boundingView.SetOriginByPercentageOfWidthHeight(-0.01f, -0.01f);
                 boundingView.Subviews.Add(iconLayout);
-                iconLayout.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+                iconLayout.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 
                 iconLayout.Y += 0.5f;
                 
@@ -245,7 +245,7 @@ namespace DoP.States
                 AMBoundingView boundingView = new AMBoundingView(Game, new RectangleF(0, 0, talroDor.Screen.Width, talroDor.Screen.Height));
                 boundingView.AllowInput = false;
                 slideView.AddView(boundingView);
-                boundingView.SetWidthFromParentHeight(0.98f, 0.98f);
+                boundingView.SetWidthHeightFromParent(0.98f, 0.98f);
                 boundingView.SetOriginByPercentageOfWidthHeight(-0.01f, -0.01f);
 
                 float midY = boundingView.Height / 2;
@@ -262,39 +262,39 @@ namespace DoP.States
 
                 AMLabel wantMore = new AMLabel(Game, Fonts.DominicanWhiteCaps(), "Want more", Color.White, 3.0f, VerticalAlign.Middle, HorizontalAlign.Center);
                 boundingView.Subviews.Add(wantMore);
-                wantMore.AlignHorizontaly(HorizontalAlign.Center);
+                wantMore.AlignHorizontally(HorizontalAlign.Center);
                 wantMore.Y = midY - 6.0f;
 
                 AMLabel wantMore2 = AMLabel.LabelWithLabel(wantMore);
                 wantMore2.Text = "PUZZLES?";
                 wantMore2.FontSize = 3.2f;
                 boundingView.Subviews.Add(wantMore2);
-                wantMore2.AlignHorizontaly(HorizontalAlign.Center);
+                wantMore2.AlignHorizontally(HorizontalAlign.Center);
                 wantMore2.Y = wantMore.Y + 3.0f;
 
                 AMLabel wantMore3 = AMLabel.LabelWithLabel(wantMore);
                 wantMore3.Text = "Tell us about it";
                 wantMore3.FontSize = 2.0f;
                 boundingView.Subviews.Add(wantMore3);
-                wantMore3.AlignHorizontaly(HorizontalAlign.Center);
+                wantMore3.AlignHorizontally(HorizontalAlign.Center);
                 wantMore3.Y = midY + 2.5f;
 
                 float socialY = midY + 6.5f;
 
                 AMButton twitterButton = talroDor.SocialButton("twitter", "Hey, @examplestudio, I want more Dream of Pixels puzzles!");
                 boundingView.Subviews.Add(twitterButton);
-                twitterButton.AlignHorizontaly(HorizontalAlign.Center);
+                twitterButton.AlignHorizontally(HorizontalAlign.Center);
                 twitterButton.Y = socialY;
                 twitterButton.X = twitterButton.X - 4.2f;
 
                 AMButton faceBookButton = talroDor.SocialButton("facebook", "Hey, Example Studio, I want more Dream of Pixels puzzles! http://studio.example/TalroDor/");
                 boundingView.Subviews.Add(faceBookButton);
-                faceBookButton.AlignHorizontaly(HorizontalAlign.Center);
+                faceBookButton.AlignHorizontally(HorizontalAlign.Center);
                 faceBookButton.Y = socialY;
 
                 AMButton newsLetterButton = talroDor.SocialButton("newsletter", "Hey! I want to get notified when you add more puzzles!");
                 boundingView.Subviews.Add(newsLetterButton);
-                newsLetterButton.AlignHorizontaly(HorizontalAlign.Center);
+                newsLetterButton.AlignHorizontally(HorizontalAlign.Center);
                 newsLetterButton.Y = socialY;
                 newsLetterButton.X += 4.2f;
             }
@@ -378,11 +378,11 @@ namespace DoP.States
             // Null checks allow layout to run before Initialize has built these views.
             if (slideView != null)
             {
-                slideView.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+                slideView.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
             }
             if (progressView != null)
             {
-                progressView.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Bottom);
+                progressView.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Bottom);
                 progressView.Y -= 2.6f;
             }
         }

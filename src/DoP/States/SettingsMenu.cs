@@ -263,7 +263,7 @@ namespace DoP.States
 
             if (removeAds != null) {
                 removeAds.X = xCenter;
-                removeAds.AlignVerticaly(VerticalAlign.Bottom);
+                removeAds.AlignVertically(VerticalAlign.Bottom);
                 removeAds.Y -= 2f;
             }
 

@@ -97,7 +97,7 @@ namespace DoP.Tutorials
 				// A draw order of 999 keeps the fade above the other views so stage changes are
 				// hidden behind it.
 				fade.DrawOrder = 999;
-				fade.SetWidthFromParentHeight(1, 1);
+				fade.SetWidthHeightFromParent(1, 1);
 			}
 		}
 		

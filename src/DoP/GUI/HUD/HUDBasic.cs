@@ -104,7 +104,7 @@ namespace DoP.GUI.HUD
 			// The fade is grown by 0.03 on every side (0.06 in total per axis) so rounding or
 			// scaling cannot leave an unfaded strip at the screen edges. LayoutViewsToScreen
 			// repeats these exact steps and must be kept in sync.
-			fade.SetWidthFromParentHeight(1.0f, 1.0f);
+			fade.SetWidthHeightFromParent(1.0f, 1.0f);
 			fade.X -= 0.03f;
 			fade.Y -= 0.03f;
 			fade.Width += 0.06f;
@@ -414,7 +414,7 @@ namespace DoP.GUI.HUD
 			blocker.Data = "blocker";
 			rootView.Subviews.Add(blocker);
 			blocker.DrawOrder = 10000;
-			blocker.SetWidthFromParentHeight(1.0f, 1.0f);
+			blocker.SetWidthHeightFromParent(1.0f, 1.0f);
 			blocker.SetInputBoundsFromDimensions();
 			// The blocker starts out letting touches through, and only transitions switch it on.
 			SetBlockerStatus(false);
@@ -438,11 +438,11 @@ namespace DoP.GUI.HUD
 			backgroundImage.Width = 21f;
 			backgroundImage.Height = 29f;
 			backgroundImage.Y = languageOffset - 12f;
-			backgroundImage.AlignHorizontaly(HorizontalAlign.Center);
+			backgroundImage.AlignHorizontally(HorizontalAlign.Center);
 
 			DOPShineButton continueBtn = ButtonForName("Continue");
 			placeholder.AddViewForKey(continueBtn, "continueButton");
-			continueBtn.AlignHorizontaly(HorizontalAlign.Center);
+			continueBtn.AlignHorizontally(HorizontalAlign.Center);
 			continueBtn.Y = languageOffset + 12.2f;
 
 			AMView theRootView = rootView;
@@ -483,14 +483,14 @@ namespace DoP.GUI.HUD
 			AMLabel congratulationsLabel = LabelWithTitle("Congratulations");
 			congratulationsLabel.FontSize = 3.5f;
 			rewardToShow.AddViewForKey(congratulationsLabel, "congratsLabel");
-			congratulationsLabel.AlignHorizontaly(HorizontalAlign.Center);
+			congratulationsLabel.AlignHorizontally(HorizontalAlign.Center);
 			congratulationsLabel.Y = languageOffset - 7f;
 
 			AMLabel unlockedLabel = LabelWithTitle("you unlocked");
 			unlockedLabel.Color = Color.Black;
 			unlockedLabel.FontSize = 2.5f;
 			rewardToShow.AddViewForKey(unlockedLabel, "unlockedLabel");
-			unlockedLabel.AlignHorizontaly(HorizontalAlign.Center);
+			unlockedLabel.AlignHorizontally(HorizontalAlign.Center);
 			unlockedLabel.Y = languageOffset - 4.5f;
 
 			AMImage modeImage = atlas.ImageFromSprite(imageName);
@@ -504,7 +504,7 @@ namespace DoP.GUI.HUD
 
 			DOPShineButton modeButton = new DOPShineButton(base.Game, modeImage, blankShine, buttonShineTime);
 			rewardToShow.AddViewForKey(modeButton, "modeButton");
-			modeButton.AlignHorizontaly(HorizontalAlign.Center);
+			modeButton.AlignHorizontally(HorizontalAlign.Center);
 			modeButton.Y = languageOffset + 2.5f;
 			modeButton.Opacity = 0.0f;
 
@@ -557,7 +557,7 @@ namespace DoP.GUI.HUD
 			modeTitleButton.TouchReleased += goToModeBlock;
 
 			rewardToShow.AddViewForKey(modeTitleButton, "modeTitleButton");
-			modeTitleButton.AlignHorizontaly(HorizontalAlign.Center);
+			modeTitleButton.AlignHorizontally(HorizontalAlign.Center);
 			modeTitleButton.Y = languageOffset + 8f;
 			DOPShineButton modeBtn = modeButton;
 			rewardToShow.WillShow += delegate(Object data)
@@ -595,26 +595,26 @@ namespace DoP.GUI.HUD
 			contButton.Y += socialSlots;
 			AMLabel bestScoreLabel = GetTitle("Best score");
 			bestScorePopup.AddViewForKey(bestScoreLabel, "title");
-			bestScoreLabel.AlignHorizontaly(HorizontalAlign.Center);
+			bestScoreLabel.AlignHorizontally(HorizontalAlign.Center);
 			bestScoreLabel.Y = languageOffset - 12.0f;
 
 			AMLabel bestScoreScore = LabelWithTitle(score);
 			bestScoreScore.FontSize = 5f;
 			bestScorePopup.AddViewForKey(bestScoreScore, "scoreLabel");
-			bestScoreScore.AlignHorizontaly(HorizontalAlign.Center);
+			bestScoreScore.AlignHorizontally(HorizontalAlign.Center);
 			bestScoreScore.Y = languageOffset - 3.0f;
 
 			AMLabel bestedLabel = LabelWithTitle("You've bested yourself!");
 			bestedLabel.Color = Color.Black;
 			bestedLabel.FontSize = 2.2f;
 			bestScorePopup.AddViewForKey(bestedLabel, "bestedLabel");
-			bestedLabel.AlignHorizontaly(HorizontalAlign.Center);
+			bestedLabel.AlignHorizontally(HorizontalAlign.Center);
 			bestedLabel.Y = languageOffset - 0.5f;
 
 			AMLabel shareLabel = LabelWithTitle("Share your score on:");
 			shareLabel.FontSize = 2.3f;
 			bestScorePopup.AddViewForKey(shareLabel, "shareLabel");
-			shareLabel.AlignHorizontaly(HorizontalAlign.Center);
+			shareLabel.AlignHorizontally(HorizontalAlign.Center);
 			shareLabel.Y = languageOffset + 4.0f;
 			
 			// social sharing texts 
@@ -638,7 +638,7 @@ namespace DoP.GUI.HUD
 
 			});
 			bestScorePopup.AddViewForKey(facebookBtn, "facebookButton");
-			facebookBtn.AlignHorizontaly(HorizontalAlign.Center);
+			facebookBtn.AlignHorizontally(HorizontalAlign.Center);
 			facebookBtn.Y = languageOffset + buttonsY;
 			facebookBtn.X -= buttonSizeHalf;
 
@@ -657,7 +657,7 @@ namespace DoP.GUI.HUD
 
 			});
 			bestScorePopup.AddViewForKey(twitterBtn, "twitterButton");
-			twitterBtn.AlignHorizontaly(HorizontalAlign.Center);
+			twitterBtn.AlignHorizontally(HorizontalAlign.Center);
 			twitterBtn.Y = languageOffset + buttonsY;
 			// Facebook and Twitter are offset 5.5 to each side of centre, and Google+ stays
 			// centred on the same row.
@@ -677,7 +677,7 @@ namespace DoP.GUI.HUD
 
 			});
 			bestScorePopup.AddViewForKey(gplusBtn, "GPlusButton");
-			gplusBtn.AlignHorizontaly(HorizontalAlign.Center);
+			gplusBtn.AlignHorizontally(HorizontalAlign.Center);
 			gplusBtn.Y = languageOffset + buttonsY;
             return bestScorePopup;
 		}
@@ -700,7 +700,7 @@ namespace DoP.GUI.HUD
 			bigLabel.FontSize = 4f;
 			bigLabel.Color = Color.White;
 			upgradePopup.AddViewForKey(bigLabel, "bigLabel");
-			bigLabel.AlignHorizontaly(HorizontalAlign.Center);
+			bigLabel.AlignHorizontally(HorizontalAlign.Center);
 			bigLabel.Y = languageOffset - 5f;
 
 			AMLabel mediumLabel = LabelWithTitle("FULL VERSION");
@@ -708,7 +708,7 @@ namespace DoP.GUI.HUD
 			mediumLabel.FontSize = 2.5f;
 			mediumLabel.Color = Color.White;
 			upgradePopup.AddViewForKey(mediumLabel, "mediumLabel");
-			mediumLabel.AlignHorizontaly(HorizontalAlign.Center);
+			mediumLabel.AlignHorizontally(HorizontalAlign.Center);
 			mediumLabel.Y = languageOffset - 2.6f;
 
 			AMLabel smallLabel = LabelWithTitle("and  remove  ads");
@@ -716,20 +716,20 @@ namespace DoP.GUI.HUD
 			smallLabel.Color = Color.White;
 			smallLabel.FontSize = 2.5f;
 			upgradePopup.AddViewForKey(smallLabel, "smallLabel");
-			smallLabel.AlignHorizontaly(HorizontalAlign.Center);
+			smallLabel.AlignHorizontally(HorizontalAlign.Center);
 			smallLabel.Y = languageOffset - 1.2f;
 
 			AMImage fullVersionImage = ImageLoader.ImageByName("full_version_modes");
 			upgradePopup.AddViewForKey(fullVersionImage, "modeImages");
 			fullVersionImage.Width = 16.5f;
 			fullVersionImage.SetHeightFromAspectRatio();
-			fullVersionImage.AlignHorizontaly(HorizontalAlign.Center);
+			fullVersionImage.AlignHorizontally(HorizontalAlign.Center);
 			fullVersionImage.DrawOrder = 2;
 			fullVersionImage.Y = languageOffset + 1f;
 
 			DOPShineButton upgradeButton = ButtonForName("Upgrade now");
 			upgradePopup.AddViewForKey(upgradeButton,"upgradeButton");
-			upgradeButton.AlignHorizontaly(HorizontalAlign.Center);
+			upgradeButton.AlignHorizontally(HorizontalAlign.Center);
 			upgradeButton.Y = languageOffset + 11f;
 
 			// The shared Continue button is relabelled here but keeps its handler, so "No thanks"
@@ -754,7 +754,7 @@ namespace DoP.GUI.HUD
 			Progress = processingContainer;
 			AMView processingView = new AMView(base.Game);
 			processingContainer.AddViewForKey(processingView, "processing");
-			processingView.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+			processingView.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 			AMImage bcgImage = ImageLoader.ImageByName("menu_end_bcg");
 			bcgImage.Width = 14f;
 			bcgImage.Height = 11f;
@@ -957,12 +957,12 @@ namespace DoP.GUI.HUD
 		{
 			if (blocker != null)
 			{
-				blocker.SetWidthFromParentHeight(1.0f, 1.0f);
+				blocker.SetWidthHeightFromParent(1.0f, 1.0f);
 				blocker.SetInputBoundsFromDimensions();
 			}
 			if (fade != null)
 			{
-				fade.SetWidthFromParentHeight(1.0f, 1.0f);
+				fade.SetWidthHeightFromParent(1.0f, 1.0f);
 				fade.X -= 0.03f;
 				fade.Y -= 0.03f;
 				fade.Width += 0.06f;

@@ -332,7 +332,7 @@ namespace DoP.GUI.HUD
 			
 			AMImage pauseBackground = ImageLoader.ImageByName("interface_bcg_starless");
 			pauseContainer.AddViewForKey(pauseBackground, "pauseBackground");
-			pauseBackground.SetWidthFromParentHeight();
+			pauseBackground.SetWidthHeightFromParent();
 			pauseBackground.DrawOrder = -1;
 
 			float defaultOpacity = 0.15f;
@@ -373,7 +373,7 @@ namespace DoP.GUI.HUD
 			
 			AMLabel pause = new AMLabel(Game, talroDor.SpriteBatch, Fonts.DominicanCapsGlowBlack(), "Pause", Color.White, 4, VerticalAlign.Middle, HorizontalAlign.Center);
 			pauseContainer.AddViewForKey(pause, "pauseTitle");
-			pause.AlignHorizontaly(HorizontalAlign.Center);
+			pause.AlignHorizontally(HorizontalAlign.Center);
 			pause.Y = pauseContainerHalfHeight - 3 * verticalDelta;
 			
 			float backgroundWidth = 13;
@@ -570,19 +570,19 @@ namespace DoP.GUI.HUD
 			background.SetHeightFromAspectRatio();
 			background.Y = currentY - 13;
 			
-			background.AlignHorizontaly(HorizontalAlign.Center);
+			background.AlignHorizontally(HorizontalAlign.Center);
 			background.DrawOrder = -1;
 			
 			// Title
 			AMLabel title = GetTitle("Dream Over");
 			gameOverContainer.AddViewForKey(title, "title");
-			title.AlignHorizontaly(HorizontalAlign.Center);
+			title.AlignHorizontally(HorizontalAlign.Center);
 			title.Y = currentY - 17;
 
 			// The score
 			finalScore = new AMLabel(Game, talroDor.SpriteBatch, Fonts.Dominican(), "", Color.White, 5.5f, VerticalAlign.Middle, HorizontalAlign.Center);
 			gameOverContainer.AddViewForKey(finalScore, "finalScore");
-			finalScore.AlignHorizontaly(HorizontalAlign.Center);
+			finalScore.AlignHorizontally(HorizontalAlign.Center);
 			finalScore.Y = currentY - 5.5f;
 			// Final labels start fully transparent; ShowGameOver blasts them into view.
 			finalScore.OpacityAnimation.ResetValueTo(0, null);
@@ -600,7 +600,7 @@ namespace DoP.GUI.HUD
 			// The Ranking. 
 			finalText = new AMLabel(Game, talroDor.SpriteBatch, Fonts.Dominican(), "", Color.Black, 2, VerticalAlign.Middle, HorizontalAlign.Center);
 			gameOverContainer.AddViewForKey(finalText, "finalText");
-			finalText.AlignHorizontaly(HorizontalAlign.Center);
+			finalText.AlignHorizontally(HorizontalAlign.Center);
 			finalText.Y = finalScore.Y - 3;
 			
 			AMLabel fScore = finalScore;
@@ -647,7 +647,7 @@ namespace DoP.GUI.HUD
 			// Restart button
 			DOPShineButton restartButton = ButtonForName("Restart");
 			gameOverContainer.AddViewForKey(restartButton, "restartButton");
-			restartButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+			restartButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 			restartButton.Y = currentOptionY;
 
 			currentOptionY += verticalDelta;
@@ -656,7 +656,7 @@ namespace DoP.GUI.HUD
 			// Menu Button 
 			DOPShineButton menuButton = ButtonForName("Menu");
 			gameOverContainer.AddViewForKey(menuButton, "menuButton");
-			menuButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+			menuButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 			menuButton.Y = currentOptionY;
 			
 			currentOptionY += verticalDelta;
@@ -664,7 +664,7 @@ namespace DoP.GUI.HUD
 			
 			DOPShineButton shareButton = ButtonForName("Share");
 			gameOverContainer.AddViewForKey(shareButton, "shareButton");
-			shareButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+			shareButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 			shareButton.Y = currentOptionY;
 	
 			currentOptionY += verticalDelta;
@@ -696,7 +696,7 @@ namespace DoP.GUI.HUD
 			DOPShineButton btnLeaderboards = new DOPShineButton(Game, iconLeaderboards, iconLeaderboards_t, buttonShineTime);
 			iconLeaderboards_t.BlendState = BlendState.Additive;
 			container.AddViewForKey(btnLeaderboards, "leaderboardsButton");
-			btnLeaderboards.AlignHorizontalyVerticaly(HorizontalAlign.Left, VerticalAlign.Bottom);
+			btnLeaderboards.AlignHorizontallyVertically(HorizontalAlign.Left, VerticalAlign.Bottom);
 			btnLeaderboards.TouchReleased += delegate(object sender) 
 			{
 				DOPGameState currentState = talroDor.StateForGameState(gameplay);
@@ -708,7 +708,7 @@ namespace DoP.GUI.HUD
 			DOPShineButton btnAchievements = new DOPShineButton(Game, iconAchievements, iconAchievements_t, buttonShineTime);
 			iconAchievements_t.BlendState = BlendState.Additive;
 			container.AddViewForKey(btnAchievements, "achivementsButton");
-			btnAchievements.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);
+			btnAchievements.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
 			btnAchievements.TouchReleased += delegate(object sender) 
 			{
 				DOATracker.SharedTracker.TrackEvent("AchievementsButton");				
@@ -1044,7 +1044,7 @@ namespace DoP.GUI.HUD
 			pauseMenu.SetOriginByPercentageOfWidthHeight(0.5f, 0.5f);
 			pauseMenu.SetInputBoundsFromDimensions();
 			AMImage pauseBackground = (AMImage)pauseMenu.ViewForKey("pauseBackground");
-			pauseBackground.SetWidthFromParentHeight();
+			pauseBackground.SetWidthHeightFromParent();
 			
 			AMImage starImage = (AMImage)pauseMenu.ViewForKey("starsImage");
 			starImage.SetHeightFromParent();
@@ -1059,7 +1059,7 @@ namespace DoP.GUI.HUD
 		float pauseContainerHalfHeight = pauseContainerHeight * 0.5f;
 		
 		AMLabel pause = (AMLabel)pauseMenu.ViewForKey("pauseTitle");
-		pause.AlignHorizontaly(HorizontalAlign.Center);
+		pause.AlignHorizontally(HorizontalAlign.Center);
 		pause.Y = pauseContainerHalfHeight - 3 *verticalDelta;
 		
 		DOPShineButton resumeButton = (DOPShineButton)pauseMenu.ViewForKey("resumeButton");
@@ -1116,18 +1116,18 @@ namespace DoP.GUI.HUD
 		
 		AMImage backgrounad = (AMImage)gameOver.ViewForKey("gameOverBackground");
 		backgrounad.Y = currentY - 13;
-		backgrounad.AlignHorizontaly(HorizontalAlign.Center);
+		backgrounad.AlignHorizontally(HorizontalAlign.Center);
 			
 		AMLabel gameOverTitle = (AMLabel)gameOver.ViewForKey("title");
 		if (gameOverTitle != null)
 		{
-			gameOverTitle.AlignHorizontaly(HorizontalAlign.Center);
+			gameOverTitle.AlignHorizontally(HorizontalAlign.Center);
 			gameOverTitle.Y = currentY - 17;
 		}
 			
 		if (finalScore != null)
 		{
-			finalScore.AlignHorizontaly(HorizontalAlign.Center);
+			finalScore.AlignHorizontally(HorizontalAlign.Center);
 			finalScore.Y = currentY - 5.5f;
 		}
 		
@@ -1139,7 +1139,7 @@ namespace DoP.GUI.HUD
 		
 		if (finalText != null)
 		{
-			finalText.AlignHorizontaly(HorizontalAlign.Center);
+			finalText.AlignHorizontally(HorizontalAlign.Center);
 			finalText.Y = finalScore.Y - 3;
 		}
 		
@@ -1153,7 +1153,7 @@ namespace DoP.GUI.HUD
 		DOPShineButton restartButton = (DOPShineButton)gameOver.ViewForKey("restartButton");
 		if (restartButton != null)
 		{
-			restartButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+			restartButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 			restartButton.Y = currentOptionY;
 	
 			currentOptionY += verticalDelta;
@@ -1163,7 +1163,7 @@ namespace DoP.GUI.HUD
 		DOPShineButton menuButton = (DOPShineButton)gameOver.ViewForKey("menuButton");
 		if (menuButton != null)
 		{
-			menuButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+			menuButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 			menuButton.Y = currentOptionY;
 	
 			currentOptionY += verticalDelta;
@@ -1173,7 +1173,7 @@ namespace DoP.GUI.HUD
 		DOPShineButton shareButton = (DOPShineButton)gameOver.ViewForKey("shareButton");
 		if (shareButton != null)
 		{
-			shareButton.AlignHorizontaly(HorizontalAlign.Center);
+			shareButton.AlignHorizontally(HorizontalAlign.Center);
 			shareButton.Y = currentOptionY;
 			
 			currentOptionY += verticalDelta;
@@ -1186,7 +1186,7 @@ namespace DoP.GUI.HUD
 		// NEXT TETROMINO;
 		if (nextTetrominoBottom != null)
 		{
-			nextTetrominoBottom.AlignHorizontalyVerticaly(HorizontalAlign.Left, VerticalAlign.Bottom);			
+			nextTetrominoBottom.AlignHorizontallyVertically(HorizontalAlign.Left, VerticalAlign.Bottom);			
 			// The offsets are added after alignment resets the position, so each call gives the
 			// same result instead of drifting.
 			nextTetrominoBottom.X += 0.4f;
@@ -1202,7 +1202,7 @@ namespace DoP.GUI.HUD
 			DOPShineButton leaderboardsButton = (DOPShineButton)GamecenterHud.ViewForKey("leaderboardsButton");
 			if (leaderboardsButton != null)
 			{
-				leaderboardsButton.AlignHorizontalyVerticaly(HorizontalAlign.Left, VerticalAlign.Bottom);			
+				leaderboardsButton.AlignHorizontallyVertically(HorizontalAlign.Left, VerticalAlign.Bottom);			
 				leaderboardsButton.X += 3;
 				leaderboardsButton.Y -= 3;		
 			}
@@ -1210,7 +1210,7 @@ namespace DoP.GUI.HUD
 			DOPShineButton achivementsButton = (DOPShineButton)GamecenterHud.ViewForKey("achivementsButton");
 			if (achivementsButton != null)
 			{
-				achivementsButton.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);			
+				achivementsButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);			
 				achivementsButton.X -= 3;
 				achivementsButton.Y -= 3.7f;		
 			}			

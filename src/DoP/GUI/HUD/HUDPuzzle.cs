@@ -315,7 +315,7 @@ namespace DoP.GUI.HUD
 			background.Width = 19;
 			background.SetHeightFromAspectRatio();
 			background.Y = middleY-12;
-			background.AlignHorizontaly(HorizontalAlign.Center);
+			background.AlignHorizontally(HorizontalAlign.Center);
 			// Opacity is reset to 0 before the fade-in. DisplayWinGame(false) runs only after the
 			// fade-out completes, so the screen stays drawn while it fades.
 			gameWinContainer.VisibilityHandler = (bool visibility) => {
@@ -341,20 +341,20 @@ namespace DoP.GUI.HUD
 			containerHeight = 13;
 			AMLabel title = GetTitle("Puzzle complete");
 			gameWinContainer.AddViewForKey(title, "title");
-			title.AlignHorizontaly(HorizontalAlign.Center);
+			title.AlignHorizontally(HorizontalAlign.Center);
 			title.Y = middleY - 17;
 			
 			AMLabel puzzleLabel = LabelWithTitle("Puzzle "+(gameplay.CurrentPuzzleIndex+1));
 			puzzleLabel.FontSize = 4f;
 			gameWinContainer.AddViewForKey(puzzleLabel, "currentPuzzle");
-			puzzleLabel.AlignHorizontaly(HorizontalAlign.Center);
+			puzzleLabel.AlignHorizontally(HorizontalAlign.Center);
 			puzzleLabel.Y = middleY - 7f;
 			
 			AMLabel puzzleNameLabel = LabelWithTitle(""+PuzzleHelper.NameForPuzzleIndex(gameplay.CurrentPuzzleIndex));
 			puzzleNameLabel.Color = Color.Black;
 			puzzleNameLabel.FontSize = 2.5f;
 			gameWinContainer.AddViewForKey(puzzleNameLabel, "currentPuzzleName");
-			puzzleNameLabel.AlignHorizontaly(HorizontalAlign.Center);
+			puzzleNameLabel.AlignHorizontally(HorizontalAlign.Center);
 			puzzleNameLabel.Y = puzzleLabel.Y+2.5f;
 
 			float topButton = puzzleNameLabel.Y + 3.5f;
@@ -368,7 +368,7 @@ namespace DoP.GUI.HUD
 			{
 				DOPShineButton toNextButton = ButtonForName("Next");
 				gameWinContainer.AddViewForKey(toNextButton, "nextButton");
-				toNextButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+				toNextButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 				toNextButton.Y = topButton;
 				topButton += buttonPaddingY;
 				
@@ -378,7 +378,7 @@ namespace DoP.GUI.HUD
 			
 			DOPShineButton toRestartButton = ButtonForName("Restart");
 			gameWinContainer.AddViewForKey(toRestartButton, "restartButton");
-			toRestartButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+			toRestartButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 			toRestartButton.Y = topButton;
 			topButton += buttonPaddingY;
 			
@@ -387,7 +387,7 @@ namespace DoP.GUI.HUD
 			
 			DOPShineButton menuButton = ButtonForName("Menu");
 			gameWinContainer.AddViewForKey(menuButton, "menuButton");
-			menuButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+			menuButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 			menuButton.Y = topButton;
 			topButton += buttonPaddingY;
 			
@@ -395,7 +395,7 @@ namespace DoP.GUI.HUD
 
             DOPShineButton shareButton = ButtonForName("Share");
             gameWinContainer.AddViewForKey(shareButton, "shareButton");
-            shareButton.AlignHorizontaly(HorizontalAlign.Center);
+            shareButton.AlignHorizontally(HorizontalAlign.Center);
             shareButton.Y = topButton;
             topButton += buttonPaddingY;
 
@@ -554,54 +554,54 @@ namespace DoP.GUI.HUD
 			background.Height = 29;
 			background.SetWidthFromAspectRatio();
 			background.Y = middleY-12;
-			background.AlignHorizontaly(HorizontalAlign.Center);
+			background.AlignHorizontally(HorizontalAlign.Center);
 			
 			AMLabel title = GetTitle("End of galaxy");
 			rewardContainer.AddViewForKey(title, "title");
-			title.AlignHorizontaly(HorizontalAlign.Center);
+			title.AlignHorizontally(HorizontalAlign.Center);
 			title.Y = middleY - (background.Height/2+2);
 			
 			AMLabel wantMoreLabel = LabelWithTitle("Want more");
 			wantMoreLabel.Font = Other.Fonts.DominicanWhiteCaps();
 			wantMoreLabel.FontSize = 3;
 			rewardContainer.AddViewForKey(wantMoreLabel, "wantMore");
-			wantMoreLabel.AlignHorizontaly(HorizontalAlign.Center);
+			wantMoreLabel.AlignHorizontally(HorizontalAlign.Center);
 			wantMoreLabel.Y = middleY - 5;
 			
 			AMLabel puzzleLabel = AMLabel.LabelWithLabel(wantMoreLabel);
 			puzzleLabel.Text = "PUZZLES?";
 			puzzleLabel.FontSize = 3.2f;
 			rewardContainer.AddViewForKey(puzzleLabel, "puzzles");
-			puzzleLabel.AlignHorizontaly(HorizontalAlign.Center);
+			puzzleLabel.AlignHorizontally(HorizontalAlign.Center);
 			puzzleLabel.Y = middleY - 2;
 			
 			AMLabel sugestionLabel = AMLabel.LabelWithLabel(wantMoreLabel);
 			sugestionLabel.Text = "Tell us about it";
 			sugestionLabel.FontSize = 2;
 			rewardContainer.AddViewForKey(sugestionLabel, "tellus");
-			sugestionLabel.AlignHorizontaly(HorizontalAlign.Center);
+			sugestionLabel.AlignHorizontally(HorizontalAlign.Center);
 			sugestionLabel.Y = middleY + 3.5f;
 			
 			DOPShineButton twitterButton = talroDor.SocialButton("twitter", "Hey, @lannoto, I want more Dream of Pixels puzzles!");
 			rewardContainer.AddViewForKey(twitterButton, "twitterButton");
-			twitterButton.AlignHorizontaly(HorizontalAlign.Center);
+			twitterButton.AlignHorizontally(HorizontalAlign.Center);
 			twitterButton.Y = middleY + 8;
 			twitterButton.X -= 4.2f;
 			
 			DOPShineButton facebookButton = talroDor.SocialButton("facebook", "Hey, lannoto, I want more Dream of Pixels puzzles! http://lannoto.example/TalroDor/");
 			rewardContainer.AddViewForKey(facebookButton, "facebookButton");
-			facebookButton.AlignHorizontaly(HorizontalAlign.Center);
+			facebookButton.AlignHorizontally(HorizontalAlign.Center);
 			facebookButton.Y = middleY + 8;
 			
 			DOPShineButton facebookButtonb = talroDor.SocialButton("newsletter", "Hey! I want to get notified when you add more puzzles!");
 			rewardContainer.AddViewForKey(facebookButtonb, "mailButton");
-			facebookButtonb.AlignHorizontaly(HorizontalAlign.Center);
+			facebookButtonb.AlignHorizontally(HorizontalAlign.Center);
 			facebookButtonb.Y = middleY + 8;
 			facebookButtonb.X += 4.2f;
 			
 			DOPShineButton facebookButtonc = ButtonForName("Continue");
 			rewardContainer.AddViewForKey(facebookButtonc, "continueButton");
-			facebookButtonc.AlignHorizontaly(HorizontalAlign.Center);
+			facebookButtonc.AlignHorizontally(HorizontalAlign.Center);
 			facebookButtonc.Y = middleY + 13;
 
 			rewardContainer.VisibilityHandler = (bool visibility) => {
@@ -768,24 +768,24 @@ namespace DoP.GUI.HUD
 				var middleY = rootView.Height/2;
 				var background = (AMImage)gameWinContainer.ViewForKey("gameOverBackground");
 				background.Y = middleY-12;
-				background.AlignHorizontaly(HorizontalAlign.Center);
+				background.AlignHorizontally(HorizontalAlign.Center);
 				
 				// The same height rule as in AddGameWin applies here, but it counts only the
 				// buttons that actually exist.
 				containerHeight = 13;
 				var title = (AMLabel)gameWinContainer.ViewForKey("title");
-				title.AlignHorizontaly(HorizontalAlign.Center);
+				title.AlignHorizontally(HorizontalAlign.Center);
 				title.Y = middleY - 17;
 				
 				var puzzleLabel = (AMLabel)gameWinContainer.ViewForKey("currentPuzzle");
 				puzzleLabel.FontSize = 4f;
-				puzzleLabel.AlignHorizontaly(HorizontalAlign.Center);
+				puzzleLabel.AlignHorizontally(HorizontalAlign.Center);
 				puzzleLabel.Y = middleY - 7f;
 				
 				var puzzleNameLabel = (AMLabel)gameWinContainer.ViewForKey("currentPuzzleName");
 				puzzleNameLabel.Color = Color.Black;
 				puzzleNameLabel.FontSize = 2.5f;
-				puzzleNameLabel.AlignHorizontaly(HorizontalAlign.Center);
+				puzzleNameLabel.AlignHorizontally(HorizontalAlign.Center);
 				puzzleNameLabel.Y = puzzleLabel.Y+2.5f;
 
 				float topButton = puzzleNameLabel.Y + 3.5f;
@@ -794,7 +794,7 @@ namespace DoP.GUI.HUD
 				var toNextButton = (DOPShineButton)gameWinContainer.ViewForKey("nextButton");
 				if (toNextButton != null) 
 				{
-					toNextButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+					toNextButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 					toNextButton.Y = topButton;
 					topButton += buttonPaddingY;
 					
@@ -804,7 +804,7 @@ namespace DoP.GUI.HUD
 				var toRestartButton = (DOPShineButton)gameWinContainer.ViewForKey("restartButton");
 				if (toRestartButton != null) 
 				{
-					toRestartButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+					toRestartButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 					toRestartButton.Y = topButton;
 					topButton += buttonPaddingY;
 					
@@ -814,7 +814,7 @@ namespace DoP.GUI.HUD
 				var menuButton = (DOPShineButton)gameWinContainer.ViewForKey("menuButton");
 				if (menuButton != null) 
 				{
-					menuButton.AlignHorizontalyVerticaly(HorizontalAlign.Center, VerticalAlign.Middle);
+					menuButton.AlignHorizontallyVertically(HorizontalAlign.Center, VerticalAlign.Middle);
 					menuButton.Y = topButton;
 					topButton += buttonPaddingY;
 					
@@ -824,7 +824,7 @@ namespace DoP.GUI.HUD
 	            var shareButton = (DOPShineButton)gameWinContainer.ViewForKey("shareButton");
 				if (shareButton != null) 
 				{
-	                shareButton.AlignHorizontaly(HorizontalAlign.Center);
+	                shareButton.AlignHorizontally(HorizontalAlign.Center);
 	                shareButton.Y = topButton;
 	                topButton += buttonPaddingY;
 
@@ -836,7 +836,7 @@ namespace DoP.GUI.HUD
 				var leaderboardsButton = (DOPShineButton)gameWinContainer.ViewForKey("leaderboardsButton");
 				if (leaderboardsButton != null) 
 				{
-					leaderboardsButton.AlignHorizontalyVerticaly(HorizontalAlign.Left, VerticalAlign.Bottom);
+					leaderboardsButton.AlignHorizontallyVertically(HorizontalAlign.Left, VerticalAlign.Bottom);
 					leaderboardsButton.X += 3;
 					leaderboardsButton.Y -= 2.5f;
 				}
@@ -844,7 +844,7 @@ namespace DoP.GUI.HUD
 				var achivementsButton = (DOPShineButton)gameWinContainer.ViewForKey("achivementsButton");
 				if (achivementsButton != null) 
 				{
-					achivementsButton.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);
+					achivementsButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
 					achivementsButton.X -= 3;
 					achivementsButton.Y -= 3.7f;
 				}

@@ -158,13 +158,13 @@ namespace DoP.GUI.HUD
 
 			finalTime = new AMLabel(Game, Fonts.Dominican(), "", Color.White, 5f, VerticalAlign.Middle, HorizontalAlign.Center);
 			GameOver.AddViewForKey(finalTime, "finalTime");
-			finalTime.AlignHorizontaly(HorizontalAlign.Center);
+			finalTime.AlignHorizontally(HorizontalAlign.Center);
 			finalTime.Y = halfWayBetweenTitleAndMenu - 6f;
 
 			gameOverText = new AMLabel(Game, Fonts.Dominican(), "You remain trapped\n  in your Dream!", Color.Black, 2.5f, VerticalAlign.Middle, HorizontalAlign.Center);
 			GameOver.AddViewForKey(gameOverText, "nightmareFailedText");
 			gameOverText.Y = halfWayBetweenTitleAndMenu - 6.5f;
-			gameOverText.AlignHorizontaly(HorizontalAlign.Center);
+			gameOverText.AlignHorizontally(HorizontalAlign.Center);
 
 			AMImage back = (AMImage)GameOver.ViewForKey("gameOverBackground");
 			DOPShineButton restartBtn = (DOPShineButton)GameOver.ViewForKey("restartButton");
@@ -213,13 +213,13 @@ namespace DoP.GUI.HUD
 				float menuButtonsStartY = 15f;
 				float y = halfWayBetweenTitleAndMenu - 1f;
 				if (finalTime != null) {
-					finalTime.AlignHorizontaly(HorizontalAlign.Center);
+					finalTime.AlignHorizontally(HorizontalAlign.Center);
 					finalTime.Y = halfWayBetweenTitleAndMenu - 6f;
 				}
 
 				if (gameOverText != null) {
 					gameOverText.Y = halfWayBetweenTitleAndMenu - 6.5f;
-					gameOverText.AlignHorizontaly(HorizontalAlign.Center);
+					gameOverText.AlignHorizontally(HorizontalAlign.Center);
 				}
 				AMImage back = (AMImage)GameOver.ViewForKey("gameOverBackground");
 				DOPShineButton restartBtn = (DOPShineButton)GameOver.ViewForKey("restartButton");

@@ -141,13 +141,13 @@ namespace DoP.GUI.HUD
 			title = new AMLabel(Game, Fonts.Dominican(), "", Color.White, 2.5f, VerticalAlign.Middle, HorizontalAlign.Center);
 			Hud.AddViewForKey(title, "title");
 		
-			title.AlignHorizontaly(HorizontalAlign.Center);
+			title.AlignHorizontally(HorizontalAlign.Center);
 			title.X += 1f;
 			title.Y = 2.3f;
 
 			skipDemoButton = ButtonForNameBackgroundTexture(HUDButtonSkipDemo, false);
 			Hud.AddViewForKey(skipDemoButton, "skipDemoButton");
-			skipDemoButton.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);
+			skipDemoButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
 			skipDemoButton.X -= 6f;
 			skipDemoButton.Y -= 3f;
 			skipDemoButton.AllowInput = false;
@@ -156,7 +156,7 @@ namespace DoP.GUI.HUD
 
 			skipTutorialButton = ButtonForNameBackgroundTexture(HUDButtonSkipTutorial, false);
 			Hud.AddViewForKey(skipTutorialButton, "skipTutorialButton");
-			skipTutorialButton.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);
+			skipTutorialButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
 			skipTutorialButton.X -= 7f;
 			skipTutorialButton.Y -= 3f;
 			skipTutorialButton.AllowInput = false;
@@ -192,7 +192,7 @@ namespace DoP.GUI.HUD
 				float b = halfScreen - 2.5f;
 				AMLabel title = GetTitle("Tutorial complete");
 				popup.AddViewForKey(title, "title");
-				title.AlignHorizontaly(HorizontalAlign.Center);
+				title.AlignHorizontally(HorizontalAlign.Center);
 				title.Y = b - 14f;
 				unlockedLabel.Text = "you are ready to play";
 			}
@@ -306,7 +306,7 @@ namespace DoP.GUI.HUD
 				theFinger.Gameplay = gameplay;
 				theFinger.Player = player;
 				Hud.AddViewForKey(theFinger, "theFinger");
-				theFinger.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);
+				theFinger.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
 				theFinger.X -= 1f;
 				theFinger.Y -= 1f;
 				theFinger.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, 2d, delay, TransitionCurve.EaseInSine);
@@ -395,12 +395,12 @@ namespace DoP.GUI.HUD
 		{
 			base.LayoutViewsToScreen ();
 			if (skipDemoButton != null) {
-				skipDemoButton.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);
+				skipDemoButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
 				skipDemoButton.X -= 6f;
 				skipDemoButton.Y -= 3f;
 			}
 			if (skipTutorialButton != null) {
-				skipTutorialButton.AlignHorizontalyVerticaly(HorizontalAlign.Right, VerticalAlign.Bottom);
+				skipTutorialButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
 				skipTutorialButton.X -= 7f;
 				skipTutorialButton.Y -= 3f;
 			}
