@@ -15,7 +15,7 @@ namespace LannoTo.Collections
         private Dictionary<TKey, TValue> data;
 
         private Stream stream;
-        private BsonWriter writter;
+        private BsonWriter writer;
         JsonSerializer jsonSerializer = new JsonSerializer();
         protected bool async;
 
@@ -40,13 +40,13 @@ namespace LannoTo.Collections
 
                     stream.Seek(0, SeekOrigin.Begin);
                     stream.SetLength(0);
-                    jsonSerializer.Serialize(writter, data);
-                    writter.Flush();
+                    jsonSerializer.Serialize(writer, data);
+                    writer.Flush();
                 }
             };
             var userStore = IsolatedStorageFile.GetUserStoreForApplication();
             stream = userStore.OpenFile(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite, FileShare.ReadWrite);
-            writter = new BsonWriter(stream);
+            writer = new BsonWriter(stream);
             BsonReader binaryReader = new BsonReader(stream);
 
             data = jsonSerializer.Deserialize<Dictionary<TKey,TValue>>(binaryReader);
@@ -143,8 +143,8 @@ namespace LannoTo.Collections
             lock(this){
                 stream.Seek(0, SeekOrigin.Begin);
                 stream.SetLength(0);
-                jsonSerializer.Serialize(writter, data);
-                writter.Flush();
+                jsonSerializer.Serialize(writer, data);
+                writer.Flush();
             }
         }
     }
