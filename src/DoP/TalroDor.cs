@@ -44,9 +44,9 @@ namespace DoP {
 		public PrimitiveBatch PrimitiveBatch { get { return primitiveBatch; } }
 		public Transition Transition { get { return transition; } }
 		public Artificial.Mirage.AMView Screen { get { return screen; } }
-		public PerformanceContentManger RetainedContent { get { return retainedContent; } }
-		public PerformanceContentManger MenuContent { get { return menuContent; } }
-		public PerformanceContentManger GameContent { get { return gameContent; } }
+		public PerformanceContentManager RetainedContent { get { return retainedContent; } }
+		public PerformanceContentManager MenuContent { get { return menuContent; } }
+		public PerformanceContentManager GameContent { get { return gameContent; } }
 		public AdHelper AdmobHelper { get { return admob; } }
 		#endregion
 		
@@ -59,9 +59,9 @@ namespace DoP {
 		protected GraphicsDeviceManager graphics;
 		protected Artificial.Mirage.AMView screen;
 						
-		protected PerformanceContentManger menuContent;
-		protected PerformanceContentManger gameContent;
-		protected PerformanceContentManger retainedContent;
+		protected PerformanceContentManager menuContent;
+		protected PerformanceContentManager gameContent;
+		protected PerformanceContentManager retainedContent;
 				
 		protected Transition transition;
 		protected string saveFile;
@@ -168,7 +168,7 @@ namespace DoP {
 			Artificial.Control.TouchPanelHelper.SetView (screen);
 			
 			//Declare content
-			gameContent = new PerformanceContentManger (Services);
+			gameContent = new PerformanceContentManager (Services);
 			gameContent.RootDirectory = Content.RootDirectory;
 			// All three content managers are one instance, so unloading retainedContent also
 			// unloads menu and game content.

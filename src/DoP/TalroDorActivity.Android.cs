@@ -104,7 +104,7 @@ using LannoTo.Services;
 				{
 					if (gameplay.Playfield != null)
 					{
-						gameplay.Playfield.LogToCrashlitics();
+						gameplay.Playfield.LogToCrashlytics();
 					}
 				}
 			}

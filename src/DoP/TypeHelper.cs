@@ -7,7 +7,7 @@ namespace DoP
 {
     public static class TypeHelper
     {
-        public static string LeaderboarIdForGameState(DOPGameState state)
+        public static string LeaderboardIdForGameState(DOPGameState state)
         {
             switch (state)
             {

@@ -52,16 +52,16 @@ namespace DoP.GUI
 			}
 		}
 		
-		protected event DeathGUIDelegate whiteScreenDisapeared;
-		public event DeathGUIDelegate WhiteScreenDisapeared
+		protected event DeathGUIDelegate whiteScreenDisappeared;
+		public event DeathGUIDelegate WhiteScreenDisappeared
 		{
 			add
 			{
-				whiteScreenDisapeared += value;
+				whiteScreenDisappeared += value;
 			}
 			remove
 			{
-				whiteScreenDisapeared -= value;
+				whiteScreenDisappeared -= value;
 			}
 		}
 		
@@ -122,8 +122,8 @@ namespace DoP.GUI
 		{
 			mode = DeathMode.Alive;
 			
-			if(whiteScreenDisapeared != null)
-				whiteScreenDisapeared(this);
+			if(whiteScreenDisappeared != null)
+				whiteScreenDisappeared(this);
 			
 			IsVisible = false;
 		}
@@ -149,8 +149,8 @@ namespace DoP.GUI
 			    {
 					tempDeath.IsVisible = false;
 					
-					if(whiteScreenDisapeared != null)
-						whiteScreenDisapeared(this);
+					if(whiteScreenDisappeared != null)
+						whiteScreenDisappeared(this);
 				});
 			
 			

@@ -136,7 +136,7 @@ namespace DoP.GUI
 			AnimateToViewInTime(selectedTetromino, defaultSlideTime);
 		}
 		
-		public void SetCurretnPiece(int piece)
+		public void SetCurrentPiece(int piece)
 		{
 			selectedTetromino = piece;
 			

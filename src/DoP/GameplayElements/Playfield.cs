@@ -174,7 +174,7 @@ namespace DoP.GameplayElements
 			UpdateRowOffsets();
 		}
 
-		public void LogToCrashlitics()
+		public void LogToCrashlytics()
 		{
 			Com.Crashlytics.Android.Crashlytics.SetString("playfield", grid.ToString());
 		}

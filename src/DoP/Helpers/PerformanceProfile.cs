@@ -32,7 +32,7 @@ namespace DoP.Helpers
 		public static bool RenderCubicles;
 		public static bool RenderSkyAnimations;
 		public static bool RenderDetailedStars;
-		public static bool AnimateDetailedHeatMaze;
+		public static bool AnimateDetailedHeatHaze;
 		/// <summary>
 		/// Cloud layers drawn over the sky, 0 to 2.
 		/// </summary>
@@ -83,7 +83,7 @@ namespace DoP.Helpers
 			RenderCubicles = medium;
 			RenderSkyAnimations = medium;
 			RenderDetailedStars = high;
-			AnimateDetailedHeatMaze = high;
+			AnimateDetailedHeatHaze = high;
 			SkyLayers = high ? 2 : medium ? 1 : 0;
 		}
 

@@ -16,13 +16,13 @@ namespace DoP.Other
 		/// <summary>
 		/// Also sets instance, so the singleton exists from construction on.
 		/// </summary>
-		private Fonts(Game theGame, PerformanceContentManger performanceContentManager)
+		private Fonts(Game theGame, PerformanceContentManager performanceContentManager)
 		{
 			instance = this;
 			if (performanceContentManager != null) {
 				contentManager = performanceContentManager;
 			} else {
-				this.contentManager = new PerformanceContentManger (theGame.Services);
+				this.contentManager = new PerformanceContentManager (theGame.Services);
 				this.contentManager.RootDirectory = theGame.Content.RootDirectory;
 			}
 

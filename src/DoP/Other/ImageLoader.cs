@@ -22,7 +22,7 @@ namespace DoP.Other
 			textures = new Dictionary<string, Texture2D>();
 
 			if (theContentManager == null) {
-				this.contentManager = new PerformanceContentManger (game.Services);
+				this.contentManager = new PerformanceContentManager (game.Services);
 				this.contentManager.RootDirectory = game.Content.RootDirectory;
 			} else {
 				this.contentManager = theContentManager;

@@ -172,7 +172,7 @@ namespace DoP.Render
 			{
 				// Grid resolution for the heat haze; its vertex and index buffers exist only when
 				// the theme has HeatHaze, and the draw path checks the same flag.
-				widthCells = Helpers.PerformanceProfile.AnimateDetailedHeatMaze?128:64;
+				widthCells = Helpers.PerformanceProfile.AnimateDetailedHeatHaze?128:64;
 				heightCells = 12;
 				heatScale = 0.5f;
 				widthPoints = widthCells + 1;

@@ -2140,7 +2140,7 @@ namespace DoP.States
 		}
 		#endregion
 		#region Snapshot
-		public virtual object Screenshoot()
+		public virtual object Screenshot()
 		{
 			
 			try {

@@ -31,7 +31,7 @@ namespace DoP.States
 
 		#region properties
 		#region protected properties
-		private PerformanceContentManger splashContentManager;  
+		private PerformanceContentManager splashContentManager;  
 
 		protected AMImage splash;
 		#endregion
@@ -59,7 +59,7 @@ namespace DoP.States
 			transitionToNextStateHasStarted = false;
 
 			// A separate manager holds the splash textures so they can be dropped with the loader.
-			splashContentManager = new PerformanceContentManger(Game.Services);
+			splashContentManager = new PerformanceContentManager(Game.Services);
 			splashContentManager.RootDirectory = Game.Content.RootDirectory; 
 
 			// A negative order makes the loader update ahead of components at the default order of
@@ -151,7 +151,7 @@ namespace DoP.States
 			bool appDidRunBenchmark = DOPProgressTracker.SharedTracker.GeneralScoreForKey ("applicationdidrunbenchmark") == 0;
 
 			if (appDidRunBenchmark) {
-				talroDor.Transition.TransitionImediately (new BenchmarkMenu (Game, DOPGameState.MainMenu));
+				talroDor.Transition.TransitionImmediately (new BenchmarkMenu (Game, DOPGameState.MainMenu));
 			} else { 
 				TalroDor.ShowInterstitial ("bootup");
 				GameState gameState = talroDor.GameStateFromSaveData ();

@@ -374,7 +374,7 @@ namespace DoP.States
 					gameState.ToString()
 				});
 				// Opens the leaderboard that belongs to the centred mode.
-				GamerServices.Instance.ShowLeaderboards (TypeHelper.LeaderboarIdForGameState (gameState));
+				GamerServices.Instance.ShowLeaderboards (TypeHelper.LeaderboardIdForGameState (gameState));
 			};
 			achievementsShine.BlendState = BlendState.Additive;
 			this.achivementsButton = new DOPShineButton (base.Game, achievementsImage, achievementsShine, Menu.buttonShineTime);

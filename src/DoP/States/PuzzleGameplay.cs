@@ -558,11 +558,11 @@ namespace DoP.States
                     );
         }
 
-        public override object Screenshoot()
+        public override object Screenshot()
         {
             ShowFullPuzzle();
 
-            object image = base.Screenshoot();
+            object image = base.Screenshot();
 
             // Removes the restored pieces again after the capture, so the grid matches play; the
             // hidden pieces are not re-added.

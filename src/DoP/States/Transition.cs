@@ -79,7 +79,7 @@ namespace DoP.States
 		/// <summary>
 		/// Swaps to the state at once, without a fade.
 		/// </summary>
-		public void TransitionImediately(GameState state)
+		public void TransitionImmediately(GameState state)
 		{
 			SwapTo(state);
 		}

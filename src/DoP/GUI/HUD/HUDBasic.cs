@@ -121,7 +121,7 @@ namespace DoP.GUI.HUD
 			deathGUI.WhiteScreenAppeared += delegate(Object sender) {
 				hud.SetBlockerStatus(true);
 			};
-			deathGUI.WhiteScreenDisapeared += delegate(Object Event) {
+			deathGUI.WhiteScreenDisappeared += delegate(Object Event) {
 				hud.SetBlockerStatus(false);
 			};
 
@@ -649,7 +649,7 @@ namespace DoP.GUI.HUD
 				DOATracker.SharedTracker.TrackEvent("TwitterButton", new String[] { "Action", "PostScore" });
 				// A screenshot is only attached on hq-performance devices; otherwise null is
 				// passed and only text is shared.
-				Bitmap bitmap = (PerformanceProfile.CurrentPerformance >= PerformanceProfile.hq) ? (Bitmap) this.gameplay.Screenshoot() : null ;
+				Bitmap bitmap = (PerformanceProfile.CurrentPerformance >= PerformanceProfile.hq) ? (Bitmap) this.gameplay.Screenshot() : null ;
 				// share
 				var shared = SocialUtils.ShareOnTwitter(TalroDorActivity.CurrentActivity,  bestScoreTextTwitter , bitmap);
 				if (!shared)
@@ -669,7 +669,7 @@ namespace DoP.GUI.HUD
 			var gplusBtn = talroDor.SocialButton("G+", buttonSpacing, shareGp => {
 				// send Analytics
 				DOATracker.SharedTracker.TrackEvent("G+Button", new String[] { "Action", "PostScore" });
-				Bitmap bitmap = (PerformanceProfile.CurrentPerformance >= PerformanceProfile.hq) ? (Bitmap) this.gameplay.Screenshoot() : null ;
+				Bitmap bitmap = (PerformanceProfile.CurrentPerformance >= PerformanceProfile.hq) ? (Bitmap) this.gameplay.Screenshot() : null ;
 				// share
 				var shared = SocialUtils.ShareOnGPlus(TalroDorActivity.CurrentActivity,  bestScoreTextTwitter , bitmap);
 				if (!shared)

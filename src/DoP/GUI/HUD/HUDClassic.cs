@@ -702,7 +702,7 @@ namespace DoP.GUI.HUD
 				DOPGameState currentState = talroDor.StateForGameState(gameplay);
 				
 				DOATracker.SharedTracker.TrackEvent("LeaderboardsButton", new string[]{"Leaderboard", currentState.ToString()});
-				LannoTo.Services.GamerServices.Instance.ShowLeaderboards(TypeHelper.LeaderboarIdForGameState(currentState));				
+				LannoTo.Services.GamerServices.Instance.ShowLeaderboards(TypeHelper.LeaderboardIdForGameState(currentState));				
 			};
 			
 			DOPShineButton btnAchievements = new DOPShineButton(Game, iconAchievements, iconAchievements_t, buttonShineTime);
@@ -780,7 +780,7 @@ namespace DoP.GUI.HUD
 				{
 					DOATracker.SharedTracker.TrackEvent("ShareButton");
 					// For performance levels lower than normal, no image should be taken.
-					Android.Graphics.Bitmap screenShot = (PerformanceProfile.CurrentPerformance >= Performance.Medium) ? (Android.Graphics.Bitmap)gameplay.Screenshoot()  : null;
+					Android.Graphics.Bitmap screenShot = (PerformanceProfile.CurrentPerformance >= Performance.Medium) ? (Android.Graphics.Bitmap)gameplay.Screenshot()  : null;
 					SocialUtils.Share(TalroDorActivity.CurrentActivity.ApplicationContext, "Dream of Pixels is beautiful! Check it out! http://studio.example/TalroDor/", screenShot);
 				};
 			}

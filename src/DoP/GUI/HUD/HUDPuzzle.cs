@@ -277,7 +277,7 @@ namespace DoP.GUI.HUD
 				}
 				else 
 				{
-					puzzleSlideView.SetCurretnPiece(currentPiece);
+					puzzleSlideView.SetCurrentPiece(currentPiece);
 				}
 			};
 			

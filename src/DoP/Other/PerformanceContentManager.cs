@@ -4,12 +4,12 @@ using DoP.Helpers;
 
 namespace DoP.Other
 {
-	public class PerformanceContentManger : ContentManager
+	public class PerformanceContentManager : ContentManager
 	{
-		public PerformanceContentManger(IServiceProvider serviceProvider) : base(serviceProvider)
+		public PerformanceContentManager(IServiceProvider serviceProvider) : base(serviceProvider)
 		{
 		}
-		public PerformanceContentManger(IServiceProvider serviceProvider, string rootDirectory) : base(serviceProvider, rootDirectory)
+		public PerformanceContentManager(IServiceProvider serviceProvider, string rootDirectory) : base(serviceProvider, rootDirectory)
 		{
 		}
 
