@@ -233,7 +233,7 @@ namespace DoP.Render
 		{
 			if (playfieldRenderer == null)
 				return;
-			save.Palette = playfieldRenderer.CurrentPallete;
+			save.Palette = playfieldRenderer.CurrentPalette;
 			save.CloudColorIndex = playfieldRenderer.CurrentCloudColor;
 		}
 

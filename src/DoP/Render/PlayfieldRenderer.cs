@@ -20,7 +20,7 @@ namespace DoP.Render
     {
         Fluid fluid;
         float testZ;
-        int currentPallete;
+        int currentPalette;
         List<Cloud> clouds;
         int currentCloudColor;
         bool startCloudsOnBottom;
@@ -35,13 +35,13 @@ namespace DoP.Render
         static Color goldColor;
         protected Pool<Cloud> cloudPool;
 
-        List<Color[][]> palletes;
+        List<Color[][]> palettes;
 
-        public static Color SamplePallete(Color[][] pallete, int x) {
+        public static Color SamplePalette(Color[][] palette, int x) {
             // Picks a random column from the row chosen by x. The row count wraps, so any
             // non-negative x is valid. Rows are assumed to be as long as row 0.
-            int y = Random.IntLessThan(pallete[0].Length);
-            return pallete[x  % pallete.Length][y];
+            int y = Random.IntLessThan(palette[0].Length);
+            return palette[x  % palette.Length][y];
         }
         static PlayfieldRenderer() {
             playFieldRendererInitialized = false;
@@ -71,7 +71,7 @@ namespace DoP.Render
         }
 
         /// <summary>
-        ///  Remember what color was last sampled off the pallete, so options can be restored later
+        ///  Remember what color was last sampled off the palette, so options can be restored later
         /// </summary>
         public int CurrentCloudColor {
             get {
@@ -80,35 +80,35 @@ namespace DoP.Render
         }
 
         /// <summary>
-        ///  Remember what pallete was currently being used
+        ///  Remember what palette was currently being used
         /// </summary>
-        public int CurrentPallete {
+        public int CurrentPalette {
             get {
-                return currentPallete;
+                return currentPalette;
             }
         }
 
         public override void Initialize() {
             TalroDor game = (TalroDor)Game;
-            palletes = new List<Color[][]>();
+            palettes = new List<Color[][]>();
             if (PerformanceProfile.AllowFluidSimulation) {
                 foreach (string st in renderer.Theme.PaletteNames) {
-                    Color[][] pallete = null;
-                    pallete = AndroidHelper.ReadPNG("Content/" + st + ".png");
-                    palletes.Add(pallete);
+                    Color[][] palette = null;
+                    palette = AndroidHelper.ReadPNG("Content/" + st + ".png");
+                    palettes.Add(palette);
                 }
             } else {
-                List<Color> colors = renderer.Theme.LowPalletteColors;
+                List<Color> colors = renderer.Theme.LowPaletteColors;
                 foreach (Color color in colors) {
-                    Color[][] pallete = new Color[][] { new Color[] { color, color }, new Color[] { color, color } };
-                    palletes.Add(pallete);
+                    Color[][] palette = new Color[][] { new Color[] { color, color }, new Color[] { color, color } };
+                    palettes.Add(palette);
                 }
             }
 
 
             // Picks a random palette. At least one palette must exist, or the palette lookup in
             // Repaint fails.
-            currentPallete = Random.IntLessThan(palletes.Count);
+            currentPalette = Random.IntLessThan(palettes.Count);
             gameplay.Playfield.Grid.RowFloated += RowFloatedOnGridEventArgs;
             gameplay.GoldTetrominoChanged += GoldenTetrominoChanged;
             gameplay.Playfield.CollisionEvent += PlayfieldCollisionFromEventArgs;
@@ -184,7 +184,7 @@ namespace DoP.Render
             clouds.Clear();
             splashes.Clear();
             splashesPower.Clear();
-            currentPallete = Random.IntLessThan(palletes.Count);
+            currentPalette = Random.IntLessThan(palettes.Count);
             Repaint();
             // The colour map, if set, is painted over the freshly filled colour field before it is
             // sent on. On low profiles the model is then rebuilt.
@@ -195,13 +195,13 @@ namespace DoP.Render
         
         public void RestoreFromSaveWithPaletteColorIndex(int palette, int cloudColorIndex) {
             // Does nothing until Initialize has created the fluid and palettes.
-            if (fluid == null || palletes == null) { return; }
+            if (fluid == null || palettes == null) { return; }
             fluid.VelocityField = gameplay.Playfield.VelocityField;
             fluid.PressureField = gameplay.Playfield.PressureField;
             fluid.ColorField = gameplay.Playfield.ColorField;
             // Wraps the saved palette index in case the number of palettes has shrunk since the
             // save. Clouds then spawn out of sight instead of at the bottom.
-            currentPallete = palette % palletes.Count;
+            currentPalette = palette % palettes.Count;
             currentCloudColor = cloudColorIndex;
             startCloudsOnBottom = false;
             initializeWithGrid(gameplay.Playfield.Grid,
@@ -223,11 +223,11 @@ namespace DoP.Render
 
             // Fills the whole colour field with one palette colour. On the full profile, existing
             // clouds also get three new colours each.
-            Color[][] pallete = palletes[currentPallete];
+            Color[][] palette = palettes[currentPalette];
             if (PerformanceProfile.AllowFluidSimulation) {
 
                 Field<Vector3> colorField = gameplay.Playfield.ColorField;
-                Vector3 vectorColor = SamplePallete(pallete, currentCloudColor).ToVector3();
+                Vector3 vectorColor = SamplePalette(palette, currentCloudColor).ToVector3();
                 for (int r = 0; r < colorField.Height; r++) {
                     for (int c = 0; c < colorField.Width; c++) {
                         colorField.Values[r][c] = vectorColor;
@@ -236,15 +236,15 @@ namespace DoP.Render
                 for (int i = 0; i < clouds.Count; i++) {
                     Cloud current = clouds[i];
                     Color[] colors = new Color[3];
-                    colors[0] = SamplePallete(pallete, currentCloudColor);
-                    colors[1] = SamplePallete(pallete, currentCloudColor + 1);
-                    colors[2] = SamplePallete(pallete, currentCloudColor + 2);
+                    colors[0] = SamplePalette(palette, currentCloudColor);
+                    colors[1] = SamplePalette(palette, currentCloudColor + 1);
+                    colors[2] = SamplePalette(palette, currentCloudColor + 2);
                     currentCloudColor += 3;
                     current.UpdateColors(colors);
                 }
             } else {
                 Field<Vector3> colorField = gameplay.Playfield.ColorField;
-                Vector3 vectorColor = SamplePallete(pallete, currentCloudColor).ToVector3();
+                Vector3 vectorColor = SamplePalette(palette, currentCloudColor).ToVector3();
                 for (int r = 0; r < colorField.Height; r++) {
                     for (int c = 0; c < colorField.Width; c++) {
                         colorField.Values[r][c] = vectorColor;
@@ -272,16 +272,16 @@ namespace DoP.Render
         }
 
         /// <summary>
-        /// Adds a new cloud at the given position and velocity, colored from the current pallete
+        /// Adds a new cloud at the given position and velocity, colored from the current palette
         /// </summary>
         private void AddNextCloudToVelocity(Vector2 position, Vector2 velocity) {
             if (cloudColorMap != null) { return; }
-            Color[][] pallete = palletes[currentPallete];
+            Color[][] palette = palettes[currentPalette];
             // Only the first three entries are filled in; the fourth is left at its default value.
             Color[] colors = new Color[4];
-            colors[0] = SamplePallete(pallete, currentCloudColor);
-            colors[1] = SamplePallete(pallete, currentCloudColor + 1);
-            colors[2] = SamplePallete(pallete, currentCloudColor + 2);
+            colors[0] = SamplePalette(palette, currentCloudColor);
+            colors[1] = SamplePalette(palette, currentCloudColor + 1);
+            colors[2] = SamplePalette(palette, currentCloudColor + 2);
             Cloud cloud = null;
 
             cloud = new Cloud(position, velocity, colors);
@@ -298,7 +298,7 @@ namespace DoP.Render
 
                     if (locations3[locations3.Count - 1].State == TouchLocationState.Pressed) {
 
-                        currentPallete = (currentPallete + 1) % palletes.Count;
+                        currentPalette = (currentPalette + 1) % palettes.Count;
                         Repaint();
                     }
                 }
@@ -321,7 +321,7 @@ namespace DoP.Render
                     // three or more repaint. So a four-finger tap both switches the palette and
                     // repaints with it.
                     if (locations2.Count == 4) {
-                        currentPallete = (currentPallete + 1) % palletes.Count;
+                        currentPalette = (currentPalette + 1) % palettes.Count;
                     }
                     if (locations2.Count > 2) {
                         Repaint();
@@ -477,7 +477,7 @@ namespace DoP.Render
             cloudColorMap = null;
             splashes = null;
             splashesPower = null;
-            palletes = null;
+            palettes = null;
             cloudPool = null;
             base.Unload();
         }

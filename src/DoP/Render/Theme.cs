@@ -16,7 +16,7 @@ namespace DoP.Render
         public Color FailColor {get; set;}
         
         public List<string> PaletteNames {get; set;}
-        public List<Color> LowPalletteColors {get; set;}
+        public List<Color> LowPaletteColors {get; set;}
         public string SkyTextureName { get; set; }
         public string CloudLayer1TextureName { get; set; }
         public string CloudLayer2TextureName { get; set; }
@@ -44,7 +44,7 @@ namespace DoP.Render
             // Starts with one colour so code indexing the low palette never sees an empty list.
             List<Color> listOfColorsForNothing = new List<Color>();
             listOfColorsForNothing.Add(Color.Red);
-            LowPalletteColors = listOfColorsForNothing;
+            LowPaletteColors = listOfColorsForNothing;
         }
     }
 }

@@ -55,7 +55,7 @@ namespace DoP.States
 				renderer.Theme.ChristmasEdge = true;
 				renderer.Theme.PaletteNames.Add("christmas");
 				// The Christmas theme has one low-palette colour, so every low block draws red.
-				renderer.Theme.LowPalletteColors = new System.Collections.Generic.List<Microsoft.Xna.Framework.Color>{Color.Red};
+				renderer.Theme.LowPaletteColors = new System.Collections.Generic.List<Microsoft.Xna.Framework.Color>{Color.Red};
 				renderer.Theme.AmbientColor = new Color (73, 85, 93);
 				renderer.Theme.SkyTextureName ="game_bcg_blue_aurora";
 				
@@ -68,7 +68,7 @@ namespace DoP.States
 				// The six names skip "pallete3"; each name must exist as a palette asset.
 				renderer.Theme.PaletteNames.AddRange(new System.Collections.Generic.List<string>{"pallete0", "pallete1", "pallete2", "pallete4", "pallete5", "pallete6"});
 				renderer.Theme.AmbientColor = new Color(147, 171, 187);
-				renderer.Theme.LowPalletteColors = new System.Collections.Generic.List<Microsoft.Xna.Framework.Color>{new Color(41, 94, 138), // moda blu
+				renderer.Theme.LowPaletteColors = new System.Collections.Generic.List<Microsoft.Xna.Framework.Color>{new Color(41, 94, 138), // moda blu
 						new Color(62, 122, 197), 
 						new Color(120, 175, 224), // svijetlo plava
 						new Color(0, 157, 169), // tamno zelena

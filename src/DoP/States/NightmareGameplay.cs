@@ -62,7 +62,7 @@ namespace DoP.States
             renderer.Theme.FailColor = Color.Black;
             renderer.Theme.PaletteNames.Add("nightmare");
             renderer.Theme.PaletteNames.Add("pallete3");
-            renderer.Theme.LowPalletteColors = new List<Color>() {new Color(130, 0, 0), new Color(180, 66, 0) };
+            renderer.Theme.LowPaletteColors = new List<Color>() {new Color(130, 0, 0), new Color(180, 66, 0) };
             renderer.Theme.SkyTextureName = "game_bcg_blue_nightmare";
             renderer.Theme.HeatHaze = true;
             renderer.Theme.SkyGridTextureName = "bcg_liner_nightmare";

@@ -54,7 +54,7 @@ namespace DoP.States
         {
             renderer.Theme.AmbientColor = Color.MidnightBlue;
             renderer.Theme.PaletteNames.Add("aurora");
-            renderer.Theme.LowPalletteColors = new List<Color>() { new Color(75, 91, 244) };
+            renderer.Theme.LowPaletteColors = new List<Color>() { new Color(75, 91, 244) };
             renderer.Theme.SkyTextureName = "game_bcg_blue_aurora";
             renderer.Theme.SkyGridTextureName = "bcg_liner_aurora";
             renderer.Theme.SkyGridOpacity = 0.15f;

@@ -44,7 +44,7 @@ namespace DoP.States
             renderer.Theme.AmbientColor = Color.DarkViolet;
             renderer.Theme.FailColor = Color.DarkRed;
             renderer.Theme.PaletteNames.Add("shattered");
-            renderer.Theme.LowPalletteColors = new List<Color>() { new Color(255, 179, 62) };
+            renderer.Theme.LowPaletteColors = new List<Color>() { new Color(255, 179, 62) };
             renderer.Theme.SkyTextureName = "game_bcg_blue_shattered";
             renderer.Theme.CloudLayer2TextureName = "game_bcg_blue_shattered_cloud";
             renderer.Theme.SkyGridTextureName = "bcg_liner";
