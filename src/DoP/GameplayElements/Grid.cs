@@ -568,7 +568,7 @@ namespace DoP.GameplayElements
 		/// With mergeEmptyLines set, vertical steps jump over runs of empty rows, so groups split
 		/// only by empty rows count as one. Without it, each shift stays 1.
 		/// </summary>
-		public void fillOrphanatYxmergeEmptyLines(Orphan orphan, int y, int x, bool mergeEmptyLines)
+		public void FillOrphanAtYXMergeEmptyLines(Orphan orphan, int y, int x, bool mergeEmptyLines)
 		{
 			orphan.Left = x;
 			orphan.Right = x;
@@ -635,7 +635,7 @@ namespace DoP.GameplayElements
 						orphan.Count += 1;
 					}
 				}
-				fillOrphanatYxmergeEmptyLines(orphan, emptyHeight + 1, 1, mergeEmptyLines);
+				FillOrphanAtYXMergeEmptyLines(orphan, emptyHeight + 1, 1, mergeEmptyLines);
 			}
 
 			int currentGroup = 2;
@@ -645,7 +645,7 @@ namespace DoP.GameplayElements
 					if (cells [y] [x].Full && cells [y] [x].Group == 0) {
 						Orphan orphan = new Orphan();
 						orphan.Group = currentGroup;
-						fillOrphanatYxmergeEmptyLines(orphan, y, x, mergeEmptyLines);
+						FillOrphanAtYXMergeEmptyLines(orphan, y, x, mergeEmptyLines);
 						orphan.DetectShapeOnGrid(this);
 						orphans.Add(orphan);
 					}

@@ -111,7 +111,7 @@ namespace DoP.GameplayElements
 		{
 			var newList = new List<SearchNode>();
 
-			foreach (var tetromino in Succesors(node.Point, grid))
+			foreach (var tetromino in Successors(node.Point, grid))
 			{
 				var cost = node.RealCost + CostForAction(tetromino);
 
@@ -160,7 +160,7 @@ namespace DoP.GameplayElements
 			return tetromino.Position.Y < -1;
 		}
 
-		static List<Tetromino> Succesors(Tetromino tetromino, Grid grid)
+		static List<Tetromino> Successors(Tetromino tetromino, Grid grid)
 		{
 			successors.Clear();
 

@@ -112,7 +112,7 @@ namespace DoP.Render
         private static int renderTargetExtension;
         protected int maskTextureWidth;
         protected int maskTextureHeight;
-        private static float fluffyness = 0.3f;
+        private static float fluffiness = 0.3f;
         private static int textureEnlargement = 4; // How many extra grid cells to add surrounding the playfield, so that the smoke can flow organically around the edges.
 
         private static Color white = Color.White;
@@ -240,10 +240,10 @@ namespace DoP.Render
 			}
             CalculatePlayfieldTextureDimensions(screenWidth, screenHeight, gridWidth, gridHeight, pixelsPerGridCell, renderTargetExtension, ref maskTextureWidth, ref maskTextureHeight);
 
-			this.GraphicsDevice.DeviceResetting += this.GraphicsDeviceIsReseting;
+			this.GraphicsDevice.DeviceResetting += this.GraphicsDeviceIsResetting;
         }
 
-        private void GraphicsDeviceIsReseting(Object sender, EventArgs args)
+        private void GraphicsDeviceIsResetting(Object sender, EventArgs args)
         {
             // Device-owned textures are dropped on reset so that CreateModel sees them as null and
             // rebuilds them. squareTexture is static, so this also clears it for every other
@@ -266,7 +266,7 @@ namespace DoP.Render
             // when the camera zooms in. Example: 1080 pixels over 10 cells gives 129 pixels per
             // cell, and an extension of (int)(129 * 0.3 * 2) = 77.
             pixelsPerCell = (int)((float)screenWidth / gridWidth * 1.2);
-            textureExtension = (int)(pixelsPerCell * fluffyness * 2);
+            textureExtension = (int)(pixelsPerCell * fluffiness * 2);
 
             // The height passed in is replaced by a fixed 15 plus the extension, and only this
             // height is checked against the device texture limit.
@@ -284,8 +284,8 @@ namespace DoP.Render
             // from the new value.
             if (adjustedScreenHeight > maxTexture)
             {
-                pixelsPerCell = (int)((maxTexture / (gridHeight + fluffyness * 2)) * 0.95);
-                textureExtension = (int)(pixelsPerCell * fluffyness * 2);
+                pixelsPerCell = (int)((maxTexture / (gridHeight + fluffiness * 2)) * 0.95);
+                textureExtension = (int)(pixelsPerCell * fluffiness * 2);
             }
         }
         public void CalculatePlayfieldTextureDimensions(int screenWidth, int screenHeight, int gridWidth, int gridHeight, int pixelsPerCell, int textureExtension, ref int playfieldTextureWidth, ref int playfieldTextureHeight)
@@ -296,7 +296,7 @@ namespace DoP.Render
 
         private void CreateSquareTexture()
         {
-            float blur = fluffyness;
+            float blur = fluffiness;
             float sizeOfCell = pixelsPerGridCell * (1 - 2 * blur);
             float outset = pixelsPerGridCell * blur;
 
@@ -560,7 +560,7 @@ namespace DoP.Render
             Vector2 position = Vector2.Zero;
             // The stamp is scaled a little past one cell plus the blur margin so neighbouring
             // tiles overlap and leave no gaps.
-            float scale = 1.05f + fluffyness;
+            float scale = 1.05f + fluffiness;
             Color col = white;
 
             for (var y = gridTallness - 1; y >= gridGutter; y--)
@@ -794,7 +794,7 @@ namespace DoP.Render
                                     // cell than front blobs, so the sides pick up interior colour.
                                     int colorIndexX = (int)(colorX - gridGutter * 4 + texelsDepthOffset);
                                     Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
-                                    DrawBackBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1, colorX - edgeOffset * 1, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
+                                    DrawBackBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1, colorX - edgeOffset * 1, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
                                 }
                             }
                         }
@@ -823,7 +823,7 @@ namespace DoP.Render
                                     int colorIndexY = (int)(colorY - gridGutter * 4);
                                     int colorIndexX = (int)(colorX - gridGutter * 4 - texelsDepthOffset);
                                     Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
-                                    DrawBackBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1, colorX + edgeOffset * 1, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
+                                    DrawBackBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1, colorX + edgeOffset * 1, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
                                 }
                             }
                         }
@@ -852,7 +852,7 @@ namespace DoP.Render
                                     int colorIndexY = (int)(colorY - gridGutter * 4 + texelsDepthOffset);
                                     int colorIndexX = (int)(colorX - gridGutter * 4);
                                     Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
-                                    DrawBackBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1 - edgeOffset * 1, colorX, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
+                                    DrawBackBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1 - edgeOffset * 1, colorX, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
                                 }
                             }
                         }
@@ -881,7 +881,7 @@ namespace DoP.Render
                                     int colorIndexY = (int)(colorY - gridGutter * 4 - texelsDepthOffset);
                                     int colorIndexX = (int)(colorX - gridGutter * 4);
                                     Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
-                                    DrawBackBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1 + edgeOffset * 1, colorX, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
+                                    DrawBackBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1 + edgeOffset * 1, colorX, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
                                 }
                             }
                         }
@@ -926,7 +926,7 @@ namespace DoP.Render
                                 int colorIndexY = (int)(colorY - gridGutter * 4 + i * texelsDepthOffset * 2);
                                 int colorIndexX = (int)(colorX - gridGutter * 4 + i * texelsDepthOffset * 2);
                                 Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
-                                DrawBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset - edgeOffset, colorX - edgeOffset, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -i);
+                                DrawBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset - edgeOffset, colorX - edgeOffset, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -i);
                             }
                         }
 
@@ -942,7 +942,7 @@ namespace DoP.Render
                                 int colorIndexY = (int)(colorY - gridGutter * 4 + i * texelsDepthOffset * 2);
                                 int colorIndexX = (int)(colorX - gridGutter * 4 - i * texelsDepthOffset * 2);
                                 Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
-                                DrawBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset - edgeOffset, colorX + edgeOffset, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -i);
+                                DrawBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset - edgeOffset, colorX + edgeOffset, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -i);
                             }
                         }
 
@@ -958,7 +958,7 @@ namespace DoP.Render
                                 int colorIndexY = (int)(colorY - gridGutter * 4 - i * texelsDepthOffset * 2);
                                 int colorIndexX = (int)(colorX - gridGutter * 4 + i * texelsDepthOffset * 2);
                                 Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
-                                DrawBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset + edgeOffset, colorX - edgeOffset, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -i);
+                                DrawBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset + edgeOffset, colorX - edgeOffset, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -i);
                             }
                         }
 
@@ -974,7 +974,7 @@ namespace DoP.Render
                                 int colorIndexY = (int)(colorY - gridGutter * 4 - i * texelsDepthOffset * 2);
                                 int colorIndexX = (int)(colorX - gridGutter * 4 - i * texelsDepthOffset * 2);
                                 Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
-                                DrawBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset + edgeOffset, colorX + edgeOffset, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -i);
+                                DrawBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset + edgeOffset, colorX + edgeOffset, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -i);
                             }
                         }
                     }
@@ -1038,7 +1038,7 @@ namespace DoP.Render
                             int colorIndexY = (int)(colorY - gridGutter * 4 + drawOffsetY);
                             int colorIndexX = (int)(colorX - gridGutter * 4 + drawOffsetX);
                             Vector3 color = (christmasEdge && (x > gridGutter || gridGutter == 0)) ? christmasColor : colorField.Values[colorIndexY][colorIndexX];
-                            DrawBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset, colorX - edgeOffset, color, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, 0.0f);
+                            DrawBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset, colorX - edgeOffset, color, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, 0.0f);
                         }
                     }
                     if (!cell.Right)
@@ -1064,7 +1064,7 @@ namespace DoP.Render
                             int colorIndexY = (int)(colorY - gridGutter * 4 + drawOffsetY);
                             int colorIndexX = (int)(colorX - gridGutter * 4 - drawOffsetX);
                             Vector3 color = (christmasEdge && (x < grid.Width - gridGutter - 1 || gridGutter == 0)) ? christmasColor : colorField.Values[colorIndexY][colorIndexX];
-                            DrawBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset, colorX + edgeOffset, color, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, 0.0f);
+                            DrawBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset, colorX + edgeOffset, color, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, 0.0f);
                         }
                     }
                     if (!cell.Bottom)
@@ -1091,7 +1091,7 @@ namespace DoP.Render
                             int colorIndexY = (int)(colorY - gridGutter * 4 + drawOffsetX);
                             int colorIndexX = (int)(colorX - gridGutter * 4 + drawOffsetY);
                             Vector3 color = christmasEdge ? christmasColor : colorField.Values[colorIndexY][colorIndexX];
-                            DrawBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset - edgeOffset, colorX, color, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, 0.0f);
+                            DrawBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset - edgeOffset, colorX, color, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, 0.0f);
                         }
                     }
                     if (!cell.Top)
@@ -1117,7 +1117,7 @@ namespace DoP.Render
                             int colorIndexY = (int)(colorY - gridGutter * 4 - drawOffsetX);
                             int colorIndexX = (int)(colorX - gridGutter * 4 + drawOffsetY);
                             Vector3 color = christmasEdge ? christmasColor : colorField.Values[colorIndexY][colorIndexX];
-                            DrawBoundryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset + edgeOffset, colorX, color, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, 0.0f);
+                            DrawBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset + edgeOffset, colorX, color, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, 0.0f);
                         }
                     }
                 }
@@ -1266,7 +1266,7 @@ namespace DoP.Render
                 this.camera.ViewUpdated -= this.CameraViewUpdated;
                 this.camera.ProjectionUpdated -= this.CameraProjectionUpdated;
             }
-            this.GraphicsDevice.DeviceResetting -= this.GraphicsDeviceIsReseting;
+            this.GraphicsDevice.DeviceResetting -= this.GraphicsDeviceIsResetting;
             // Textures from retained content are dropped; the fluid texture, mask and model buffers
             // made here are disposed. hasInitialized is cleared so Initialize subscribes to the
             // camera again.
@@ -1293,7 +1293,7 @@ namespace DoP.Render
             base.Unload();
         }
 
-        protected static void DrawBoundryBlob(SpriteBatch spriteBatch, Texture2D brushTexture, float y, float x, Vector3 color, int i, double time, float depth)
+        protected static void DrawBoundaryBlob(SpriteBatch spriteBatch, Texture2D brushTexture, float y, float x, Vector3 color, int i, double time, float depth)
         {
             // Blob coordinates are in colour field texels, four per cell; this converts them back
             // to cells, centring on the texel.
@@ -1308,7 +1308,7 @@ namespace DoP.Render
             spriteBatch.Draw(brushTexture, tempVector2, smallBrushSourceRectangles[i % 16], tempColor, GameTimer.TimerCyclic(8, i * 1.307f, i % 2 == 0 ? false : true), smallBrushOrigin, 0.01f, SpriteEffects.None, depth);
         }
 
-        protected static void DrawBackBoundryBlob(SpriteBatch spriteBatch, Texture2D brushTexture, float y, float x, Vector3 color, int i, double time, float depth)
+        protected static void DrawBackBoundaryBlob(SpriteBatch spriteBatch, Texture2D brushTexture, float y, float x, Vector3 color, int i, double time, float depth)
         {
             tempVector2.X = (x - 0.5f) / 4;
             tempVector2.Y = (y - 0.5f) / 4;

@@ -173,7 +173,7 @@ namespace DoP.States
 		
 		// Texts
 		protected SpriteFont dominicanBlackGlow;
-		protected SpriteFont dominicanWhiteFlow;
+		protected SpriteFont dominicanWhiteGlow;
 		protected SpriteFont dominicanBlackGlowSmall;
 		protected int eventCount;
 		protected int maxEventCount;
@@ -618,7 +618,7 @@ namespace DoP.States
 				renderer.SetGoldPiece(goldPiece);
 			
 			//Texts
-			dominicanWhiteFlow = Fonts.DominicanWhiteGlow();
+			dominicanWhiteGlow = Fonts.DominicanWhiteGlow();
 			dominicanBlackGlow = Fonts.DominicanBlackGlow();
 			dominicanBlackGlowSmall = Fonts.DominicanBlackGlowSmall();
 		}
@@ -1039,7 +1039,7 @@ namespace DoP.States
 		}
 		#endregion
 		#region Visual Feedback
-		private void ShowTextForLineClearBaseRefPointsMultipler(LineClearPattern pattern, int baseRef, int points, int multiplier)
+		private void ShowTextForLineClearBaseRefPointsMultiplier(LineClearPattern pattern, int baseRef, int points, int multiplier)
 		{
 			if (!displayPoints) {
 				return;
@@ -1132,7 +1132,7 @@ namespace DoP.States
 				case TextStyle.Gold:
 					pointsDisplay.FontSize = 3.6f;
 					fadeDuration = 1.0f;
-					pointsDisplay.Font = dominicanWhiteFlow;
+					pointsDisplay.Font = dominicanWhiteGlow;
 					break;
 				
 				case TextStyle.Number:
@@ -1162,7 +1162,7 @@ namespace DoP.States
 				
 				case TextStyle.DescriptionEcho:
 					opacityTo = 0.2f;
-					pointsDisplay.Font = dominicanWhiteFlow;
+					pointsDisplay.Font = dominicanWhiteGlow;
 					pointsDisplay.FontSize = 3.0f;
 					break;
 			}
@@ -1500,7 +1500,7 @@ namespace DoP.States
 					// is shown without the combo factor, which is appended separately as "x
 					// combo".
 					score += lineBasePoints * multiplier * combo;
-					ShowTextForLineClearBaseRefPointsMultipler(pattern, lineClearSignatureBaseRef, lineBasePoints, multiplier);
+					ShowTextForLineClearBaseRefPointsMultiplier(pattern, lineClearSignatureBaseRef, lineBasePoints, multiplier);
 					
 					// Lines appeared onscreen
 					lines += linesRemoved;
@@ -2224,7 +2224,7 @@ namespace DoP.States
 			player = null;
 			renderer = null;
 			playfield = null;
-			dominicanWhiteFlow = null;
+			dominicanWhiteGlow = null;
 			dominicanBlackGlow = null;
 			dominicanBlackGlowSmall = null;
 			saveData = null;

@@ -95,11 +95,11 @@ namespace DoP.States
             // filled solid as the floor.
             for (int rowIndex = 1; rowIndex <= playfield.Height; rowIndex++)
             {
-                int floorTreshold = 10;
+                int floorThreshold = 10;
 
                 for (int columnIndex = 1; columnIndex <= playfield.Width; columnIndex++)
                 {
-                    if (rowIndex < floorTreshold)
+                    if (rowIndex < floorThreshold)
                     {
                         playfield.Grid.Clear(new Point(columnIndex, rowIndex));
                     }
@@ -109,7 +109,7 @@ namespace DoP.States
                     }
                 }
 
-                if (rowIndex < floorTreshold)
+                if (rowIndex < floorThreshold)
                 {
                     // The block's column range widens with height: row 1 gives extent 1, row 9
                     // gives extent 4. Odd rows place it counted from the left, even rows counted
