@@ -6,11 +6,11 @@ namespace DoP.GameplayElements
     public class Generator
     {
         /// <summary>
-        /// Counts GeneratePaths calls. LogTriedTetrominos only resets the count.
+        /// Counts GeneratePaths calls; ResetTriedTetrominos sets it back to 0.
         /// </summary>
         private static int triedTetrominos;
 
-        private static void LogTriedTetrominos()
+        private static void ResetTriedTetrominos()
         {
             triedTetrominos=0;
         }

@@ -12,14 +12,14 @@ namespace DoP.GameplayElements
 
 		static List<Tetromino> successors = new List<Tetromino>();
 
-		static void LogExpandedPoints()
+		static void ResetExpandedPointsCount()
 		{
 			expandedPointsCount = 0;
 		}
 
 		static void CleanUp(Tetromino tetromino, Grid grid, SearchNode bestFailNode)
 		{
-			LogExpandedPoints();
+			ResetExpandedPointsCount();
 			grid.FillTetromino(tetromino);
 #if DEBUG
 			if (bestFailNode != null)
