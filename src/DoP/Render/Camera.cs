@@ -40,21 +40,21 @@ namespace DoP.Render
         { }
         
         //Register a delegate for triggering.
-		CameraDelegate fx;
+		CameraDelegate viewUpdatedHandlers;
 		/// <summary>
-		/// The protected events wrap the private fx and fy delegates so Unload can walk their
-		/// invocation lists; the public events forward to these.
+		/// The protected events wrap the private viewUpdatedHandlers and projectionUpdatedHandlers
+		/// delegates so Unload can walk their invocation lists; the public events forward to these.
 		/// </summary>
 		protected event CameraDelegate viewUpdated {
-			add     { fx += value ; }
-			remove  { fx -= value; }
+			add     { viewUpdatedHandlers += value ; }
+			remove  { viewUpdatedHandlers -= value; }
 		}
         
 		//Register a delegate for triggering.
-		CameraDelegate fy;
+		CameraDelegate projectionUpdatedHandlers;
 		protected event CameraDelegate projectionUpdated {
-			add     { fy += value ; }
-			remove  { fy -= value; }
+			add     { projectionUpdatedHandlers += value ; }
+			remove  { projectionUpdatedHandlers -= value; }
 		}
 
 		public event CameraDelegate ViewUpdated {
@@ -207,7 +207,7 @@ namespace DoP.Render
             var aspectRatio = this.GraphicsDevice.Viewport.AspectRatio;
             this.projection = Matrix.CreatePerspectiveFieldOfView(
                 this.fieldOfView + this.bendDistance, aspectRatio, 1.0f, 100.0f);
-			if (fy != null) fy(this);
+			if (projectionUpdatedHandlers != null) projectionUpdatedHandlers(this);
         }
         
         /// <summary>
@@ -217,15 +217,15 @@ namespace DoP.Render
         public void Unload()
         {
 			//Unregister all view
-			if (fy != null)
+			if (projectionUpdatedHandlers != null)
 			{
-				foreach (CameraDelegate del in fy.GetInvocationList())
+				foreach (CameraDelegate del in projectionUpdatedHandlers.GetInvocationList())
 				projectionUpdated -= del;
 			}
 			//Unregister all view
-			if (fx != null)
+			if (viewUpdatedHandlers != null)
 			{
-				foreach (CameraDelegate del in fx.GetInvocationList())
+				foreach (CameraDelegate del in viewUpdatedHandlers.GetInvocationList())
 				viewUpdated -= del;
 			}
 
@@ -234,7 +234,7 @@ namespace DoP.Render
         void UpdateView()
         {
             this.view = Matrix.CreateLookAt(this.position, this.target, this.up);
-			if (fx != null) fx(this);
+			if (viewUpdatedHandlers != null) viewUpdatedHandlers(this);
         }
 
         public Vector3 UnprojectToWorld(Vector3 screenSpaceCoordinate, Matrix world)

@@ -19,9 +19,9 @@ namespace DoP.States
         // views
         protected AMLabel soundLabel;
         protected AMSlider soundSlider;
-        protected AMLabel musicVolume;
+        protected AMLabel musicLabel;
         protected AMSlider musicSlider;
-        protected AMLabel graphicsQuality;
+        protected AMLabel graphicsLabel;
         protected AMSlider graphicsSlider;
         float xCenter;
         float settingsSpacing;
@@ -66,8 +66,8 @@ namespace DoP.States
                 SoundEffects.PlaySoundForEventVolume(Sound.SoundEvent.Button, 1f);
             };
 
-            musicVolume = SettingsTitle("Music volume");
-            AddSubviewToScreen(musicVolume);
+            musicLabel = SettingsTitle("Music volume");
+            AddSubviewToScreen(musicLabel);
             currentSettingsPos += settingsSpacing;
             musicSlider = Slider();
             AddSubviewToScreen(musicSlider);
@@ -77,8 +77,8 @@ namespace DoP.States
                 Music.Instance.GlobalVolume = slid.SliderValue;
             };
 
-            graphicsQuality = SettingsTitle("Graphics quality");
-            AddSubviewToScreen(graphicsQuality);
+            graphicsLabel = SettingsTitle("Graphics quality");
+            AddSubviewToScreen(graphicsLabel);
             currentSettingsPos += settingsSpacing;
             graphicsSlider = Slider();
             graphicsSlider.SnapCount = 2;
@@ -199,9 +199,9 @@ namespace DoP.States
             base.TransitionOutWillComplete();
             soundLabel = null;
             soundSlider = null;
-            musicVolume = null;
+            musicLabel = null;
             musicSlider = null;
-            graphicsQuality = null;
+            graphicsLabel = null;
             graphicsSlider = null;
             resetProgressLabel = null;
             resetProgress = null;
@@ -231,14 +231,14 @@ namespace DoP.States
             soundSlider.X = xCenter;
             soundSlider.Y = currentSettingsPos - settingsSpacing * 0.5f;
 
-            musicVolume.X = xCenter;
-            musicVolume.Y = currentSettingsPos;
+            musicLabel.X = xCenter;
+            musicLabel.Y = currentSettingsPos;
             currentSettingsPos += settingsSpacing;
             musicSlider.X = xCenter;
             musicSlider.Y = currentSettingsPos - settingsSpacing * 0.5f;
 
-            graphicsQuality.X = xCenter;
-            graphicsQuality.Y = currentSettingsPos;
+            graphicsLabel.X = xCenter;
+            graphicsLabel.Y = currentSettingsPos;
             currentSettingsPos += settingsSpacing;
             graphicsSlider.X = xCenter;
             graphicsSlider.Y = currentSettingsPos - settingsSpacing * 0.5f;
