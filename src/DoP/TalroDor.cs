@@ -357,13 +357,13 @@ namespace DoP {
 				};
 			} 
 			else if (name == "twitter") {
-				action = delegate(object Event) {
+				action = delegate(object sender) {
 					Analytics.DOATracker.SharedTracker.TrackEvent ("TwitterButton", "Action", "OpenWebsite");
 					OpenUrl ("https://twitter.com/lannoto");
 				};
 			}
 			else if (name == "newsletter") {
-				action = delegate(object Event) {
+				action = delegate(object sender) {
 					Analytics.DOATracker.SharedTracker.TrackEvent ("NewsletterButton");
 					SendEmail ("I would like to hear more from you.", "studio@lannoto.com", "Tell us whats on your mind...");
 				};
@@ -386,7 +386,7 @@ namespace DoP {
             }
             else if (name == "twitter")
             {
-                action = delegate(object Event)
+                action = delegate(object sender)
                 {
                     Analytics.DOATracker.SharedTracker.TrackEvent ("TwitterButton", "Action", "OpenWebsite");
                     OpenUrl (website);
@@ -401,19 +401,19 @@ namespace DoP {
 		public GUI.DOPShineButton SocialButton(string name, string text) {
 			Artificial.Mirage.TouchDelegate action = null;
 			if (name == "facebook") {
-				action = delegate(object param0) {
+				action = delegate(object sender) {
 					Analytics.DOATracker.SharedTracker.TrackEvent ("FacebookButton");
 					LannoTo.Social.SocialUtils.ShareOnFacebook (TalroDorActivity.CurrentActivity.ApplicationContext, text, null);
 				};
 			} 
 			else if (name == "twitter") {
-				action = delegate(object param0) {
+				action = delegate(object sender) {
 					Analytics.DOATracker.SharedTracker.TrackEvent ("TwitterButton");
 					LannoTo.Social.SocialUtils.ShareOnTwitter (TalroDorActivity.CurrentActivity.ApplicationContext, text, null);
 				};
 			}
 			else if (name == "newsletter") {
-				action = delegate(object Event) {
+				action = delegate(object sender) {
 					Analytics.DOATracker.SharedTracker.TrackEvent ("NewsletterButton");
 					SendEmail ("Newsletter", "studio@lannoto.com", text);
 				};
@@ -491,7 +491,7 @@ namespace DoP {
 			
 			// Aspect ratio of the area left after the banner, e.g. 720 wide and 1280 high with a
 			// 100 px banner gives 720/1180 ≈ 0.61.
-			float aspect = (float)(width) / (float)((height - bannerHeight));
+			float aspect = (float)(width) / (height - bannerHeight);
             
 			//Creating a common virtual resolution
 			screen.Width = 30;
@@ -830,10 +830,10 @@ namespace DoP {
 			PauseGameplay (true);
 		}
 		
-		private void PauseGameplay (bool imediately) {
+		private void PauseGameplay (bool immediately) {
 			Gameplay gameplay = Gameplay.CurrentGameplay();
 			if (gameplay != null && !gameplay.IsFinished && gameplay.Hud != null && gameplay.Hud.PauseMenu != null) {
-				if (imediately) {
+				if (immediately) {
 					gameplay.Pause();
 					gameplay.Hud.DisplayPause(true);
 					gameplay.Hud.PauseMenu.Opacity = 1f;

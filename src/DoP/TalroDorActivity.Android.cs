@@ -215,11 +215,11 @@ using LannoTo.Services;
 			layout = null;
 		}
 		
-		protected override void Dispose (bool d)
+		protected override void Dispose (bool disposing)
 		{
 			// The handler is removed on dispose so exceptions no longer reach a disposed activity.
 			AndroidEnvironment.UnhandledExceptionRaiser -= ExceptionHandler;
-			base.Dispose (d);
+			base.Dispose (disposing);
 		}
 	}
 }

@@ -109,11 +109,11 @@ namespace DoP.Helpers
 		/// </summary>
 		public AdHelper( Game g, string admobPublisher ) : base( g )
 		{
-			admobAdView = new AdView((Android.App.Activity) Game.Activity, Com.Google.Ads.AdSize.SmartBanner, admobPublisher);
+			admobAdView = new AdView(Game.Activity, Com.Google.Ads.AdSize.SmartBanner, admobPublisher);
 			admobAdView.AdActivated += OnAdmobStatusSuccess;
 			admobAdView.AdDeactivated += OnAdmobStatusFailed;
 		
-			amazonAdView = new AdLayout((Android.App.Activity) Game.Activity, Com.Amazon.Device.Ads.AdSize.SizeAuto);	
+			amazonAdView = new AdLayout(Game.Activity, Com.Amazon.Device.Ads.AdSize.SizeAuto);	
 			amazonListener = new AmazonAdListener();	
 			amazonAdView.SetListener(amazonListener);
 			amazonListener.OnAdStatusChanged += OnAmazonStatusChanged;

@@ -9,9 +9,9 @@ namespace DoP.Helpers {
         /// image gives 2 rows of 4 colours.
         /// </summary>
         public static Color[][] ReadPNG(string filename) {
-            Stream stream3 = TitleContainer.OpenStream(filename);
-            Graphics.Bitmap bitmap = Graphics.BitmapFactory.DecodeStream(stream3);
-            stream3.Dispose();
+            Stream stream = TitleContainer.OpenStream(filename);
+            Graphics.Bitmap bitmap = Graphics.BitmapFactory.DecodeStream(stream);
+            stream.Dispose();
             Color[][] colorData = new Color[bitmap.Height][];
             for (int i = 0; i < bitmap.Height; i++) {
                 colorData[i] = new Color[bitmap.Width];
@@ -26,9 +26,9 @@ namespace DoP.Helpers {
         }
 
         public static void ReadPNG(string filename, out Color[] colorData) {
-            Stream stream3 = TitleContainer.OpenStream(filename);
-            Graphics.Bitmap bitmap = Graphics.BitmapFactory.DecodeStream(stream3);
-            stream3.Dispose();
+            Stream stream = TitleContainer.OpenStream(filename);
+            Graphics.Bitmap bitmap = Graphics.BitmapFactory.DecodeStream(stream);
+            stream.Dispose();
             colorData = new Color[bitmap.Height * bitmap.Width];
             for (int i = 0; i < bitmap.Height; i++) {
                 for (int j = 0; j < bitmap.Width; j++) {

@@ -24,9 +24,9 @@ namespace DoP.Helpers
                     break;
                 case DOPGameState.ClassicGameplay:
                     stateStatus = DOPProgressTracker.SharedTracker.GeneralScoreForKey("CLASSIC_STATUS");
-                    int stateStatus2 = DOPProgressTracker.SharedTracker.GeneralScoreForKey("TUTORIAL_STATUS");
+                    int tutorialStatus = DOPProgressTracker.SharedTracker.GeneralScoreForKey("TUTORIAL_STATUS");
                     // Classic unlocks only after the tutorial status is nonzero.
-                    if(stateStatus2 != 0 && stateStatus == 0)
+                    if(tutorialStatus != 0 && stateStatus == 0)
                     {
                         DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(1, "CLASSIC_STATUS");
                         return true;

@@ -32,9 +32,9 @@ namespace DoP.Helpers
         static PuzzleHelper ()
         {
             String puzzlesJson = "Content/Puzzles/puzzles.json";
-			String v;
-			using (StreamReader reader = new StreamReader(Microsoft.Xna.Framework.TitleContainer.OpenStream(puzzlesJson))) { v = reader.ReadToEnd(); }
-			JArray json = (JArray) JsonConvert.DeserializeObject(v);
+			String text;
+			using (StreamReader reader = new StreamReader(Microsoft.Xna.Framework.TitleContainer.OpenStream(puzzlesJson))) { text = reader.ReadToEnd(); }
+			JArray json = (JArray) JsonConvert.DeserializeObject(text);
 
 			names = new List<string>();
 			files = new List<string>();
@@ -173,7 +173,7 @@ namespace DoP.Helpers
             int rest = index;
             foreach (var pack in packs)
             {
-                var list = (List<int>)pack.Value;
+                var list = pack.Value;
                 rest -= list.Count;
                 if (rest < 0) { break; }
                 p++;
@@ -201,8 +201,8 @@ namespace DoP.Helpers
         /// Returns -1 when no puzzle has that id; ids are matched as decimal text, so "07" would
         /// not match 7.
         /// </summary>
-        public static int IndexForPuzzleId(int index)
-        { return files.IndexOf("" + index); }
+        public static int IndexForPuzzleId(int id)
+        { return files.IndexOf("" + id); }
 
         public static void UnlockAllPuzzles()
         {

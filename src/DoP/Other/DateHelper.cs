@@ -7,10 +7,10 @@ namespace DoP.Other
         private static bool isChristmas = false;
         static DateHelper()
         {
-            DateTime thr = DateTime.Now;
+            DateTime now = DateTime.Now;
             // The season is fixed when the class is first touched; a session running across 18
             // December keeps the old value.
-            if (thr.Month == 12 && thr.Day >= 18 && thr.Day <= 31)
+            if (now.Month == 12 && now.Day >= 18 && now.Day <= 31)
             {
                 isChristmas = true;
             }

@@ -118,7 +118,7 @@ namespace DoP.Other
             if( GameTimer.TimerScreenshotMode ) 
             {
                 // In screenshot mode, phase counts in half periods: phase 1 adds 512 samples.
-                int sample = (int)(GameTimer.TimerScreenshotSample + (float)Math.Abs(phase) * Constants.TimerTotalSamples * 0.5f + offset);
+                int sample = (int)(GameTimer.TimerScreenshotSample + Math.Abs(phase) * Constants.TimerTotalSamples * 0.5f + offset);
 
                 return TimerSinTable[ sample % Constants.TimerTotalSamples ];
             }

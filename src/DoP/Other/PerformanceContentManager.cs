@@ -36,8 +36,7 @@ namespace DoP.Other
 
             try
             {
-                T ret = base.Load<T>(assetName + suffix);
-                return ret;
+                return base.Load<T>(assetName + suffix);
             }
             catch (Exception e)
             {

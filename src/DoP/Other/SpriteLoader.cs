@@ -27,10 +27,10 @@ namespace DoP.Other
 
 			Dictionary<string, RectangleF> theData = new Dictionary<string, RectangleF> ();
 			// Reads the atlas JSON, "<sheet>-data.json", which holds a frames map and meta.size.
-			string textureFile = "Content/"+sheetFilename + "-data.json";
-			string v;
-			using (StreamReader reader = new StreamReader(TitleContainer.OpenStream(textureFile))) { v = reader.ReadToEnd(); }
-			JObject json = (JObject)JsonConvert.DeserializeObject(v);
+			string dataFile = "Content/"+sheetFilename + "-data.json";
+			string text;
+			using (StreamReader reader = new StreamReader(TitleContainer.OpenStream(dataFile))) { text = reader.ReadToEnd(); }
+			JObject json = (JObject)JsonConvert.DeserializeObject(text);
 			JObject frames = (JObject)json["frames"];
 			float atlasWidth = json["meta"]["size"]["w"].Value<float>();
 			float atlasHeight = json["meta"]["size"]["h"].Value<float>();

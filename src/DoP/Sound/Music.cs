@@ -68,7 +68,7 @@ namespace DoP.Sound
         {
             // Setting instance here means the most recently built Music is the one all static
             // calls reach.
-            songs = new List<string>[3];
+            songs = new List<string>[(int)SongIntensity.SongIntensities];
 
             instance = this;
 
@@ -93,14 +93,14 @@ namespace DoP.Sound
                 MediaPlayer.Volume = globalVolume;
             }
 
-            songs[0] = new List<string>();
-            songs[0].Add("Driftwood");
+            songs[(int)SongIntensity.Low] = new List<string>();
+            songs[(int)SongIntensity.Low].Add("Driftwood");
 
-            songs[1] = new List<string>();
-            songs[1].Add("Glued On");
+            songs[(int)SongIntensity.Mid] = new List<string>();
+            songs[(int)SongIntensity.Mid].Add("Glued On");
 
-            songs[2] = new List<string>();
-            songs[2].Add("Bounce");
+            songs[(int)SongIntensity.High] = new List<string>();
+            songs[(int)SongIntensity.High].Add("Bounce");
 
 
             // Every track ending comes through this handler, which is what chains to the next
@@ -376,8 +376,8 @@ namespace DoP.Sound
             }
             else if (currentMusicMode == MusicMode.Race)
             {
-                int randomIndex = Artificial.Everywhere.Random.IntLessThan(songs[2].Count);
-                string choice = songs[2][randomIndex];
+                int randomIndex = Artificial.Everywhere.Random.IntLessThan(songs[(int)SongIntensity.High].Count);
+                string choice = songs[(int)SongIntensity.High][randomIndex];
                 PlayNextSongi(choice);
             }
             else if (currentMusicMode == MusicMode.Menu)
@@ -414,8 +414,7 @@ namespace DoP.Sound
         {
             // Each call builds a separate ContentManager, so songs load apart from the game's
             // shared content.
-            Song song = new ContentManager(Game.Services) { RootDirectory = Game.Content.RootDirectory }.Load<Song>(songName);
-            return song;
+            return new ContentManager(Game.Services) { RootDirectory = Game.Content.RootDirectory }.Load<Song>(songName);
         }
         public void Destroy()
         {

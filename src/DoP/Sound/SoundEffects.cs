@@ -241,7 +241,7 @@ namespace DoP.Sound
         {
             if (!soundEnabled) { return; }
             // Count must be 1 to 4 to match the four loaded line sounds.
-            SoundEffect effect = soundEffects[(int)SoundEvent.ClearSingle][(int)(count - 1)];
+            SoundEffect effect = soundEffects[(int)SoundEvent.ClearSingle][count - 1];
             float baseVolume = soundEventVolume[(int)SoundEvent.ClearSingle];
             // Raises base volume toward 1 with each extra line, e.g. 0.4 at one line, 0.8 at
             // three.
