@@ -104,9 +104,9 @@ namespace DoP.GameplayElements
             int y0 = (int)Math.Floor(y);
             int y1 = (int)Math.Ceiling(y);
 
-            Vector2 xyz = Vector2.Lerp(field.Values[(int)y0][(int)x0], field.Values[(int)y0][(int)x1], x - x0);
-            Vector2 wyz = Vector2.Lerp(field.Values[(int)y1][(int)x0], field.Values[(int)y1][(int)x1], x - x0);
-            return Vector2.Lerp(xyz, wyz, y - y0);
+            Vector2 lower = Vector2.Lerp(field.Values[y0][x0], field.Values[y0][x1], x - x0);
+            Vector2 upper = Vector2.Lerp(field.Values[y1][x0], field.Values[y1][x1], x - x0);
+            return Vector2.Lerp(lower, upper, y - y0);
         }
 
         static Vector3 SampleVector3(Field<Vector3> field, Vector2 position)
@@ -120,9 +120,9 @@ namespace DoP.GameplayElements
             int y0 = (int)Math.Floor(y);
             int y1 = (int)Math.Ceiling(y);
 
-            Vector3 xyz = Vector3.Lerp(field.Values[(int)y0][(int)x0], field.Values[(int)y0][(int)x1], x - x0);
-            Vector3 wyz = Vector3.Lerp(field.Values[(int)y1][(int)x0], field.Values[(int)y1][(int)x1], x - x0);
-            return Vector3.Lerp(xyz, wyz, y - y0);
+            Vector3 lower = Vector3.Lerp(field.Values[y0][x0], field.Values[y0][x1], x - x0);
+            Vector3 upper = Vector3.Lerp(field.Values[y1][x0], field.Values[y1][x1], x - x0);
+            return Vector3.Lerp(lower, upper, y - y0);
         }
 
         public Fluid(Grid theGrid, Field<Vector2> theVelocityField, Field<float> thePressureField, Field<Vector3> theColorField, float theViscosity)
@@ -328,7 +328,7 @@ namespace DoP.GameplayElements
                             {
                                 int i = x * gridCell + u;
                                 int j = y * gridCell + v;
-                                Vector2 o00 = output.Values[j][i];
+                                Vector2 o00;
 
                                 Vector2.Multiply(ref solution.Values[j][i], alpha, out o00);
                                 Vector2.Add(ref o00, ref input.Values[j][i - 1], out o00);
@@ -447,39 +447,39 @@ namespace DoP.GameplayElements
                             {
                                 int i = x * gridCell + 1;
                                 int j = y * gridCell + v;
-                                input.Values[(int)j][(int)i] = input.Values[(int)j][(int)i - 1] * scale;
-                                input.Values[(int)j][(int)i + 1] = input.Values[(int)j][(int)i - 1] * scale;
+                                input.Values[j][i] = input.Values[j][i - 1] * scale;
+                                input.Values[j][i + 1] = input.Values[j][i - 1] * scale;
                             }
                         }
                         // The x < cellsX - 1 test keeps the frame cell out of this check.
-                        if (x < cellsX - 1 && grid.Cells[(int)y + 1][(int)x + 2].Full)
+                        if (x < cellsX - 1 && grid.Cells[y + 1][x + 2].Full)
                         {
                             for (int v = 1; v <= gridCell; v++)
                             {
                                 int i = (x + 1) * gridCell;
                                 int j = y * gridCell + v;
-                                input.Values[(int)j][(int)i] = input.Values[(int)j][(int)i + 1] * scale;
-                                input.Values[(int)j][(int)i - 1] = input.Values[(int)j][(int)i + 1] * scale;
+                                input.Values[j][i] = input.Values[j][i + 1] * scale;
+                                input.Values[j][i - 1] = input.Values[j][i + 1] * scale;
                             }
                         }
-                        if (y > 0 && grid.Cells[(int)y][(int)x + 1].Full)
+                        if (y > 0 && grid.Cells[y][x + 1].Full)
                         {
                             for (int u = 1; u <= gridCell; u++)
                             {
                                 int i = x * gridCell + u;
                                 int j = y * gridCell + 1;
-                                input.Values[(int)j][(int)i] = input.Values[(int)j - 1][(int)i] * scale;
-                                input.Values[(int)j + 1][(int)i] = input.Values[(int)j - 1][(int)i] * scale;
+                                input.Values[j][i] = input.Values[j - 1][i] * scale;
+                                input.Values[j + 1][i] = input.Values[j - 1][i] * scale;
                             }
                         }
-                        if (y < cellsY - 1 && grid.Cells[(int)y + 2][(int)x + 1].Full)
+                        if (y < cellsY - 1 && grid.Cells[y + 2][x + 1].Full)
                         {
                             for (int u = 1; u <= gridCell; u++)
                             {
                                 int i = x * gridCell + u;
                                 int j = (y + 1) * gridCell;
-                                input.Values[(int)j][(int)i] = input.Values[(int)j + 1][(int)i] * scale;
-                                input.Values[(int)j - 1][(int)i] = input.Values[(int)j + 1][(int)i] * scale;
+                                input.Values[j][i] = input.Values[j + 1][i] * scale;
+                                input.Values[j - 1][i] = input.Values[j + 1][i] * scale;
                             }
                         }
                     }

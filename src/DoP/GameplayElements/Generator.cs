@@ -25,8 +25,8 @@ namespace DoP.GameplayElements
         {
             // One slot per shape, indexed by (int)Shape, so each shape's paths are computed at
             // most once across both tries.
-            TetrominoSelection[] selections = new TetrominoSelection[7];
-            for (int i = 0; i < 7; i++)
+            TetrominoSelection[] selections = new TetrominoSelection[(int)TetrominoShape.All];
+            for (int i = 0; i < (int)TetrominoShape.All; i++)
             {
                 selections[i] = null;
             }
@@ -40,7 +40,7 @@ namespace DoP.GameplayElements
 
             int cost=9999;
             int tetromino_num=-1;
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < (int)TetrominoShape.All; i++)
             {
                 if (selections[i] == null)
                 {
@@ -69,7 +69,7 @@ namespace DoP.GameplayElements
 
             cost = 9999;
             tetromino_num = -1;
-            for (int i = 0; i < 7; i++)
+            for (int i = 0; i < (int)TetrominoShape.All; i++)
             {
                 if (selections[i] == null)  
                 {
@@ -118,7 +118,7 @@ namespace DoP.GameplayElements
         {
             triedTetrominos++;
 
-            for (int rotationNum = 0; rotationNum < (int)tetromino.TotalRotations; rotationNum++)
+            for (int rotationNum = 0; rotationNum < tetromino.TotalRotations; rotationNum++)
             {
                 // This changes the Rotation and position of the tetromino passed in. The caller's
                 // piece is left in the last tested pose.

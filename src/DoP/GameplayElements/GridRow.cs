@@ -37,8 +37,8 @@ namespace DoP.GameplayElements
 			cells = theCells;
 			// The number of random paint points per row depends on the detail profile: 10 or 3 per
 			// column.
-			int sqrt = PerformanceProfile.RenderDetailedBoundaries ? 10 : 3;
-			int count = theWidth * sqrt;
+			int pointsPerColumn = PerformanceProfile.RenderDetailedBoundaries ? 10 : 3;
+			int count = theWidth * pointsPerColumn;
 			paintPositions = new List<Vector2>(count);
 			safePaintPositions = new List<Vector2>(count);
 

@@ -101,9 +101,7 @@ namespace DoP.GameplayElements
 					}
 				}
 
-				var newNodeList = Expand(node, grid, ref bestFailNode);
-
-				fringe.AddRange(newNodeList);
+				fringe.AddRange(Expand(node, grid, ref bestFailNode));
 			}
 		}
 

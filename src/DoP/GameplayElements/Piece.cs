@@ -190,12 +190,10 @@ namespace DoP.GameplayElements
 		/// </summary>
 		public static void PreparePieceWithPathThePlayfieldPiece(TetrominoPath thePath, Playfield thePlayfield, Piece piece)
 		{
-			var path = thePath;
-			var startLocation = path.Start.Position;
+			var startLocation = thePath.Start.Position;
 
-			var playfield = thePlayfield;
-			int playfieldHeight = playfield.ColorField.Height;
-			int playfieldWidth = playfield.ColorField.Width;
+			int playfieldHeight = thePlayfield.ColorField.Height;
+			int playfieldWidth = thePlayfield.ColorField.Width;
 
 			for (int h = 0; h < piece.SourceColorField.Height; ++h)
 			{
@@ -207,7 +205,7 @@ namespace DoP.GameplayElements
 						int x = (startLocation.X - 1) * subdivisions + w;
 						if (x >= 0 && x < playfieldWidth)
 						{
-							piece.SourceColorField.Values[h][w] = playfield.ColorField.Values[y][x];
+							piece.SourceColorField.Values[h][w] = thePlayfield.ColorField.Values[y][x];
 						}
 					}
 				}
@@ -218,10 +216,8 @@ namespace DoP.GameplayElements
 
 		public static Piece PieceFromTetrominoPathPlayfieldDisplayLevel(TetrominoPath thePath, Playfield thePlayfield, int displayLevel)
 		{
-			var path = thePath;
-
-			Piece thePiece = new Piece(path, thePlayfield, displayLevel);
-			PreparePieceWithPathThePlayfieldPiece(path, thePlayfield, thePiece);
+			Piece thePiece = new Piece(thePath, thePlayfield, displayLevel);
+			PreparePieceWithPathThePlayfieldPiece(thePath, thePlayfield, thePiece);
 
 			return thePiece;
 		}

@@ -108,7 +108,6 @@ namespace DoP.GameplayElements
 			reusable.Clear();
 
 			Tetromino successor;
-			int targetRotationOffset = 0;
 			Point offset;
 			switch (action)
 			{
@@ -133,10 +132,9 @@ namespace DoP.GameplayElements
 						// (1,-1) and (1,-2).
 						for (int iy = ix == 0 ? 1 : 0; iy <= oy; ++iy)
 						{
-							targetRotationOffset = 1;
 							successor = Tetromino(tetromino);
 							successor.Action = TetrominoAction.RotateClockwiseSpecial;
-							successor.Rotation = (TetrominoRotation)((int)successor.Rotation + targetRotationOffset);
+							successor.Rotation = (TetrominoRotation)((int)successor.Rotation + 1);
 							successor.position.X += ix * xDir;
 							successor.position.Y += iy * yDir;
 
@@ -161,10 +159,9 @@ namespace DoP.GameplayElements
 					{
 						for (int iy = ix == 0 ? 1 : 0; iy <= oy; ++iy)
 						{
-							targetRotationOffset = 3;
 							successor = Tetromino(tetromino);
 							successor.Action = TetrominoAction.RotateCounterClockwiseSpecial;
-							successor.Rotation = (TetrominoRotation)((int)successor.Rotation + targetRotationOffset);
+							successor.Rotation = (TetrominoRotation)((int)successor.Rotation + 3);
 							successor.position.X += ix * xDir;
 							successor.position.Y += iy * yDir;
 

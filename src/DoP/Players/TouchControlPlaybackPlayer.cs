@@ -61,17 +61,17 @@ namespace DoP.Players
 		
 		public override TouchLocation? GetTouch ()
 		{
-			var value = NextMove;
-			if (value == null) {return null;}
+			var move = NextMove;
+			if (move == null) {return null;}
 			
-			var returner = default(TouchLocation?);
+			var touch = default(TouchLocation?);
 			
-			if (value.DragStartTime < playbackTime) {
+			if (move.DragStartTime < playbackTime) {
 				// The drag progress is eased. After the end time, t goes above 1, so the lerp runs
 				// past DragEndLocation.
-				var t = (float)((playbackTime - value.DragStartTime) / (value.DragEndTime - value.DragStartTime));
+				var t = (float)((playbackTime - move.DragStartTime) / (move.DragEndTime - move.DragStartTime));
 				t = TransitionFunctions.TransitionValue(t, TransitionCurve.EaseInOutSine);
-				var position = Vector2.Lerp(value.DragStartLocation, value.DragEndLocation, t);
+				var position = Vector2.Lerp(move.DragStartLocation, move.DragEndLocation, t);
 				
 				var state = TouchLocationState.Moved;
 				// The first sampled frame of a drag reports Pressed, the later frames report
@@ -79,29 +79,29 @@ namespace DoP.Players
 				if (!dragging) {state = TouchLocationState.Pressed;}
 				dragging = true;
 				
-				if (value.DragEndTime < playbackTime) {
+				if (move.DragEndTime < playbackTime) {
 					state = TouchLocationState.Released;
 				}
 				
 				RaiseTouchRegistered(position);
 				
-				returner = TouchLocationOfWorldPositionState(new Vector3(position.X, position.Y, 0), state);
+				touch = TouchLocationOfWorldPositionState(new Vector3(position.X, position.Y, 0), state);
 			}
 			
-			if (value.DragEndTime < playbackTime) {
+			if (move.DragEndTime < playbackTime) {
 				// With DontRelease, the final frame is swallowed, so the touch counts as vanished
 				// and no Released selection is made.
-				if (value.DontRelease) {returner = null;}
+				if (move.DontRelease) {touch = null;}
 				moves.RemoveAt(0);
 				dragging = false;
-				value = NextMove;
-				if (value != null) {
+				move = NextMove;
+				if (move != null) {
 					var timeToMove = (float)(NextMove.DragStartTime - playbackTime);
-					RaiseNextMoveDetermined(PlannedMoveEventArgs.EventArgsWithPositionTimeToMove(value.DragStartLocation, timeToMove));
+					RaiseNextMoveDetermined(PlannedMoveEventArgs.EventArgsWithPositionTimeToMove(move.DragStartLocation, timeToMove));
 				}
 			}
 			
-			return returner;
+			return touch;
 		}
 		
 		public override void Update (GameTime gameTime)

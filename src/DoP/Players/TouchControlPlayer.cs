@@ -130,13 +130,13 @@ namespace DoP.Players
 								int flexibility = PuzzleModeStyle ? 1 : 3;
 								
 								if (touched.Count > 0) {
-									bool failtouch = false;
-									foreach (Point touch_ in touched) {
-										if (Math.Abs(touch_.X - coordinate.X) < flexibility && Math.Abs(touch_.Y - coordinate.Y) < flexibility) {
-											failtouch = true;
+									bool nearRecentTouch = false;
+									foreach (Point recentTouch in touched) {
+										if (Math.Abs(recentTouch.X - coordinate.X) < flexibility && Math.Abs(recentTouch.Y - coordinate.Y) < flexibility) {
+											nearRecentTouch = true;
 										}
 									}
-									if (!failtouch) clear = true;
+									if (!nearRecentTouch) clear = true;
 								}
 							}
 							
@@ -152,8 +152,7 @@ namespace DoP.Players
 								SetActive(paths[paths.Count-1]);
 								break;
 							} else {
-								TetrominoPath singlePath = paths[0];
-								gameplay.ActivateFailTetromino(singlePath);
+								gameplay.ActivateFailTetromino(paths[0]);
 								
 								ClearActiveAndResetTouches(false);
 								break;
@@ -244,7 +243,7 @@ namespace DoP.Players
 				selection = active;
 			}
 			
-			var value_ = selection;
+			var chosen = selection;
 			
 			if (selection != null) {
 				selection = null;
@@ -252,7 +251,7 @@ namespace DoP.Players
 				gameplay.Playfield.Grid.ReleaseTetromino(active.Start);
 				active = null;
 			}
-			return value_;
+			return chosen;
 		}
 		
 		int CalculateOrphanCost(List<Orphan> orphans, bool puzzleMode)
@@ -279,13 +278,13 @@ namespace DoP.Players
 		{
 			// A touch that is two or more cells from every recent touch starts a new trail.
 			if (touched.Count > 0) {
-				var failTouch = false;
-				foreach (Point touched_ in touched) {
-					if (Math.Abs(touched_.X - coordinate.X) < 2 && Math.Abs(touched_.Y - coordinate.Y) < 2) {
-						failTouch = true;
+				var nearRecentTouch = false;
+				foreach (Point recentTouch in touched) {
+					if (Math.Abs(recentTouch.X - coordinate.X) < 2 && Math.Abs(recentTouch.Y - coordinate.Y) < 2) {
+						nearRecentTouch = true;
 					}
 				}
-				if (!failTouch) {
+				if (!nearRecentTouch) {
 					touched.Clear ();
 				}
 			}
@@ -295,8 +294,7 @@ namespace DoP.Players
 			
 			// The trail holds four cells. The oldest is released from the grid to make room.
 			if (touched.Count == 4) {
-				var p = touched[0];
-				gameplay.Playfield.Grid.Release(p);
+				gameplay.Playfield.Grid.Release(touched[0]);
 				touched.RemoveAt(0);
 			}
 			

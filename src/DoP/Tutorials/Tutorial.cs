@@ -175,15 +175,13 @@ namespace DoP.Tutorials
 				return;
 			}
 			
-			// Local copies are captured so the delegate uses this tutorial and this fade when the
-			// fade finishes.
-			Tutorial tutorial = this;
+			// A local copy is captured so the delegate uses this fade when the fade finishes.
 			Fade strongFade = fade;
 			
 			// The next stage is built while the screen is fully faded, then the fade is ended to
 			// reveal it.
 			fade.StartWithCompletion(delegate(bool completed) {
-				tutorial.StartStage(tutorial.stage + 1);
+				StartStage(stage + 1);
 				strongFade.End ();
 			});
 		}
@@ -224,54 +222,42 @@ namespace DoP.Tutorials
 			// while no goal starts.
 			stage = newStage;
 			
-			WatchAndLearnGoal goal;
-			FindTetrominoGoal findGoal;
-			
 			switch (stage) 
 			{
 			case 0:
-				goal = new WatchAndLearnGoal(Game);
-				StartGoal(goal);
+				StartGoal(new WatchAndLearnGoal(Game));
 				DOATracker.SharedTracker.EnterState ("TutorialGameplay/TutorialStage0-WatchAndLearn");
 				break;
 			case 1:
-				findGoal = new FindTetrominoGoal(Game, 1);
-				StartGoal(findGoal);
+				StartGoal(new FindTetrominoGoal(Game, 1));
 				DOATracker.SharedTracker.EnterState ("TutorialGameplay/TutorialStage1-FindTetromino1Hint");
 				break;
 			case 2:
-				findGoal = new FindTetrominoGoal(Game, 2);
-				StartGoal(findGoal);
+				StartGoal(new FindTetrominoGoal(Game, 2));
 				DOATracker.SharedTracker.EnterState ("TutorialGameplay/TutorialStage2-FindTetromino3Hints");
 				break;
 			case 3:
-				RotateGoal rotateGoal = new RotateGoal(Game);
-				StartGoal(rotateGoal);
+				StartGoal(new RotateGoal(Game));
 				DOATracker.SharedTracker.EnterState ("TutorialGameplay/TutorialStage3-Rotation");
 				break;
 			case 4:
-				ClearLineGoal clearLineGoal = new ClearLineGoal(Game);
-				StartGoal(clearLineGoal);
+				StartGoal(new ClearLineGoal(Game));
 				DOATracker.SharedTracker.EnterState ("TutorialGameplay/TutorialStage4-ClearRow");
 				break;
 			case 5:
-				ClearFourLinesGoal fourLinesGoal = new ClearFourLinesGoal(Game);
-				StartGoal(fourLinesGoal);
+				StartGoal(new ClearFourLinesGoal(Game));
 				DOATracker.SharedTracker.EnterState ("TutorialGameplay/TutorialStage5-ClearTwoRows");
 				break;
 			case 6:
-				MergeFloaterGoal mergeFloaterGoal = new MergeFloaterGoal(Game);
-				StartGoal(mergeFloaterGoal);
+				StartGoal(new MergeFloaterGoal(Game));
 				DOATracker.SharedTracker.EnterState ("TutorialGameplay/TutorialStage6-MergeGap");
 				break;
 			case 7:
-				SpecialBlockGoal clearBlockGoal = new SpecialBlockGoal(Game);
-				StartGoal(clearBlockGoal);
+				StartGoal(new SpecialBlockGoal(Game));
 				DOATracker.SharedTracker.EnterState ("TutorialGameplay/TutorialStage7-ClearSpecial");
 				break;
 			case 8:
-				DontDieGoal dontDieGoal = new DontDieGoal(Game);
-				StartGoal(dontDieGoal);
+				StartGoal(new DontDieGoal(Game));
 				DOATracker.SharedTracker.EnterState ("TutorialGameplay/TutorialStage8-DontDie");
 				break;
 			default:
