@@ -197,8 +197,7 @@ namespace Artificial.Mirage
 				// allowed. Afterwards the event is null.
 				foreach (TouchDelegate d in touchOn.GetInvocationList())
 				{
-					TouchDelegate dlgt = (TouchDelegate)d;
-					touchOn -= dlgt;
+					touchOn -= d;
 				}
 			}
 
@@ -206,8 +205,7 @@ namespace Artificial.Mirage
 			{
 				foreach (TouchDelegate d in touchOff.GetInvocationList())
 				{
-					TouchDelegate dlgt = (TouchDelegate)d;
-					touchOff -= dlgt;
+					touchOff -= d;
 				}
 			}
 

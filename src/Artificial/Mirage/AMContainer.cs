@@ -135,8 +135,7 @@ namespace Artificial.Mirage
 			{
 				foreach (AMContainerDelegate d in willShow.GetInvocationList())
 				{
-					AMContainerDelegate dlgt = (AMContainerDelegate)d;
-					willShow -= dlgt;
+					willShow -= d;
 				}
 			}
 
@@ -144,8 +143,7 @@ namespace Artificial.Mirage
 			{
 				foreach (AMContainerDelegate d in willHide.GetInvocationList())
 				{
-					AMContainerDelegate dlgt = (AMContainerDelegate)d;
-					willHide -= dlgt;
+					willHide -= d;
 				}
 			}
 

@@ -157,8 +157,7 @@ namespace Artificial.Mirage
 			{
 				foreach (DropdownDelegate d in stateSwitch.GetInvocationList())
 				{
-					DropdownDelegate dlgt = (DropdownDelegate)d;
-					stateSwitch -= dlgt;
+					stateSwitch -= d;
 				}
 			}
 
@@ -166,8 +165,7 @@ namespace Artificial.Mirage
 			{
 				foreach (DropdownDelegate d in focusLost.GetInvocationList())
 				{
-					DropdownDelegate dlgt = (DropdownDelegate)d;
-					focusLost -= dlgt;
+					focusLost -= d;
 				}
 			}
 

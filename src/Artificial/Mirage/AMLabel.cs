@@ -88,12 +88,12 @@ namespace Artificial.Mirage
 		{
 		}
 		
-		public AMLabel(Game theGame, SpriteFont nfont, string ntext, Color ncolor, float size, VerticalAlign vAling, HorizontalAlign hAlign)
-            : this(theGame, null, nfont, ntext, ncolor, size, vAling, hAlign)
+		public AMLabel(Game theGame, SpriteFont nfont, string ntext, Color ncolor, float size, VerticalAlign vAlign, HorizontalAlign hAlign)
+            : this(theGame, null, nfont, ntext, ncolor, size, vAlign, hAlign)
         {
         }
         
-        public AMLabel(Game theGame, SpriteBatch spriteBatch, SpriteFont nfont, string ntext, Color ncolor, float size, VerticalAlign vAling, HorizontalAlign hAlign) : base(theGame)
+        public AMLabel(Game theGame, SpriteBatch spriteBatch, SpriteFont nfont, string ntext, Color ncolor, float size, VerticalAlign vAlign, HorizontalAlign hAlign) : base(theGame)
         {
             this.spriteBatch = spriteBatch;
             Font = nfont;
@@ -103,7 +103,7 @@ namespace Artificial.Mirage
             
             // Each setter recomputes the size, and alignment is set last so the origin reflects
             // the final text.
-            VerticalAlign = vAling;
+            VerticalAlign = vAlign;
             HorizontalAlign = hAlign;
         }
         
@@ -172,9 +172,9 @@ namespace Artificial.Mirage
         	// FontSize is the wanted line height, so the scale is fontSize / LineSpacing. With
         	// LineSpacing 32 and FontSize 16 the scale is 0.5, and text measuring 200x32 gives
         	// Width 100 and Height 16. Draw uses the same scale.
-        	Vector2 helper = font.MeasureString(text) * (fontSize / font.LineSpacing);
-        	Width = helper.X;
-        	Height = helper.Y;
+        	Vector2 size = font.MeasureString(text) * (fontSize / font.LineSpacing);
+        	Width = size.X;
+        	Height = size.Y;
         	
         	switch (horizontalAlign)
 			{
@@ -183,11 +183,11 @@ namespace Artificial.Mirage
 					break;
 					
 				case HorizontalAlign.Center :
-					XOriginAnimation.ResetValueTo(helper.X / 2);
+					XOriginAnimation.ResetValueTo(size.X / 2);
 					break;
 				
 				case HorizontalAlign.Right :
-					XOriginAnimation.ResetValueTo(helper.X);
+					XOriginAnimation.ResetValueTo(size.X);
 					break;
 				// Custom leaves the X origin at whatever was set elsewhere.
 				case HorizontalAlign.Custom :
@@ -201,11 +201,11 @@ namespace Artificial.Mirage
 					break;
 			
 				case VerticalAlign.Middle:
-					YOriginAnimation.ResetValueTo(helper.Y / 2);
+					YOriginAnimation.ResetValueTo(size.Y / 2);
 					break;
 			
 				case VerticalAlign.Bottom:
-					YOriginAnimation.ResetValueTo(helper.Y);
+					YOriginAnimation.ResetValueTo(size.Y);
 					break;
 				
 				// Custom leaves the Y origin at whatever was set elsewhere.

@@ -288,11 +288,11 @@ namespace Artificial.Mirage
 
 			if (this.direction == ScrollDirection.Horizontal)
 			{
-				speed = (float)Math.Abs(this.offset.X/(this.Width * time)) * this.SpeedSensitivity;
+				speed = Math.Abs(this.offset.X/(this.Width * time)) * this.SpeedSensitivity;
 			}
 			else
 			{
-				speed = (float)Math.Abs(this.offset.Y/(this.Height * time)) * this.SpeedSensitivity;
+				speed = Math.Abs(this.offset.Y/(this.Height * time)) * this.SpeedSensitivity;
 			}
 			
 			if (speed > this.skipLimit)
@@ -307,23 +307,23 @@ namespace Artificial.Mirage
 				int predictedView = (int)-Math.Round(this.offset.X/this.Width);
 				// sign is +1 for a leftward drag and -1 for a rightward one; with a zero offset it
 				// divides 0 by 0 and gives NaN.
-				float sign = -(this.offset.X/(float)Math.Abs(this.offset.X));
+				float sign = -(this.offset.X/Math.Abs(this.offset.X));
 				// A fast flick can skip more pages than the drag distance suggests. For example,
 				// speed 1 with prediction 0 and sign +1 gives a skip of 1.
-				int skipCount = Math.Abs(predictedView) < (float)Math.Abs(speed) ? (int)Math.Round(speed*sign) : predictedView;
+				int skipCount = Math.Abs(predictedView) < Math.Abs(speed) ? (int)Math.Round(speed*sign) : predictedView;
 
 				// Faster swipes shorten the snap. A speed of 0.5 halves DefaultAnimationTime, and
 				// a speed of 0 gives time 0, which snaps at once.
 				float animationSpeed = speed > 1 ? 1 : speed;
-				this.AnimateToViewInTime((int)(this.currentView + skipCount), this.defaultAnimationTime * (float)Math.Abs(animationSpeed));
+				this.AnimateToViewInTime(this.currentView + skipCount, this.defaultAnimationTime * Math.Abs(animationSpeed));
 			}
 			else
 			{
 				int predictedView = (int)-Math.Round(this.offset.Y/this.Height);
-				float sign = -(this.offset.Y/(float)Math.Abs(this.offset.Y));
-				int skipCount = Math.Abs(predictedView) < (float)Math.Abs(speed) ? (int)Math.Round(speed*sign) : predictedView;
+				float sign = -(this.offset.Y/Math.Abs(this.offset.Y));
+				int skipCount = Math.Abs(predictedView) < Math.Abs(speed) ? (int)Math.Round(speed*sign) : predictedView;
 
-				this.AnimateToViewInTime((int)(this.currentView + skipCount), this.defaultAnimationTime);
+				this.AnimateToViewInTime(this.currentView + skipCount, this.defaultAnimationTime);
 			}
 			
 			this.startTimestamp = -1f;
@@ -369,8 +369,6 @@ namespace Artificial.Mirage
 				this.animationWillStart(this);
 			}
 
-			float thetime = time;
-
 			// A zero duration jumps straight to the page without swipeEnd firing and without
 			// setting animating.
 			if (time == 0)
@@ -381,10 +379,8 @@ namespace Artificial.Mirage
 			}
 
 			this.animating = true;
-			AMSlideView slideView = this;
-			// The view is captured in a local so the completion can reach it. The completion only
-			// fires swipeEnd and clears animating when the value reaches its end.
-			this.viewProgress.AnimateToDurationTransitionCompletion(this.currentView - viewNumber, thetime, TransitionCurve.EaseInOutSine, (Boolean completion) => slideView.EndAnimationAnimateToViewCompleted(viewNumber, completion));
+			// The completion only fires swipeEnd and clears animating when the value reaches its end.
+			this.viewProgress.AnimateToDurationTransitionCompletion(this.currentView - viewNumber, time, TransitionCurve.EaseInOutSine, (Boolean completion) => this.EndAnimationAnimateToViewCompleted(viewNumber, completion));
 		}
 
 		private void EndAnimationAnimateToViewCompleted(int viewNumber, Boolean completed)

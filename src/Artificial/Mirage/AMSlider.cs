@@ -231,9 +231,9 @@ namespace Artificial.Mirage
             {
                 //transform sliderview space -> world space ->  sliderview space
                 TouchLocation currentTouch = lastTouch.Value;
-                TouchLocation initialTouch;
+                TouchLocation previousTouch;
                 // A touch with no previous location, such as its first frame, moves nothing.
-                if (currentTouch.TryGetPreviousLocation(out initialTouch))
+                if (currentTouch.TryGetPreviousLocation(out previousTouch))
                 {
                     // Both points go through the inverse global transform, so the difference is in
                     // the slider's own units even when a parent is scaled or moved.
@@ -241,7 +241,7 @@ namespace Artificial.Mirage
 
                     Vector2 moveDirection =
                         Vector2.Transform(lastTouch.Value.Position, worldInverse) -
-                        Vector2.Transform(initialTouch.Position, worldInverse);
+                        Vector2.Transform(previousTouch.Position, worldInverse);
 
                     float sliderValue = (handle.X + moveDirection.X)/(background.Width - handle.Width);
 

@@ -968,18 +968,18 @@ namespace Artificial.Mirage
 			bottomRight = Vector2.Transform(bottomRight, globalTransform);
 			
 			// A rotation can put any corner furthest out, so all four are compared
-			float top = Math.Min (Math.Min (topLeft.X, bottomLeft.X), Math.Min (topRight.X, bottomRight.X));
+			float left = Math.Min (Math.Min (topLeft.X, bottomLeft.X), Math.Min (topRight.X, bottomRight.X));
 			float right = Math.Max(Math.Max(topRight.X, bottomRight.X), Math.Max(topLeft.X, bottomLeft.X));
-			float left = Math.Min (Math.Min (topLeft.Y, topRight.Y), Math.Min (bottomLeft.Y, bottomRight.Y));
+			float top = Math.Min (Math.Min (topLeft.Y, topRight.Y), Math.Min (bottomLeft.Y, bottomRight.Y));
 			float bottom = Math.Max(Math.Max(bottomLeft.Y, bottomRight.Y), Math.Max(topLeft.Y, topRight.Y));
 
 			// Build the new bounds by offsetting the previous one to reflect new
 			// changes in position. Always build Bounds rect around original width/height;
 			// this avoids issues with incorrect hotspots.
-			globalInputBounds.X = top;
-			globalInputBounds.Y = left;
-			globalInputBounds.Width = right-top;
-			globalInputBounds.Height = bottom-left;
+			globalInputBounds.X = left;
+			globalInputBounds.Y = top;
+			globalInputBounds.Width = right-left;
+			globalInputBounds.Height = bottom-top;
 		}
 
 		/// <summary>
@@ -992,8 +992,7 @@ namespace Artificial.Mirage
 
 				while(subviewList.Count > 0)
 				{
-					IGameComponent view = subviewList[0];
-					view.Initialize();
+					subviewList[0].Initialize();
 					subviewList.RemoveAt(0);
 				}
 				
@@ -1282,7 +1281,7 @@ namespace Artificial.Mirage
 			{
 				if(subview.Visible)
 				{
-					AddVisibleSubview((AMView)subview);
+					AddVisibleSubview(subview);
 				}
 				else
 				{
