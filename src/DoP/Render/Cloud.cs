@@ -65,9 +65,7 @@ namespace DoP.Render
             
             for(int i = 0; i < 5; i++)
             {
-                Spinner spinner = null;
-                spinner = 
-                new Spinner();
+                Spinner spinner = new Spinner();
                 spinner.center.X = thePosition.X + ( Random.Float() - 0.5f ) * width;
                 spinner.center.Y = thePosition.Y + ( Random.Float() - 0.5f ) * height ; 
                 spinner.velocity.X = theVelocity.X;

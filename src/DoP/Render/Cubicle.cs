@@ -13,7 +13,7 @@ namespace DoP.Render
         Rectangle sourceRectangle;
         string text; 
         
-        Vector3 cbase;
+        Vector3 basePosition;
 
         float rotation;
 
@@ -26,7 +26,7 @@ namespace DoP.Render
 		
 		    this.position = thePosition;
 		    this.sourceRectangle = theSourceRectangle;
-		    this.cbase = thePosition;
+		    this.basePosition = thePosition;
 		
             this.origin = Vector2.Zero;
 
@@ -43,7 +43,7 @@ namespace DoP.Render
 		    this.position = thePosition;
 		    
 		    this.text = theText;
-		    this.cbase = thePosition;
+		    this.basePosition = thePosition;
 		    
 		    // Text is rotated and drawn about its centre, taken from the font's measured size.
 		    this.origin = font.MeasureString(text) * 0.5f;
@@ -85,9 +85,9 @@ namespace DoP.Render
             this.position.Y += (move ? (float) (gameTime.ElapsedGameTime.TotalSeconds * speed) : 0);
             // The source rectangle X serves as the phase, with X and Z offset by 512 so their
             // sways are out of step and matching tiles do not move in sync.
-            this.position.X = cbase.X + DoP.Other.GameTimer.TimerStatic
+            this.position.X = basePosition.X + DoP.Other.GameTimer.TimerStatic
                 (cycleTime, this.sourceRectangle.X + 512);
-            this.position.Z = cbase.Z + DoP.Other.GameTimer.TimerStatic
+            this.position.Z = basePosition.Z + DoP.Other.GameTimer.TimerStatic
                 (cycleTime, this.sourceRectangle.X);
 
             // Tilt is limited to 0.15 radians either way, with a 6 / speed period phased by the

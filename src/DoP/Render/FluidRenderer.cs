@@ -792,7 +792,7 @@ namespace DoP.Render
                                     int colorIndexY = (int)(colorY - gridGutter * 4);
                                     // Back blobs sample texelsDepthOffset texels further into the
                                     // cell than front blobs, so the sides pick up interior colour.
-                                    int colorIndexX = (int)(colorX - gridGutter * 4 + texelsDepthOffset);
+                                    int colorIndexX = colorX - gridGutter * 4 + texelsDepthOffset;
                                     Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
                                     DrawBackBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1, colorX - edgeOffset * 1, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
                                 }
@@ -821,7 +821,7 @@ namespace DoP.Render
                                     var colorY = y * 4 + i;
                                     var colorX = (x + 1) * 4;
                                     int colorIndexY = (int)(colorY - gridGutter * 4);
-                                    int colorIndexX = (int)(colorX - gridGutter * 4 - texelsDepthOffset);
+                                    int colorIndexX = colorX - gridGutter * 4 - texelsDepthOffset;
                                     Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
                                     DrawBackBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1, colorX + edgeOffset * 1, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
                                 }
@@ -849,7 +849,7 @@ namespace DoP.Render
                                 {
                                     var colorY = (y) * 4 + 1;
                                     var colorX = x * 4 + i;
-                                    int colorIndexY = (int)(colorY - gridGutter * 4 + texelsDepthOffset);
+                                    int colorIndexY = colorY - gridGutter * 4 + texelsDepthOffset;
                                     int colorIndexX = (int)(colorX - gridGutter * 4);
                                     Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
                                     DrawBackBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1 - edgeOffset * 1, colorX, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
@@ -878,7 +878,7 @@ namespace DoP.Render
                                 {
                                     var colorY = (y + 1) * 4;
                                     var colorX = x * 4 + i;
-                                    int colorIndexY = (int)(colorY - gridGutter * 4 - texelsDepthOffset);
+                                    int colorIndexY = colorY - gridGutter * 4 - texelsDepthOffset;
                                     int colorIndexX = (int)(colorX - gridGutter * 4);
                                     Vector3 finalColor = colorField.Values[colorIndexY][colorIndexX] * ambientColorVector;
                                     DrawBackBoundaryBlob(spriteBatch, this.brushTexture, colorY + verticalOffset * 1 + edgeOffset * 1, colorX, finalColor, (int)(x + backBoundaryValue + i * 7 + edgeMinOutset), gameTime.TotalGameTime.TotalSeconds, -.5f);
@@ -1208,13 +1208,13 @@ namespace DoP.Render
 
                     tempVector2.X = x + 0.5f;
                     tempVector2.Y = y + 0.5f + verticalOffset;
-                    float glowELement = (0.015f) + glowIntensity * 0.005f;
+                    float glowScale = (0.015f) + glowIntensity * 0.005f;
 
                     tempColor.PackedValue = glowColor.PackedValue;
                     // Even a very small nonzero intensity leaves the glow at 20 percent strength.
                     tempColor *= (glowIntensity * 0.4f + 0.2f); 
 
-                    spriteBatch.Draw(this.glowTexture, tempVector2, null, tempColor, 0, glowOrigin, glowELement, SpriteEffects.None, -0.05f);
+                    spriteBatch.Draw(this.glowTexture, tempVector2, null, tempColor, 0, glowOrigin, glowScale, SpriteEffects.None, -0.05f);
                 }
             }
             this.spriteBatch.End();

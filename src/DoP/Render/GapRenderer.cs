@@ -233,7 +233,7 @@ namespace DoP.Render
 		static Vector3 tempWidth = new Vector3();
 		static Vector3 tempHeight = new Vector3();
 
-		static Color white = Color.White;
+		static Color tintColor = Color.White;
 		
 		public void DrawBackGapWithGameTime(GameTime gameTime)
 		{
@@ -269,10 +269,10 @@ namespace DoP.Render
 						
 						// The shared colour is reset before each scaling, because multiplying it
 						// again would keep darkening it.
-						white.PackedValue = 0xFFFFFFFF;
-						white *= theRow.RowPower;
+						tintColor.PackedValue = 0xFFFFFFFF;
+						tintColor *= theRow.RowPower;
 						
-						this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, rowTexture, null, white);
+						this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, rowTexture, null, tintColor);
 					}
 					
 					// Gaps
@@ -283,10 +283,10 @@ namespace DoP.Render
 						tempWidth.X = gameplay.Playfield.Grid.Width * 2;
 						tempHeight.Y = 1.4f;
 						
-						white.PackedValue = 0xFFFFFFFF;
-						white *= theRow.RowPower;
+						tintColor.PackedValue = 0xFFFFFFFF;
+						tintColor *= theRow.RowPower;
 						
-						this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, rowTexture, null, white);
+						this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, rowTexture, null, tintColor);
 					}
 
 					this.primitiveBatch.End();
@@ -311,11 +311,11 @@ namespace DoP.Render
 					tempWidth.X = gameplay.Playfield.Grid.Width * (1 + theGap.Time);
 					tempHeight.Y = theGap.Size * 2 + 2;
 					
-					white.PackedValue = 0xFFFFFFFF;
-					float alpha = (float)Math.Min(1, theGap.Size * 2);
-					white *= alpha;
+					tintColor.PackedValue = 0xFFFFFFFF;
+					float alpha = Math.Min(1, theGap.Size * 2);
+					tintColor *= alpha;
 					
-					this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, shineSprite.Texture, this.shineSprite.SourceRectangle, white);
+					this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, shineSprite.Texture, this.shineSprite.SourceRectangle, tintColor);
 				}
 			}
 			
@@ -341,7 +341,7 @@ namespace DoP.Render
 					tempWidth.X = gameplay.Playfield.Grid.Width * 1.5f;
 					tempHeight.Y = theGap.Size * 2;
 					
-					float alpha = (float)Math.Min(1, theGap.Size);
+					float alpha = Math.Min(1, theGap.Size);
 					
 					// Chromatic split: two tinted copies offset 0.4 times the spectrum offset on
 					// either side of the row.
@@ -349,23 +349,23 @@ namespace DoP.Render
 					{
 						float offset = 0.4f * theGap.SpectrumOffset;
 						
-						white.PackedValue = 0xFF0000FF;
-						white *= alpha;
+						tintColor.PackedValue = 0xFF0000FF;
+						tintColor *= alpha;
 						tempPosition.Y -= offset;
-						this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, shineSprite.Texture, this.shineSprite.SourceRectangle, white);
+						this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, shineSprite.Texture, this.shineSprite.SourceRectangle, tintColor);
 						
-						white.PackedValue = 0xFFFF0000;
-						white *= alpha;
+						tintColor.PackedValue = 0xFFFF0000;
+						tintColor *= alpha;
 						// Moves twice the offset, from below the row to the same distance above
 						// it.
 						tempPosition.Y += 2 * offset;
-						this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, shineSprite.Texture, this.shineSprite.SourceRectangle, white);
+						this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, shineSprite.Texture, this.shineSprite.SourceRectangle, tintColor);
 					}
 					else
 					{
-						white.PackedValue = 0xFFFFFFFF;
-						white *= alpha;
-						this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, shineSprite.Texture, this.shineSprite.SourceRectangle, white);
+						tintColor.PackedValue = 0xFFFFFFFF;
+						tintColor *= alpha;
+						this.primitiveBatch.DrawSpriteAtWidthHeightTextureSourceRectangleColor(tempPosition, tempWidth, tempHeight, shineSprite.Texture, this.shineSprite.SourceRectangle, tintColor);
 						
 					}
 				}

@@ -89,13 +89,10 @@ namespace DoP.Render
         }
 
         public override void Initialize() {
-            TalroDor game = (TalroDor)Game;
             palettes = new List<Color[][]>();
             if (PerformanceProfile.AllowFluidSimulation) {
                 foreach (string st in renderer.Theme.PaletteNames) {
-                    Color[][] palette = null;
-                    palette = AndroidHelper.ReadPNG("Content/" + st + ".png");
-                    palettes.Add(palette);
+                    palettes.Add(AndroidHelper.ReadPNG("Content/" + st + ".png"));
                 }
             } else {
                 List<Color> colors = renderer.Theme.LowPaletteColors;
@@ -119,8 +116,8 @@ namespace DoP.Render
                 gameplay.Playfield.VelocityField,
                 gameplay.Playfield.PressureField,
                                 1,      //  gridGutter
-                                0.15f,  //  viscosity
-                                -.4f);  // boundaryOffsetStartValue
+                                0.15f,  //  inset
+                                -.4f);  // edgeOffset
 
             //  create the fluid simulation over the playfield's fields
             fluid = new Fluid(gameplay.Playfield.Grid,
@@ -209,8 +206,8 @@ namespace DoP.Render
                 gameplay.Playfield.VelocityField,
                 gameplay.Playfield.PressureField,
                                 1,      //  gridGutter
-                                0.15f,  //  viscosity
-                                -.4f);  // boundaryOffsetStartValue
+                                0.15f,  //  inset
+                                -.4f);  // edgeOffset
         }
 
         public void LevelUp() {
@@ -282,11 +279,7 @@ namespace DoP.Render
             colors[0] = SamplePalette(palette, currentCloudColor);
             colors[1] = SamplePalette(palette, currentCloudColor + 1);
             colors[2] = SamplePalette(palette, currentCloudColor + 2);
-            Cloud cloud = null;
-
-            cloud = new Cloud(position, velocity, colors);
-
-            clouds.Add(cloud);
+            clouds.Add(new Cloud(position, velocity, colors));
             currentCloudColor += 3;
         }
 
@@ -311,19 +304,19 @@ namespace DoP.Render
             base.Update(gameTime);
             if (GameTimer.TimerScreenshotMode) { return; }
 
-            List<TouchLocation> locations2 = TouchPanelHelper.GetState();
-            if (locations2.Count > 0) {
+            List<TouchLocation> touches = TouchPanelHelper.GetState();
+            if (touches.Count > 0) {
 
-                TouchLocation location2 = locations2[locations2.Count - 1];
+                TouchLocation newestTouch = touches[touches.Count - 1];
 
-                if (location2.State == TouchLocationState.Pressed) {
+                if (newestTouch.State == TouchLocationState.Pressed) {
                     // When the newest touch is pressed: four touches advance the palette, and
                     // three or more repaint. So a four-finger tap both switches the palette and
                     // repaints with it.
-                    if (locations2.Count == 4) {
+                    if (touches.Count == 4) {
                         currentPalette = (currentPalette + 1) % palettes.Count;
                     }
-                    if (locations2.Count > 2) {
+                    if (touches.Count > 2) {
                         Repaint();
                     }
                 }
@@ -344,11 +337,11 @@ namespace DoP.Render
                 }
             };
 
-            int x = (int) Math.Ceiling(this.Renderer.RevealedPlayfieldHeight);
+            int revealedRows = (int) Math.Ceiling(this.Renderer.RevealedPlayfieldHeight);
             // Only the first update after Initialize spawns clouds from the bottom row. After
             // that, new clouds start three rows above the revealed height, out of sight. Each
             // cloud added in the same batch starts one row higher than the last.
-            int startY = startCloudsOnBottom ? 0 : x + 3;
+            int startY = startCloudsOnBottom ? 0 : revealedRows + 3;
             startCloudsOnBottom = false;
             // Add new ones when less than eight currently exist
             while (clouds.Count < 8 && cloudColorMap == null) {
@@ -361,11 +354,9 @@ namespace DoP.Render
             // Takes the depth of the playfield origin so that each screen-space touch is
             // unprojected onto the playfield plane rather than the near plane.
             testZ = GraphicsDevice.Viewport.Project(Vector3.Zero, camera.Projection, camera.View, gameplay.PlayfieldWorld).Z;
-            foreach (TouchLocation location in locations2) {
+            foreach (TouchLocation location in touches) {
                 Vector3 projectedPosition = new Vector3(location.Position.X, location.Position.Y, testZ);
-                Vector3 unproject;
-
-                unproject = GraphicsDevice.Viewport.Unproject(projectedPosition,
+                Vector3 unproject = GraphicsDevice.Viewport.Unproject(projectedPosition,
                     camera.Projection, camera.View, gameplay.PlayfieldWorld);
 
                 // Maps a playfield unit onto the fluid field, which is four times finer, keeping
@@ -377,10 +368,9 @@ namespace DoP.Render
                 TouchLocation prevLocation;
                 if (location.TryGetPreviousLocation(out prevLocation)) {
                     Vector3 prevProjectedPoint = new Vector3(prevLocation.Position.X, prevLocation.Position.Y, testZ);
-                    Vector3 prevunproject;
-                    prevunproject = GraphicsDevice.Viewport.Unproject(prevProjectedPoint, camera.Projection, camera.View, gameplay.PlayfieldWorld);
-                    previousUnprojectedPoint.X = (prevunproject.X - 1f) * 4f + 1f;
-                    previousUnprojectedPoint.Y = (prevunproject.Y - 1f) * 4f + 1f;
+                    Vector3 prevUnproject = GraphicsDevice.Viewport.Unproject(prevProjectedPoint, camera.Projection, camera.View, gameplay.PlayfieldWorld);
+                    previousUnprojectedPoint.X = (prevUnproject.X - 1f) * 4f + 1f;
+                    previousUnprojectedPoint.Y = (prevUnproject.Y - 1f) * 4f + 1f;
                 }
 
                 // Scales the stroke velocity by elapsed seconds times 6250 (10 * 25 * 5), so a
@@ -395,12 +385,12 @@ namespace DoP.Render
             // The splashes list and the splashesPower list are kept index-aligned. Every add or
             // remove must touch both lists at the same index.
             while (i < splashes.Count) {
-                Vector2 point = splashesPower[i];
+                Vector2 power = splashesPower[i];
                 // Each splash loses 4 units of power per second and is dropped once its power goes
                 // below zero. Its strength is repainted every simulation step until then.
-                point.Y -= (float)gameTime.ElapsedGameTime.TotalSeconds * 4;
-                splashesPower[i] = point;
-                if (point.Y < 0) {
+                power.Y -= (float)gameTime.ElapsedGameTime.TotalSeconds * 4;
+                splashesPower[i] = power;
+                if (power.Y < 0) {
                     splashes.RemoveAt(i);
                     splashesPower.RemoveAt(i);
                 } else {

@@ -197,9 +197,9 @@ namespace DoP.Render
             if (Helpers.PerformanceProfile.RenderDetailedStars) {
                 // Second pass adds brightness proportional to ForcePower, capped at 1, on top of
                 // the pulsing pass.
-                float forceButMirrored = (float)Math.Min(forcePower, 1.0);
+                float cappedForce = (float)Math.Min(forcePower, 1.0);
                 tmpColor.PackedValue = 0xffffffff;
-                tmpColor *= forceButMirrored;
+                tmpColor *= cappedForce;
                 
                 for (int i = 0; i < count; i++)
                 {  

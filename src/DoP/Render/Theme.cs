@@ -42,9 +42,7 @@ namespace DoP.Render
             SkyGridOpacity = 0.5f;
             
             // Starts with one colour so code indexing the low palette never sees an empty list.
-            List<Color> listOfColorsForNothing = new List<Color>();
-            listOfColorsForNothing.Add(Color.Red);
-            LowPaletteColors = listOfColorsForNothing;
+            LowPaletteColors = new List<Color> { Color.Red };
         }
     }
 }
