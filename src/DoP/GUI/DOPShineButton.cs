@@ -34,9 +34,8 @@ namespace DoP.GUI
 		protected float maxBackgroundOpacity = 0.3f;
 		
 		/// <summary>
-		/// With background, the "_t" texture is the touched image and the other the resting one
-		/// (each is handed on as the constructor's other texture); only that variant scales on
-		/// touch.
+		/// With background, the "_t" texture is the touched image and the other the resting one;
+		/// only that variant scales on touch.
 		/// </summary>
 		public static DOPShineButton Button(TalroDor game, string name, Color fontColor, float fontSize, bool background)
 		{
@@ -44,21 +43,21 @@ namespace DoP.GUI
 			var label2 = AMLabel.LabelWithLabel(label);
 			label2.Font = Fonts.DominicanWhiteGlow();
 			
-			float massTime = 0.15f;
+			float shineTime = 0.15f;
 			
 			DOPShineButton button = null;
 			
 			if(background)
 			{
-				var backgroundOn = game.MenuContent.Load<Texture2D>("more-games-btn"); 
-				var backgroundDefault = game.MenuContent.Load<Texture2D>("more-games-btn_t"); 
+				var offTexture = game.MenuContent.Load<Texture2D>("more-games-btn"); 
+				var onTexture = game.MenuContent.Load<Texture2D>("more-games-btn_t"); 
 				
-				button = new DOPShineButton(game, label, label2, backgroundDefault, backgroundOn, massTime);
+				button = new DOPShineButton(game, label, label2, onTexture, offTexture, shineTime);
 				button.ScaleOnTouch = true;
 			}
 			else
 			{
-				button = new DOPShineButton(game, label, label2, massTime);
+				button = new DOPShineButton(game, label, label2, shineTime);
 			}
 			
 			return button;
@@ -320,17 +319,17 @@ namespace DoP.GUI
 			if (touchOnView != null && touchOnView.OpacityAnimation.Percentage != 1f)
 			{
 				
-				var time = (float)Math.Abs(timeInterval * (1-touchOnView.OpacityAnimation.Percentage));
+				var time = Math.Abs(timeInterval * (1-touchOnView.OpacityAnimation.Percentage));
 				// Captured into locals so the callback does not read fields that Unload may have
 				// nulled.
 				var on = touchOnView;
-				var temp = timeInterval;
+				var fadeOutTime = timeInterval;
 				touchOnView.OpacityAnimation.AnimateToDurationTransitionCompletion(1f, time, TransitionCurve.EaseInOutSine, 
 					delegate(bool completion)
 					{
 						if(completion)
 						{
-							on.OpacityAnimation.AnimateToDurationTransitionCompletion(0f, temp, TransitionCurve.EaseInOutSine, null);
+							on.OpacityAnimation.AnimateToDurationTransitionCompletion(0f, fadeOutTime, TransitionCurve.EaseInOutSine, null);
 						}
 					});
 			}

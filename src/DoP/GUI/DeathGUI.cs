@@ -131,8 +131,6 @@ namespace DoP.GUI
 		private void GameEnd(object sender)
 		{
 
-			var tempDeath = this;
-			
 			mode = DeathMode.Dead;
 
 			Opacity = 1f;
@@ -147,7 +145,7 @@ namespace DoP.GUI
 			OpacityAnimation.AnimateToDurationDelayTransitionCompletion(0f, deadEndFadeOutTime, deadWhiteDelayEnd, TransitionCurve.EaseInOutSine,
 				delegate(bool completed)
 			    {
-					tempDeath.IsVisible = false;
+					IsVisible = false;
 					
 					if(whiteScreenDisappeared != null)
 						whiteScreenDisappeared(this);
@@ -178,9 +176,7 @@ namespace DoP.GUI
 			
 			// Positive newOffset means the stack is above its resting line; 1 to 2 is the danger
 			// band, 2 or more is full white.
-			float offset = gameplay.VerticalOffset + gameplay.Playfield.Grid.Rows[0].VerticalOffset;
-			
-			float newOffset = -offset;
+			float newOffset = -(gameplay.VerticalOffset + gameplay.Playfield.Grid.Rows[0].VerticalOffset);
 			
 			
 			if(gameplay.ClearingState != DoP.GameplayElements.GameplayClearingState.Normal)
@@ -231,10 +227,9 @@ namespace DoP.GUI
 			
 			if(newOffset > 1 && newOffset < 2)
 			{
-				var temp = newOffset-1;
 				// Opacity grows quadratically across the band and caps at 1 near 1.9: at 1.45 it
 				// is (0.45/0.9)^2 = 0.25.
-				float a = Math.Min(1f, (float)Math.Pow(temp/0.9f, 2));
+				float a = Math.Min(1f, (float)Math.Pow((newOffset - 1)/0.9f, 2));
 				
 				opacity = Math.Max(opacity, a);
 				

@@ -27,10 +27,6 @@ namespace DoP.GUI
 		
 		public PuzzleSlideView (Game theGame) : base (theGame, ScrollDirection.Horizontal)
 		{
-			TransitionBlock opAnim = null;
-			TransitionBlock scaleAnim = null;
-			TransitionBlock slideAnimX = null;
-			
 			defaultSlideTime  = 0.15f;
 			
 			selectedTetromino = 0;
@@ -42,73 +38,54 @@ namespace DoP.GUI
 			HorizontalViewAlignment = HorizontalAlign.Center;
 			VerticalViewAlignment = VerticalAlign.Middle;
 
-			if(opAnim == null)
-			{
-				opAnim = delegate(float x) 
-				{ 
-					// viewNumber is reset to 0 each Update and counts calls, so this relies on the
-					// base calling the opacity block once per view in order; views before the
-					// selected one get 0 opacity.
-					if(viewNumber < selectedTetromino)
-					{
-			   	     	viewNumber++;
-						return 0f;
-					}
-					
-					
-					if(x < -0.9f)
-						return 0f;
-
-					// Fade slope steepens as xOffset shrinks: from -0.3 at 1 to -0.4 at 0, so
-					// neighbours fade faster once settled.
-					var m =  -(0.3f+0.1f*(1-xOffset));
-					
-					var y = m*(x+xOffset) + 1f;
-					
-					y = y > 1 ? 1 : y;
-					y = y < 0 ? 0 : y;
-					
-					viewNumber++;
-					return y;
-				};
-			}
-			
-			this.OpacityAnimationBlock = opAnim;
-			
-			
-			
-			if(scaleAnim == null)
-			{
-				scaleAnim = delegate(float x) 
+			this.OpacityAnimationBlock = delegate(float x) 
+			{ 
+				// viewNumber is reset to 0 each Update and counts calls, so this relies on the
+				// base calling the opacity block once per view in order; views before the
+				// selected one get 0 opacity.
+				if(viewNumber < selectedTetromino)
 				{
-					var m = -0.15f;
-					var y = m*(x+xOffset) + 1f;
+		   	     	viewNumber++;
+					return 0f;
+				}
 					
-					y = y > 1 ? 1 : y;
-					y = y < 0 ? 0 : y;
+					
+				if(x < -0.9f)
+					return 0f;
 
-					return y;
-				};
-			}
+				// Fade slope steepens as xOffset shrinks: from -0.3 at 1 to -0.4 at 0, so
+				// neighbours fade faster once settled.
+				var m =  -(0.3f+0.1f*(1-xOffset));
+					
+				var y = m*(x+xOffset) + 1f;
+					
+				y = y > 1 ? 1 : y;
+				y = y < 0 ? 0 : y;
+					
+				viewNumber++;
+				return y;
+			};
 			
-			ScaleAnimationBlock = scaleAnim;
 			
-			if(slideAnimX == null)
+			
+			ScaleAnimationBlock = delegate(float x) 
 			{
-				slideAnimX = delegate(float x)
-				{
+				var m = -0.15f;
+				var y = m*(x+xOffset) + 1f;
 					
-					// Odd power curve compresses distance: a view 2 slots away sits at about 1.78,
-					// not 2.
-					var y = x > 0 ? (float)Math.Pow(x, 1f/1.2f) : -(float)Math.Pow(Math.Abs(x), 1f/1.2f);
+				y = y > 1 ? 1 : y;
+				y = y < 0 ? 0 : y;
+
+				return y;
+			};
+			
+			XAnimationBlock = delegate(float x)
+			{
 					
-					return y;
-				};
-			}
-			
-			
-			
-			XAnimationBlock = slideAnimX;
+				// Odd power curve compresses distance: a view 2 slots away sits at about 1.78,
+				// not 2.
+				return x > 0 ? (float)Math.Pow(x, 1f/1.2f) : -(float)Math.Pow(Math.Abs(x), 1f/1.2f);
+			};
 			
 			
 		}

@@ -127,7 +127,7 @@ namespace DoP.ProgressTracking
         public void ReportAchievement(string achievementId, int percentComplete)
         {
             //percentComplete is clamped between 0 and 100
-            percentComplete = (int)MathHelper.Clamp(percentComplete, 0, 100);
+            percentComplete = MathHelper.Clamp(percentComplete, 0, 100);
             int currentPercent = this.achievementsStore.ContainsKey(achievementId) ? this.achievementsStore[achievementId] : 0;
             // Progress is saved only when it rises and the service is available. Without the
             // service, achievements are never stored locally.

@@ -114,15 +114,13 @@ namespace DoP.GUI.HUD
 			HudSprites = new SpriteLoader(base.Game, talroDor.RetainedContent, "GameplaySprites");
 			ImageLoader = new ImageLoader(base.Game);
 			
-			// The WhiteScreen handlers close over a local copy rather than the field-backed
-			// members. The blocker swallows touches while the death white screen is showing and
-			// releases them when it disappears.
-			var hud = this;
+			// The blocker swallows touches while the death white screen is showing and releases
+			// them when it disappears.
 			deathGUI.WhiteScreenAppeared += delegate(Object sender) {
-				hud.SetBlockerStatus(true);
+				SetBlockerStatus(true);
 			};
 			deathGUI.WhiteScreenDisappeared += delegate(Object Event) {
-				hud.SetBlockerStatus(false);
+				SetBlockerStatus(false);
 			};
 
 		}
@@ -431,19 +429,19 @@ namespace DoP.GUI.HUD
 			AMContainer placeholder = new AMContainer(base.Game);
 			placeholder.Width = rootView.Width;
 			placeholder.Height = rootView.Height;
-			var languageOffset = (rootView.Height / 2.0f) - 2.5f;
+			var popupCenterY = (rootView.Height / 2.0f) - 2.5f;
 			AMImage backgroundImage = ImageLoader.ImageByName("menu_end_bcg");
 			placeholder.AddViewForKey(backgroundImage, "background");
 			backgroundImage.DrawOrder = -2;
 			backgroundImage.Width = 21f;
 			backgroundImage.Height = 29f;
-			backgroundImage.Y = languageOffset - 12f;
+			backgroundImage.Y = popupCenterY - 12f;
 			backgroundImage.AlignHorizontally(HorizontalAlign.Center);
 
 			DOPShineButton continueBtn = ButtonForName("Continue");
 			placeholder.AddViewForKey(continueBtn, "continueButton");
 			continueBtn.AlignHorizontally(HorizontalAlign.Center);
-			continueBtn.Y = languageOffset + 12.2f;
+			continueBtn.Y = popupCenterY + 12.2f;
 
 			AMView theRootView = rootView;
 			// On show, the popup is attached and starts fully transparent before fading in. On
@@ -478,20 +476,20 @@ namespace DoP.GUI.HUD
 			SpriteLoader spriteLoader = this.HudSprites;
 			var atlas = new SpriteLoader(base.Game, talroDor.MenuContent, "ModeSelection");
 			AMContainer rewardToShow = PlaceholderForPopup();
-			float languageOffset = (rootView.Height / 2.0f) - 2.5f;
+			float popupCenterY = (rootView.Height / 2.0f) - 2.5f;
 
 			AMLabel congratulationsLabel = LabelWithTitle("Congratulations");
 			congratulationsLabel.FontSize = 3.5f;
 			rewardToShow.AddViewForKey(congratulationsLabel, "congratsLabel");
 			congratulationsLabel.AlignHorizontally(HorizontalAlign.Center);
-			congratulationsLabel.Y = languageOffset - 7f;
+			congratulationsLabel.Y = popupCenterY - 7f;
 
 			AMLabel unlockedLabel = LabelWithTitle("you unlocked");
 			unlockedLabel.Color = Color.Black;
 			unlockedLabel.FontSize = 2.5f;
 			rewardToShow.AddViewForKey(unlockedLabel, "unlockedLabel");
 			unlockedLabel.AlignHorizontally(HorizontalAlign.Center);
-			unlockedLabel.Y = languageOffset - 4.5f;
+			unlockedLabel.Y = popupCenterY - 4.5f;
 
 			AMImage modeImage = atlas.ImageFromSprite(imageName);
 			modeImage.Height = 10.0f;
@@ -505,7 +503,7 @@ namespace DoP.GUI.HUD
 			DOPShineButton modeButton = new DOPShineButton(base.Game, modeImage, blankShine, buttonShineTime);
 			rewardToShow.AddViewForKey(modeButton, "modeButton");
 			modeButton.AlignHorizontally(HorizontalAlign.Center);
-			modeButton.Y = languageOffset + 2.5f;
+			modeButton.Y = popupCenterY + 2.5f;
 			modeButton.Opacity = 0.0f;
 
 			var dop = talroDor;
@@ -545,7 +543,7 @@ namespace DoP.GUI.HUD
 					modeGS = new NightmareGameplay(base.Game);
 					modeId = 5;
 				}
-				DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey((int)modeId, "lastSelectedMode");
+				DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(modeId, "lastSelectedMode");
 				dop.Transition.StartTransitionToState(modeGS);
 			};
 			modeButton.TouchReleased += goToModeBlock;
@@ -558,8 +556,7 @@ namespace DoP.GUI.HUD
 
 			rewardToShow.AddViewForKey(modeTitleButton, "modeTitleButton");
 			modeTitleButton.AlignHorizontally(HorizontalAlign.Center);
-			modeTitleButton.Y = languageOffset + 8f;
-			DOPShineButton modeBtn = modeButton;
+			modeTitleButton.Y = popupCenterY + 8f;
 			rewardToShow.WillShow += delegate(Object data)
 			{
 				modeTitleButton.Opacity = 0.0f;
@@ -568,7 +565,7 @@ namespace DoP.GUI.HUD
 				// fade-in. The blast starts 0.3 later than the button fade.
 				float delay = death.IsVisible ? (DeathGUI.deadWhiteDelayEnd + DeathGUI.deadEndFadeOutTime) : .25f;
 				delay += popupFadeInDuration;
-				modeBtn.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, blastDuration, delay, TransitionCurve.EaseInOutSine, null);
+				modeButton.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, blastDuration, delay, TransitionCurve.EaseInOutSine, null);
 				DOPBlast.BlastWithSpriteLoaderOnViewDurationDelayXOriginYOrigin(spriteLoader, modeTitleButton, blastDuration, delay + 0.3f, 0.5f, 0.5f);
 			};
 			this.PushPopup(rewardToShow);
@@ -586,7 +583,7 @@ namespace DoP.GUI.HUD
 			AMContainer bestScorePopup = PlaceholderForPopup();
 			// This popup is centred 5 above mid-screen rather than 2.5. Its background and
 			// Continue button are pushed 2 down to leave room for the share row.
-			var languageOffset = (rootView.Height / 2.0f) - 5f;
+			var popupCenterY = (rootView.Height / 2.0f) - 5f;
 			// move up background by 2f because of social buttons
 			var socialSlots = 2f;
 			var bckg = (AMView) bestScorePopup.ViewForKey("background");
@@ -596,39 +593,39 @@ namespace DoP.GUI.HUD
 			AMLabel bestScoreLabel = GetTitle("Best score");
 			bestScorePopup.AddViewForKey(bestScoreLabel, "title");
 			bestScoreLabel.AlignHorizontally(HorizontalAlign.Center);
-			bestScoreLabel.Y = languageOffset - 12.0f;
+			bestScoreLabel.Y = popupCenterY - 12.0f;
 
 			AMLabel bestScoreScore = LabelWithTitle(score);
 			bestScoreScore.FontSize = 5f;
 			bestScorePopup.AddViewForKey(bestScoreScore, "scoreLabel");
 			bestScoreScore.AlignHorizontally(HorizontalAlign.Center);
-			bestScoreScore.Y = languageOffset - 3.0f;
+			bestScoreScore.Y = popupCenterY - 3.0f;
 
 			AMLabel bestedLabel = LabelWithTitle("You've bested yourself!");
 			bestedLabel.Color = Color.Black;
 			bestedLabel.FontSize = 2.2f;
 			bestScorePopup.AddViewForKey(bestedLabel, "bestedLabel");
 			bestedLabel.AlignHorizontally(HorizontalAlign.Center);
-			bestedLabel.Y = languageOffset - 0.5f;
+			bestedLabel.Y = popupCenterY - 0.5f;
 
 			AMLabel shareLabel = LabelWithTitle("Share your score on:");
 			shareLabel.FontSize = 2.3f;
 			bestScorePopup.AddViewForKey(shareLabel, "shareLabel");
 			shareLabel.AlignHorizontally(HorizontalAlign.Center);
-			shareLabel.Y = languageOffset + 4.0f;
+			shareLabel.Y = popupCenterY + 4.0f;
 			
 			// social sharing texts 
 			var bestScoreTextFacebook = String.Format("Woohoo! I just scored {0} in {1}! Dream of Pixels is beautiful! {2}?score={0}&mode={1}" , score, TypeHelper.NameForGameplay(talroDor.StateForGameState(gameplay)), "http://share.example/TalroDor/");
 			var bestScoreTextTwitter = String.Format("Woohoo! I just scored {0} in {1}! Dream of Pixels is beautiful! {2}" , score, TypeHelper.NameForGameplay(talroDor.StateForGameState(gameplay)), "http://share.example/TalroDor/");
 			
 			// for social buttons
-			float buttonSpacing = 6f;
-			float buttonSizeHalf = 5.5f;
+			float iconSize = 6f;
+			float buttonOffsetX = 5.5f;
 			float buttonsY = 8.3f;
 
 			// FACEBOOK
 
-			var facebookBtn = talroDor.SocialButton("facebook", buttonSpacing, shareFB => {
+			var facebookBtn = talroDor.SocialButton("facebook", iconSize, shareFB => {
 				// send Analytics
 				DOATracker.SharedTracker.TrackEvent("FacebookButton", new String[] { "Action", "PostScore" });
 				// share
@@ -639,12 +636,12 @@ namespace DoP.GUI.HUD
 			});
 			bestScorePopup.AddViewForKey(facebookBtn, "facebookButton");
 			facebookBtn.AlignHorizontally(HorizontalAlign.Center);
-			facebookBtn.Y = languageOffset + buttonsY;
-			facebookBtn.X -= buttonSizeHalf;
+			facebookBtn.Y = popupCenterY + buttonsY;
+			facebookBtn.X -= buttonOffsetX;
 
 			// TWITTER
 			
-			var twitterBtn = talroDor.SocialButton("twitter", buttonSpacing, shareTw => {
+			var twitterBtn = talroDor.SocialButton("twitter", iconSize, shareTw => {
 				// send Analytics
 				DOATracker.SharedTracker.TrackEvent("TwitterButton", new String[] { "Action", "PostScore" });
 				// A screenshot is only attached on hq-performance devices; otherwise null is
@@ -658,15 +655,15 @@ namespace DoP.GUI.HUD
 			});
 			bestScorePopup.AddViewForKey(twitterBtn, "twitterButton");
 			twitterBtn.AlignHorizontally(HorizontalAlign.Center);
-			twitterBtn.Y = languageOffset + buttonsY;
+			twitterBtn.Y = popupCenterY + buttonsY;
 			// Facebook and Twitter are offset 5.5 to each side of centre, and Google+ stays
 			// centred on the same row.
-			twitterBtn.X += buttonSizeHalf;
+			twitterBtn.X += buttonOffsetX;
 
 
 			// GOOGLE+
 
-			var gplusBtn = talroDor.SocialButton("G+", buttonSpacing, shareGp => {
+			var gplusBtn = talroDor.SocialButton("G+", iconSize, shareGp => {
 				// send Analytics
 				DOATracker.SharedTracker.TrackEvent("G+Button", new String[] { "Action", "PostScore" });
 				Bitmap bitmap = (PerformanceProfile.CurrentPerformance >= PerformanceProfile.hq) ? (Bitmap) this.gameplay.Screenshot() : null ;
@@ -678,7 +675,7 @@ namespace DoP.GUI.HUD
 			});
 			bestScorePopup.AddViewForKey(gplusBtn, "GPlusButton");
 			gplusBtn.AlignHorizontally(HorizontalAlign.Center);
-			gplusBtn.Y = languageOffset + buttonsY;
+			gplusBtn.Y = popupCenterY + buttonsY;
             return bestScorePopup;
 		}
 
@@ -691,7 +688,7 @@ namespace DoP.GUI.HUD
 		public AMContainer UpgradePopup()
 		{
 			AMContainer upgradePopup = PlaceholderForPopup();
-			float languageOffset = (rootView.Height / 2.0f) - 5f;
+			float popupCenterY = (rootView.Height / 2.0f) - 5f;
 			AMView bckg = (AMView) upgradePopup.ViewForKey("background");
 			DOPShineButton cntBtn = (DOPShineButton) upgradePopup.ViewForKey("continueButton");
 
@@ -701,7 +698,7 @@ namespace DoP.GUI.HUD
 			bigLabel.Color = Color.White;
 			upgradePopup.AddViewForKey(bigLabel, "bigLabel");
 			bigLabel.AlignHorizontally(HorizontalAlign.Center);
-			bigLabel.Y = languageOffset - 5f;
+			bigLabel.Y = popupCenterY - 5f;
 
 			AMLabel mediumLabel = LabelWithTitle("FULL VERSION");
 			mediumLabel.Font = Fonts.DominicanWhiteCaps();
@@ -709,7 +706,7 @@ namespace DoP.GUI.HUD
 			mediumLabel.Color = Color.White;
 			upgradePopup.AddViewForKey(mediumLabel, "mediumLabel");
 			mediumLabel.AlignHorizontally(HorizontalAlign.Center);
-			mediumLabel.Y = languageOffset - 2.6f;
+			mediumLabel.Y = popupCenterY - 2.6f;
 
 			AMLabel smallLabel = LabelWithTitle("and  remove  ads");
 			smallLabel.Font = Fonts.DominicanWhiteCaps();
@@ -717,7 +714,7 @@ namespace DoP.GUI.HUD
 			smallLabel.FontSize = 2.5f;
 			upgradePopup.AddViewForKey(smallLabel, "smallLabel");
 			smallLabel.AlignHorizontally(HorizontalAlign.Center);
-			smallLabel.Y = languageOffset - 1.2f;
+			smallLabel.Y = popupCenterY - 1.2f;
 
 			AMImage fullVersionImage = ImageLoader.ImageByName("full_version_modes");
 			upgradePopup.AddViewForKey(fullVersionImage, "modeImages");
@@ -725,12 +722,12 @@ namespace DoP.GUI.HUD
 			fullVersionImage.SetHeightFromAspectRatio();
 			fullVersionImage.AlignHorizontally(HorizontalAlign.Center);
 			fullVersionImage.DrawOrder = 2;
-			fullVersionImage.Y = languageOffset + 1f;
+			fullVersionImage.Y = popupCenterY + 1f;
 
 			DOPShineButton upgradeButton = ButtonForName("Upgrade now");
 			upgradePopup.AddViewForKey(upgradeButton,"upgradeButton");
 			upgradeButton.AlignHorizontally(HorizontalAlign.Center);
-			upgradeButton.Y = languageOffset + 11f;
+			upgradeButton.Y = popupCenterY + 11f;
 
 			// The shared Continue button is relabelled here but keeps its handler, so "No thanks"
 			// still advances the popup queue.
@@ -748,7 +745,6 @@ namespace DoP.GUI.HUD
 		/// </summary>
 		public void AddProgressWithTitleCancelTitle(String title, String cancelTitle)
 		{
-			var basicHud = this;
 			SpriteLoader atlas = new SpriteLoader(base.Game, talroDor.MenuContent, "GameplaySprites");
 			AMContainer processingContainer = new AMContainer(base.Game);
 			Progress = processingContainer;
@@ -776,15 +772,15 @@ namespace DoP.GUI.HUD
 			// Each finished rotation adds another half turn (pi), which keeps the loader spinning
 			// at one half turn per second for as long as the animation system replays it.
 			progressImage.RotationAnimation.AnimationEnded += delegate(AnimatableFloat completion) {
-				progressImage.Rotation += 3.14159274f;
+				progressImage.Rotation += MathHelper.Pi;
 			};
-			progressImage.Rotation += 3.14159274f;
+			progressImage.Rotation += MathHelper.Pi;
 			progressImage.Y = progressImage.Y - 1.5f;
 			processingContainer.VisibilityHandler = delegate(bool visibility)
 			{
 				if (visibility)
 				{
-					basicHud.DisplayProgress(true);
+					DisplayProgress(true);
 					processingContainer.Opacity = 0f;
 				}
 				processingContainer.OpacityAnimation.AnimateToDurationTransitionCompletion(visibility ? 1 : 0, popupFadeInDuration, TransitionCurve.EaseInOutSine, delegate(bool completed)
@@ -793,7 +789,7 @@ namespace DoP.GUI.HUD
 					{
 						// The container is removed only after the fade-out completes, mirroring
 						// the popup placeholder.
-						basicHud.DisplayProgress(false);
+						DisplayProgress(false);
 					}
 				});
 			};
@@ -847,9 +843,8 @@ namespace DoP.GUI.HUD
 		
 		public AMLabel LabelWithTitle(String title)
 		{
-			AMLabel label = new AMLabel(base.Game, talroDor.SpriteBatch, Fonts.Dominican(),
+			return new AMLabel(base.Game, talroDor.SpriteBatch, Fonts.Dominican(),
 				title, Color.White, 3f, VerticalAlign.Middle, HorizontalAlign.Center);
-			return label;
 		}
 		
 		public DOPShineButton ButtonForName(string name)

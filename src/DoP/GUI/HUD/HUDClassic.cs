@@ -185,10 +185,9 @@ namespace DoP.GUI.HUD
 		
 		public virtual void ShowGameOver(object sender)
 		{
-			// Fields and this are copied into locals so the deferred callback uses the values as
+			// Fields are copied into locals so the deferred callback uses the values as
 			// they stand when the game ends.
 			Gameplay gp = gameplay;
-			HUDClassic classicHud = this;
 			DeathGUI death = deathGUI;
 			SpriteLoader spriteLoader = HudSprites;
 			Music.PlayDeath();
@@ -200,7 +199,7 @@ namespace DoP.GUI.HUD
 			this.ShowNextPopupFromStackExecuteOnEmpty(()=>{
 			                                          	if (gp.Lines > 50)
 			                                          	{
-															classicHud.ShowRateGame();
+															ShowRateGame();
 			                                          	}
 				GameOver.Show();
 				// When the death animation is showing, the score blast waits for its white flash
@@ -318,13 +317,11 @@ namespace DoP.GUI.HUD
 		
 		public virtual void AddPauseMenu()
 		{
-			HUDClassic classicHud = this;
-
 			// === Pause menu === 
 			AMContainer pauseContainer = new AMContainer(Game);
 			PauseMenu = pauseContainer;
-			pauseContainer.X = (float)talroDor.Screen.Width * 0.5f;
-			pauseContainer.Y = (float)talroDor.Screen.Height * 0.5f;
+			pauseContainer.X = talroDor.Screen.Width * 0.5f;
+			pauseContainer.Y = talroDor.Screen.Height * 0.5f;
 			pauseContainer.SetOriginByPercentageOfWidthHeight(0.5f, 0.5f);
 			pauseContainer.Scale = pauseScale;
 			pauseContainer.DrawOrder = 1000;
@@ -371,10 +368,10 @@ namespace DoP.GUI.HUD
 			float pauseContainerHalfWidth = pauseContainerWidth * 0.5f;
 			float pauseContainerHalfHeight = pauseContainerHeight * 0.5f;
 			
-			AMLabel pause = new AMLabel(Game, talroDor.SpriteBatch, Fonts.DominicanCapsGlowBlack(), "Pause", Color.White, 4, VerticalAlign.Middle, HorizontalAlign.Center);
-			pauseContainer.AddViewForKey(pause, "pauseTitle");
-			pause.AlignHorizontally(HorizontalAlign.Center);
-			pause.Y = pauseContainerHalfHeight - 3 * verticalDelta;
+			AMLabel pauseTitle = new AMLabel(Game, talroDor.SpriteBatch, Fonts.DominicanCapsGlowBlack(), "Pause", Color.White, 4, VerticalAlign.Middle, HorizontalAlign.Center);
+			pauseContainer.AddViewForKey(pauseTitle, "pauseTitle");
+			pauseTitle.AlignHorizontally(HorizontalAlign.Center);
+			pauseTitle.Y = pauseContainerHalfHeight - 3 * verticalDelta;
 			
 			float backgroundWidth = 13;
 			float backgroundHeight = 3.7f;
@@ -419,40 +416,40 @@ namespace DoP.GUI.HUD
 			pauseContainer.AddViewForKey(shareButton, "shareButton");
 			
 			float fadeInDuration = 0.3f;
-			pauseContainer.VisibilityHandler = (bool opacity)=>
+			pauseContainer.VisibilityHandler = (bool visibility)=>
 			{
-				if (opacity)
+				if (visibility)
 				{
-					classicHud.DisplayPause(true);
+					DisplayPause(true);
 					// The menu is attached first and forced transparent so it can fade in instead
 					// of popping up.
 					pauseContainer.Opacity = 0;
 					
 					// Display GameCenter Hud elements behind pause menu.
-					if (classicHud.GamecenterHud != null)
+					if (GamecenterHud != null)
 					{
-						classicHud.GamecenterHud.Show();
+						GamecenterHud.Show();
 					}
 				}
 				else
 				{
 					// Hide Game Center hud!
-					if (classicHud.GamecenterHud != null)
+					if (GamecenterHud != null)
 					{
-						classicHud.GamecenterHud.Hide();
+						GamecenterHud.Hide();
 					}
 				}
 				
 				// Both fades wait fadeInDuration before starting and then last fadeInDuration, 0.6
 				// seconds in total.
 				pauseContainer.OpacityAnimation
-						.AnimateToDurationDelayTransitionCompletion(opacity ? 1 : 0, fadeInDuration, fadeInDuration, TransitionCurve.EaseInOutSine, (bool completed)=>
+						.AnimateToDurationDelayTransitionCompletion(visibility ? 1 : 0, fadeInDuration, fadeInDuration, TransitionCurve.EaseInOutSine, (bool completed)=>
 				{
 					// Detaching only after the fade-out ends keeps the menu visible while it
 					// fades.
-					if (opacity == false)
+					if (visibility == false)
 					{
-						classicHud.DisplayPause(false);
+						DisplayPause(false);
 					}
 					else
 					{
@@ -469,8 +466,6 @@ namespace DoP.GUI.HUD
 		/// represents and triggers pausing <see cref="Gameplay"/>.</summary>
 		public virtual void AddHUD()
 		{
-			HUDClassic classicHud = this;
-			
 			AMContainer hud = new AMContainer(Game);
 			Hud = hud;
 			hud.DrawOrder = 10;
@@ -479,15 +474,15 @@ namespace DoP.GUI.HUD
 			{
 				if (visibility)
 				{
-					classicHud.DisplayHUD(true);
+					DisplayHUD(true);
 					hud.Opacity = 0;
 				}
 				
-				hud.OpacityAnimation.AnimateToDurationTransitionCompletion(visibility ? (float)1 : 0, popupFadeInDuration, TransitionCurve.EaseInOutSine, (bool completed)=>
+				hud.OpacityAnimation.AnimateToDurationTransitionCompletion(visibility ? 1 : 0, popupFadeInDuration, TransitionCurve.EaseInOutSine, (bool completed)=>
 				{
 					if (visibility == false)
 					{
-						classicHud.DisplayHUD(false);
+						DisplayHUD(false);
 					}
 				});
 			};
@@ -550,17 +545,16 @@ namespace DoP.GUI.HUD
 		public virtual void AddGameOver()
 		{
 			
-			HUDClassic classicHud = this;
 			Gameplay gp = gameplay;
 
 			AMContainer gameOverContainer = new AMContainer(Game);
 			GameOver = gameOverContainer;
 			gameOverContainer.SetInputBoundsFromDimensions();
-			gameOverContainer.X = (float)talroDor.Screen.Width * 0.5f;
-			gameOverContainer.Y = (float)talroDor.Screen.Height * 0.5f;
+			gameOverContainer.X = talroDor.Screen.Width * 0.5f;
+			gameOverContainer.Y = talroDor.Screen.Height * 0.5f;
 			gameOverContainer.SetOriginByPercentageOfWidthHeight(0.5f, 0.5f);
 			gameOverContainer.Scale = deviceScale;
-			float currentY = (float)rootView.Height * 0.5f;
+			float currentY = rootView.Height * 0.5f;
 			float popupHeight = 0;
 			
 			// The background
@@ -610,11 +604,11 @@ namespace DoP.GUI.HUD
 			{
 				if (visibility)
 				{
-					classicHud.DisplayGameOver(true);
+					DisplayGameOver(true);
 					gameOverContainer.Opacity = 0;
 					fScore.Text = string.Format("{0}", gp.Score);
 					fLines.Text = string.Format("lines {0}", gp.Lines);
-					fText.Text = classicHud.TextForScore(gp.Score);
+					fText.Text = TextForScore(gp.Score);
 					// This reads the gameplay field directly rather than the captured gp local.
 					if (gameplay.BestScore)
 					{ 
@@ -623,17 +617,17 @@ namespace DoP.GUI.HUD
 
 					// GamecenterHud is used without a null check here, so AddGameCenterHud must
 					// have run before the popup is shown.
-					classicHud.GamecenterHud.Show();
+					GamecenterHud.Show();
 				}
 				else
 				{
-					classicHud.GamecenterHud.Hide();
+					GamecenterHud.Hide();
 				}
-				gameOverContainer.OpacityAnimation.AnimateToDurationTransitionCompletion(visibility ? (float)1 : 0, popupFadeInDuration, TransitionCurve.EaseInOutSine, (bool completed)=>
+				gameOverContainer.OpacityAnimation.AnimateToDurationTransitionCompletion(visibility ? 1 : 0, popupFadeInDuration, TransitionCurve.EaseInOutSine, (bool completed)=>
 				{
 					if (visibility == false)
 					{
-						classicHud.DisplayGameOver(false);
+						DisplayGameOver(false);
 					}
 				});
 			};
@@ -730,8 +724,6 @@ namespace DoP.GUI.HUD
 
 		public void AddGameCenterHud()
 		{
-			HUDClassic classicHud = this;
-			
 			AMContainer gcContainer = new AMContainer(Game);
 			GamecenterHud = gcContainer;
 			// Draw order 1001 places these buttons above the pause menu (1000).
@@ -740,15 +732,15 @@ namespace DoP.GUI.HUD
 			{
 				if (visibility)
 				{
-					classicHud.DisplayGameCenterHud(true);
+					DisplayGameCenterHud(true);
 					gcContainer.Opacity = 0;
 				}
 				
-				gcContainer.OpacityAnimation.AnimateToDurationTransitionCompletion(visibility ? (float)1 : 0, popupFadeInDuration, TransitionCurve.EaseInOutSine, (bool completed)=>
+				gcContainer.OpacityAnimation.AnimateToDurationTransitionCompletion(visibility ? 1 : 0, popupFadeInDuration, TransitionCurve.EaseInOutSine, (bool completed)=>
 				{
 					if (visibility == false)
 					{
-						classicHud.DisplayGameCenterHud(false);
+						DisplayGameCenterHud(false);
 					}
 				});
 			};
@@ -759,7 +751,6 @@ namespace DoP.GUI.HUD
 
 		public override DOPShineButton ButtonForNameBackgroundTexture(string name, bool background)
 		{
-			HUDClassic classicHud = this;
 			Gameplay gp = gameplay;
 			Fade fad = fade;
 			AMView root = rootView;
@@ -790,9 +781,9 @@ namespace DoP.GUI.HUD
 				{
 					DOATracker.SharedTracker.TrackEvent("ResumeButton");
 					
-					classicHud.PauseMenu.Hide();
+					PauseMenu.Hide();
 					DoP.Sound.Music.MusicEnabled(SoundEffects.SoundEnabled());
-					classicHud.ResumeGameplay();
+					ResumeGameplay();
 				};
 			}
 			else if (name == "Restart")
@@ -808,7 +799,7 @@ namespace DoP.GUI.HUD
 						
 						// GameRestarted is logged only when restarting from the pause menu, not
 						// from game over.
-						if (root.ContainsView(classicHud.PauseMenu))
+						if (root.ContainsView(PauseMenu))
 						{
 							DOATracker.SharedTracker.TrackEvent("GameRestarted", new string[]{"Score", 			gp.Score.ToString(),
 																							  "Lines",			gp.Lines.ToString(),
@@ -826,10 +817,10 @@ namespace DoP.GUI.HUD
 						//  Hide all popups
 						gp.Restart();
 						
-						if (classicHud != null && classicHud.PauseMenu != null) classicHud.PauseMenu.Hide();
-						if (classicHud != null && classicHud.GameOver != null) classicHud.GameOver.Hide();
-						if (classicHud != null && classicHud.GameWin != null) classicHud.GameWin.Hide();
-						if (classicHud != null && classicHud.Hud != null) classicHud.Hud.Show();
+						if (PauseMenu != null) PauseMenu.Hide();
+						if (GameOver != null) GameOver.Hide();
+						if (GameWin != null) GameWin.Hide();
+						if (Hud != null) Hud.Show();
 						
 						// Wait for the popups to disappear...
 						fad.EndWithDelay(popupFadeInDuration);
@@ -847,13 +838,11 @@ namespace DoP.GUI.HUD
 				resultDOPShineButton.TouchReleased += 
 					delegate
 					{
-						// This variable holds the new state, the inverse of the current one, and
-						// that inverted value is what is logged.
-						bool wasEnabled = !SoundEffects.SoundEnabled();
-						SoundEffects.EnableSound(wasEnabled);
+						bool enable = !SoundEffects.SoundEnabled();
+						SoundEffects.EnableSound(enable);
 						string newModus = SoundEffects.SoundEnabled() ? "Sound: On" : "Sound: Off";
 						menuLabelShine.Text = menuLabel.Text 	= newModus;
-						DOATracker.SharedTracker.TrackEvent("SoundButton", new string[]{"ButtonState", wasEnabled ? "On" : "Off"});
+						DOATracker.SharedTracker.TrackEvent("SoundButton", new string[]{"ButtonState", enable ? "On" : "Off"});
 					};
 			}
 			else if (name == "Menu")
@@ -866,7 +855,6 @@ namespace DoP.GUI.HUD
 		
 		protected DOPShineButton PauseButton()
 		{
-			HUDClassic classicHud = this;
 			Gameplay gp = gameplay;
 			
 			AMImage pause 		= GameSprites.ImageFromSpriteWidthOriginPercentage("pause.png", 2.5f, new Vector2(0.5f, 0.5f));
@@ -888,8 +876,8 @@ namespace DoP.GUI.HUD
 				SoundEffects.UpdateDeathSoundIntensity(0);
 				Music.MusicEnabled(false);
 				gp.Paused = true;
-				classicHud.DisplayPause(true);
-				classicHud.PauseMenu.Show();
+				DisplayPause(true);
+				PauseMenu.Show();
 			};
 			
 			return pauseButton;
@@ -1039,8 +1027,8 @@ namespace DoP.GUI.HUD
 			AMContainer pauseMenu = PauseMenu;
 			pauseMenu.Width = rootView.Width;
 			pauseMenu.Height = rootView.Height;
-			pauseMenu.X = (float)talroDor.Screen.Width * 0.5f;
-			pauseMenu.Y = (float)talroDor.Screen.Height * 0.5f;
+			pauseMenu.X = talroDor.Screen.Width * 0.5f;
+			pauseMenu.Y = talroDor.Screen.Height * 0.5f;
 			pauseMenu.SetOriginByPercentageOfWidthHeight(0.5f, 0.5f);
 			pauseMenu.SetInputBoundsFromDimensions();
 			AMImage pauseBackground = (AMImage)pauseMenu.ViewForKey("pauseBackground");
@@ -1058,9 +1046,9 @@ namespace DoP.GUI.HUD
 		float pauseContainerHalfWidth = pauseContainerWidth * 0.5f;
 		float pauseContainerHalfHeight = pauseContainerHeight * 0.5f;
 		
-		AMLabel pause = (AMLabel)pauseMenu.ViewForKey("pauseTitle");
-		pause.AlignHorizontally(HorizontalAlign.Center);
-		pause.Y = pauseContainerHalfHeight - 3 *verticalDelta;
+		AMLabel pauseTitle = (AMLabel)pauseMenu.ViewForKey("pauseTitle");
+		pauseTitle.AlignHorizontally(HorizontalAlign.Center);
+		pauseTitle.Y = pauseContainerHalfHeight - 3 *verticalDelta;
 		
 		DOPShineButton resumeButton = (DOPShineButton)pauseMenu.ViewForKey("resumeButton");
 		if (resumeButton != null)
@@ -1106,17 +1094,17 @@ namespace DoP.GUI.HUD
 			gameOver.Width = rootView.Width;
 			gameOver.Height = rootView.Height;
 			gameOver.SetInputBoundsFromDimensions();
-			gameOver.X = (float)talroDor.Screen.Width * 0.5f;
-			gameOver.Y = (float)talroDor.Screen.Height * 0.5f;
+			gameOver.X = talroDor.Screen.Width * 0.5f;
+			gameOver.Y = talroDor.Screen.Height * 0.5f;
 			gameOver.SetOriginByPercentageOfWidthHeight(0.5f, 0.5f);
 			
-		float currentY = (float)rootView.Height * 0.5f;
+		float currentY = rootView.Height * 0.5f;
 		float popupHeight = 0;
 		
 		
-		AMImage backgrounad = (AMImage)gameOver.ViewForKey("gameOverBackground");
-		backgrounad.Y = currentY - 13;
-		backgrounad.AlignHorizontally(HorizontalAlign.Center);
+		AMImage background = (AMImage)gameOver.ViewForKey("gameOverBackground");
+		background.Y = currentY - 13;
+		background.AlignHorizontally(HorizontalAlign.Center);
 			
 		AMLabel gameOverTitle = (AMLabel)gameOver.ViewForKey("title");
 		if (gameOverTitle != null)
@@ -1180,7 +1168,7 @@ namespace DoP.GUI.HUD
 			popupHeight += verticalDelta;
 		}
 				
-		backgrounad.Height = popupHeight + 1;
+		background.Height = popupHeight + 1;
 		}
 
 		// NEXT TETROMINO;
@@ -1207,12 +1195,12 @@ namespace DoP.GUI.HUD
 				leaderboardsButton.Y -= 3;		
 			}
 			
-			DOPShineButton achivementsButton = (DOPShineButton)GamecenterHud.ViewForKey("achivementsButton");
-			if (achivementsButton != null)
+			DOPShineButton achievementsButton = (DOPShineButton)GamecenterHud.ViewForKey("achivementsButton");
+			if (achievementsButton != null)
 			{
-				achivementsButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);			
-				achivementsButton.X -= 3;
-				achivementsButton.Y -= 3.7f;		
+				achievementsButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);			
+				achievementsButton.X -= 3;
+				achievementsButton.Y -= 3.7f;		
 			}			
 		}
 		
@@ -1249,18 +1237,18 @@ namespace DoP.GUI.HUD
 					}
 				}
 				
-				DOPShineButton achivementsButton = (DOPShineButton)GamecenterHud.ViewForKey("achivementsButton");
-				if (achivementsButton != null)
+				DOPShineButton achievementsButton = (DOPShineButton)GamecenterHud.ViewForKey("achivementsButton");
+				if (achievementsButton != null)
 				{	
 					if (authenticated)
 					{
-						achivementsButton.Opacity = 1;
-						achivementsButton.AllowInput = true;
+						achievementsButton.Opacity = 1;
+						achievementsButton.AllowInput = true;
 					}
 					else 
 					{
-						achivementsButton.Opacity = 0;
-						achivementsButton.AllowInput = false;
+						achievementsButton.Opacity = 0;
+						achievementsButton.AllowInput = false;
 					}
 				}	
 				

@@ -83,8 +83,6 @@ namespace DoP.GUI.HUD
 		}
 		public void ShowGameWin()
 		{
-			var theHud = this;
-			
 			Hud.Hide();
 			
 			// The "want more puzzles" prompt appears only once per install, after the last puzzle
@@ -99,8 +97,8 @@ namespace DoP.GUI.HUD
 			
 			// The win screen waits until the popup stack is empty, so a prompt pushed just above
 			// is seen and dismissed first.
-			theHud.ShowNextPopupFromStackExecuteOnEmpty(()=>{
-			    theHud.GameWin.Show();
+			ShowNextPopupFromStackExecuteOnEmpty(()=>{
+			    GameWin.Show();
 			});
 		}
 		public override void MenuButtonReleased()
@@ -170,22 +168,22 @@ namespace DoP.GUI.HUD
 			var middleX = rootView.Width/2;
 			var middleY = rootView.Height/2;
 
-			var paddingX = 4f;
+			var paddingY = 4f;
 			var buttonWidth = 13f;
 			var buttonHeight = 3.7f;
 
 			var nextPuzzle = PuzzleHelper.NextUnsolvedPuzzleFromIndex(gameplay.CurrentPuzzleIndex);
 
 			// Skip is offered only when the next unsolved puzzle comes after this one. Its slot
-			// takes restart's place, and the other rows shift so each sits paddingX * 1 below the
+			// takes restart's place, and the other rows shift so each sits paddingY * 1 below the
 			// one before.
 			if(nextPuzzle > gameplay.CurrentPuzzleIndex)
 			{
 				AMLabel pauseTitle = (AMLabel)PauseMenu.ViewForKey("pauseTitle");
-				pauseTitle.Y = middleY - paddingX * 3;
+				pauseTitle.Y = middleY - paddingY * 3;
 
 				DOPShineButton resumeButton = (DOPShineButton)PauseMenu.ViewForKey("resumeButton");
-				resumeButton.Y = middleY - paddingX * 1.5f;
+				resumeButton.Y = middleY - paddingY * 1.5f;
 
 				PauseMenu.RemoveViewForKey("restartButton");
 
@@ -193,19 +191,19 @@ namespace DoP.GUI.HUD
 				skipButton.BackgroundWidth = buttonWidth;
 				skipButton.BackgroundHeight = buttonHeight;
 				skipButton.X = middleX;
-				skipButton.Y = middleY - paddingX * 0.5f;
+				skipButton.Y = middleY - paddingY * 0.5f;
 				PauseMenu.AddViewForKey(skipButton, "skipButton");
 
 				DOPShineButton menuButton = (DOPShineButton)PauseMenu.ViewForKey("menuButton");
-				menuButton.Y = middleY + paddingX * 0.5f;
+				menuButton.Y = middleY + paddingY * 0.5f;
 
 				DOPShineButton soundButton = (DOPShineButton)PauseMenu.ViewForKey("soundButton");
-				soundButton.Y = middleY + paddingX * 1.5f;
+				soundButton.Y = middleY + paddingY * 1.5f;
 
 				DOPShineButton shareButton = (DOPShineButton)PauseMenu.ViewForKey("shareButton");
 				if (shareButton != null) 
 				{
-					shareButton.Y = middleY + paddingX * 2.5f;
+					shareButton.Y = middleY + paddingY * 2.5f;
 				}
 
 			}
@@ -213,18 +211,18 @@ namespace DoP.GUI.HUD
 			{
 				PauseMenu.RemoveViewForKey("restartButton");
 				DOPShineButton resumeButton = (DOPShineButton)PauseMenu.ViewForKey("resumeButton");
-				resumeButton.Y = middleY - paddingX * 1.5f;
+				resumeButton.Y = middleY - paddingY * 1.5f;
 
 				DOPShineButton menuButton = (DOPShineButton)PauseMenu.ViewForKey("menuButton");
-				menuButton.Y = middleY - paddingX * 0.5f;
+				menuButton.Y = middleY - paddingY * 0.5f;
 
 				DOPShineButton soundButton = (DOPShineButton)PauseMenu.ViewForKey("soundButton");
-				soundButton.Y = middleY + paddingX * 0.5f;
+				soundButton.Y = middleY + paddingY * 0.5f;
 
 				DOPShineButton shareButton = (DOPShineButton)PauseMenu.ViewForKey("shareButton");
 				if (shareButton != null) 
 				{
-					shareButton.Y = middleY + paddingX * 1.5f;
+					shareButton.Y = middleY + paddingY * 1.5f;
 				}
 			}
 		}
@@ -296,8 +294,6 @@ namespace DoP.GUI.HUD
 		}
 		public void AddGameWin()
 		{
-			var theHud = this;
-			
 			var gameWinContainer = new AMContainer(this.Game);
 			GameWin = gameWinContainer;
 			gameWinContainer.SetInputBoundsFromDimensions();
@@ -321,19 +317,19 @@ namespace DoP.GUI.HUD
 			gameWinContainer.VisibilityHandler = (bool visibility) => {
 				if (visibility) 
 				{
-					theHud.DisplayWinGame(true);
+					DisplayWinGame(true);
 					gameWinContainer.Opacity = 0;
-					theHud.GamecenterHud.Show();
+					GamecenterHud.Show();
 				} 
 				else 
 				{
-					theHud.GamecenterHud.Hide();
+					GamecenterHud.Hide();
 				}
 				gameWinContainer.OpacityAnimation.AnimateToDurationTransitionCompletion(visibility?1:0, HUDBasic.popupFadeInDuration, TransitionCurve.EaseInOutSine, (bool completed) => 
 				{
 					if(!visibility)
 					{
-						theHud.DisplayWinGame(false);
+						DisplayWinGame(false);
 					}
 				});
 			};
@@ -540,8 +536,6 @@ namespace DoP.GUI.HUD
 		
 		private void AddWantMorePuzzles()
 		{
-			var theHud = this;
-
 			AMContainer rewardContainer = new AMContainer(this.Game);
 			
 			rewardContainer.Width = rootView.Width;
@@ -575,12 +569,12 @@ namespace DoP.GUI.HUD
 			puzzleLabel.AlignHorizontally(HorizontalAlign.Center);
 			puzzleLabel.Y = middleY - 2;
 			
-			AMLabel sugestionLabel = AMLabel.LabelWithLabel(wantMoreLabel);
-			sugestionLabel.Text = "Tell us about it";
-			sugestionLabel.FontSize = 2;
-			rewardContainer.AddViewForKey(sugestionLabel, "tellus");
-			sugestionLabel.AlignHorizontally(HorizontalAlign.Center);
-			sugestionLabel.Y = middleY + 3.5f;
+			AMLabel suggestionLabel = AMLabel.LabelWithLabel(wantMoreLabel);
+			suggestionLabel.Text = "Tell us about it";
+			suggestionLabel.FontSize = 2;
+			rewardContainer.AddViewForKey(suggestionLabel, "tellus");
+			suggestionLabel.AlignHorizontally(HorizontalAlign.Center);
+			suggestionLabel.Y = middleY + 3.5f;
 			
 			DOPShineButton twitterButton = talroDor.SocialButton("twitter", "Hey, @lannoto, I want more Dream of Pixels puzzles!");
 			rewardContainer.AddViewForKey(twitterButton, "twitterButton");
@@ -593,21 +587,21 @@ namespace DoP.GUI.HUD
 			facebookButton.AlignHorizontally(HorizontalAlign.Center);
 			facebookButton.Y = middleY + 8;
 			
-			DOPShineButton facebookButtonb = talroDor.SocialButton("newsletter", "Hey! I want to get notified when you add more puzzles!");
-			rewardContainer.AddViewForKey(facebookButtonb, "mailButton");
-			facebookButtonb.AlignHorizontally(HorizontalAlign.Center);
-			facebookButtonb.Y = middleY + 8;
-			facebookButtonb.X += 4.2f;
+			DOPShineButton mailButton = talroDor.SocialButton("newsletter", "Hey! I want to get notified when you add more puzzles!");
+			rewardContainer.AddViewForKey(mailButton, "mailButton");
+			mailButton.AlignHorizontally(HorizontalAlign.Center);
+			mailButton.Y = middleY + 8;
+			mailButton.X += 4.2f;
 			
-			DOPShineButton facebookButtonc = ButtonForName("Continue");
-			rewardContainer.AddViewForKey(facebookButtonc, "continueButton");
-			facebookButtonc.AlignHorizontally(HorizontalAlign.Center);
-			facebookButtonc.Y = middleY + 13;
+			DOPShineButton continueButton = ButtonForName("Continue");
+			rewardContainer.AddViewForKey(continueButton, "continueButton");
+			continueButton.AlignHorizontally(HorizontalAlign.Center);
+			continueButton.Y = middleY + 13;
 
 			rewardContainer.VisibilityHandler = (bool visibility) => {
 				if (visibility) 
 				{
-					theHud.DisplayInformation(true);
+					DisplayInformation(true);
 					rewardContainer.Opacity = 0;
 				}
 				
@@ -615,7 +609,7 @@ namespace DoP.GUI.HUD
 				{
 					if(!visibility)
 					{
-						theHud.DisplayInformation(false);
+						DisplayInformation(false);
 					}
 				});
 			};
@@ -685,41 +679,41 @@ namespace DoP.GUI.HUD
 				var middleX = rootView.Width/2;
 				var middleY = rootView.Height/2;
 			
-				var paddingX = 4f;
+				var paddingY = 4f;
 			
 				var nextPuzzle = PuzzleHelper.NextUnsolvedPuzzleFromIndex(gameplay.CurrentPuzzleIndex);
 			
 				if(nextPuzzle > gameplay.CurrentPuzzleIndex)
 				{
 					AMLabel pauseTitle = (AMLabel)PauseMenu.ViewForKey("pauseTitle");
-					pauseTitle.Y = middleY - paddingX * 3;
+					pauseTitle.Y = middleY - paddingY * 3;
 					
 					DOPShineButton resumeButton = (DOPShineButton)PauseMenu.ViewForKey("resumeButton");
-					resumeButton.Y = middleY - paddingX * 1.5f;
+					resumeButton.Y = middleY - paddingY * 1.5f;
 
 					DOPShineButton skipButton = (DOPShineButton)PauseMenu.ViewForKey("skipButton");
 					if (skipButton != null) 
 					{
 						skipButton.X = middleX;
-						skipButton.Y = middleY - paddingX * 0.5f;
+						skipButton.Y = middleY - paddingY * 0.5f;
 					}
 
 					DOPShineButton menuButton = (DOPShineButton)PauseMenu.ViewForKey("menuButton");
 					if (menuButton != null) 
 					{
-						menuButton.Y = middleY + paddingX * 0.5f;
+						menuButton.Y = middleY + paddingY * 0.5f;
 					}
 
 					DOPShineButton soundButton = (DOPShineButton)PauseMenu.ViewForKey("soundButton");
 					if (soundButton != null) 
 					{
-						soundButton.Y = middleY + paddingX * 1.5f;
+						soundButton.Y = middleY + paddingY * 1.5f;
 					}
 
 					DOPShineButton shareButton = (DOPShineButton)PauseMenu.ViewForKey("shareButton");
 					if (shareButton != null) 
 					{
-						shareButton.Y = middleY + paddingX * 2.5f;
+						shareButton.Y = middleY + paddingY * 2.5f;
 					}
 				}
 				else
@@ -727,25 +721,25 @@ namespace DoP.GUI.HUD
 					DOPShineButton resumeButton = (DOPShineButton)PauseMenu.ViewForKey("resumeButton");
 					if (resumeButton != null) 
 					{
-						resumeButton.Y = middleY - paddingX * 1.5f;
+						resumeButton.Y = middleY - paddingY * 1.5f;
 					}
 
 					DOPShineButton menuButton = (DOPShineButton)PauseMenu.ViewForKey("menuButton");
 					if (menuButton != null) 
 					{
-						menuButton.Y = middleY - paddingX * 0.5f;
+						menuButton.Y = middleY - paddingY * 0.5f;
 					}
 
 					DOPShineButton soundButton = (DOPShineButton)PauseMenu.ViewForKey("soundButton");
 					if (soundButton != null) 
 					{
-						soundButton.Y = middleY + paddingX * 0.5f;
+						soundButton.Y = middleY + paddingY * 0.5f;
 					}
 
 					DOPShineButton shareButton = (DOPShineButton)PauseMenu.ViewForKey("shareButton");
 					if (shareButton != null) 
 					{
-						shareButton.Y = middleY + paddingX * 1.5f;
+						shareButton.Y = middleY + paddingY * 1.5f;
 					}
 				}
 			}
@@ -841,12 +835,12 @@ namespace DoP.GUI.HUD
 					leaderboardsButton.Y -= 2.5f;
 				}
 				
-				var achivementsButton = (DOPShineButton)gameWinContainer.ViewForKey("achivementsButton");
-				if (achivementsButton != null) 
+				var achievementsButton = (DOPShineButton)gameWinContainer.ViewForKey("achivementsButton");
+				if (achievementsButton != null) 
 				{
-					achivementsButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
-					achivementsButton.X -= 3;
-					achivementsButton.Y -= 3.7f;
+					achievementsButton.AlignHorizontallyVertically(HorizontalAlign.Right, VerticalAlign.Bottom);
+					achievementsButton.X -= 3;
+					achievementsButton.Y -= 3.7f;
 				}
 			}
 		}

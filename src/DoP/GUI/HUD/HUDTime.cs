@@ -51,12 +51,12 @@ namespace DoP.GUI.HUD
 
 		public override void ShowGameOver (object sender)
 		{
-			AMLabel finalLines = (AMLabel)GameOver.ViewForKey("finalText");
+			AMLabel finalText = (AMLabel)GameOver.ViewForKey("finalText");
 			AMLabel title = (AMLabel)GameOver.ViewForKey("title");
 			title.Text = "Stuck in limbo";
 			gameOverText.Opacity = 1f;
 			finalTime.Opacity = 0f;
-			finalLines.Opacity = 0f;
+			finalText.Opacity = 0f;
 			Music.PlayDeath();
 			base.ShowGameOver (sender);
 		}
@@ -65,7 +65,6 @@ namespace DoP.GUI.HUD
 		{
 			// Fields are copied into locals so the deferred callback below reads the labels as
 			// they were when the win fired.
-			HUDTime timeHud = this;
 			AMLabel ftime = finalTime;
 			SpriteLoader spriteLoader = HudSprites;
 			AMLabel overText = gameOverText;
@@ -77,12 +76,12 @@ namespace DoP.GUI.HUD
 
 			// The title, texts and blast run only after every queued popup (such as the best-score
 			// popup) has been dismissed.
-			timeHud.ShowNextPopupFromStackExecuteOnEmpty(() => {
-				AMLabel titl = (AMLabel)timeHud.GameOver.ViewForKey("title");
-				titl.Text = "Nightmare over";
+			ShowNextPopupFromStackExecuteOnEmpty(() => {
+				AMLabel title = (AMLabel)GameOver.ViewForKey("title");
+				title.Text = "Nightmare over";
 				finalText.Opacity = 1f;
 				overText.Opacity = 0f;
-				timeHud.GameOver.Show();
+				GameOver.Show();
 				// The final time is hidden here so the blast animation can bring it in after the
 				// popup fade-in delay.
 				ftime.Opacity = 0f;
@@ -118,12 +117,12 @@ namespace DoP.GUI.HUD
 			time.Opacity = 0f;
 			pauseBtn.Opacity = 0f;
 			nextTetro.Opacity = 0f;
-			float delay = 1f;
-			float dl = 0.3f;
-			nextTetro.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, delay, 0.7f, TransitionCurve.EaseInOutSine);
-			int bl = 2;
-			time.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, delay, 0.7f + 1 * dl, TransitionCurve.EaseInOutSine);
-			pauseBtn.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, delay, 0.7f + bl * dl, TransitionCurve.EaseInOutSine);
+			float duration = 1f;
+			float delta = 0.3f;
+			nextTetro.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, duration, 0.7f, TransitionCurve.EaseInOutSine);
+			int currentDelta = 2;
+			time.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, duration, 0.7f + 1 * delta, TransitionCurve.EaseInOutSine);
+			pauseBtn.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(1f, duration, 0.7f + currentDelta * delta, TransitionCurve.EaseInOutSine);
 		}
 
 		public override void AddHUD ()
@@ -148,7 +147,7 @@ namespace DoP.GUI.HUD
 
 			AMLabel title = (AMLabel)GameOver.ViewForKey("title");
 			title.Text = "Nightmare over";
-			float menuButtonsStartY = 15f;
+			float popupHeight = 15f;
 			float menuButtonsDistance = 3f;
 			// The result labels and buttons are placed relative to the vertical centre of the
 			// screen. LayoutViewsToScreen repeats this same layout, so any change must be made in
@@ -177,24 +176,24 @@ namespace DoP.GUI.HUD
 			if (restartBtn != null) {
 				restartBtn.Y = y;
 				y += menuButtonsDistance;
-				menuButtonsStartY += menuButtonsDistance;
+				popupHeight += menuButtonsDistance;
 			}
 			if (menuBtn != null) {
 				menuBtn.Y = y;
 				y += menuButtonsDistance;
-				menuButtonsStartY += menuButtonsDistance;
+				popupHeight += menuButtonsDistance;
 			}
 			if (challengeBtn != null) {
 				challengeBtn.Y = y;
 				y += menuButtonsDistance;
-				menuButtonsStartY += menuButtonsDistance;
+				popupHeight += menuButtonsDistance;
 			}
 			if (shareBtn != null) {
 				shareBtn.Y = y;
 				y += menuButtonsDistance;
-				menuButtonsStartY += menuButtonsDistance;
+				popupHeight += menuButtonsDistance;
 			}
-			back.Height = menuButtonsStartY + 1f;
+			back.Height = popupHeight + 1f;
 		}
 
 		public override void AddBestScorePopup ()
@@ -210,7 +209,7 @@ namespace DoP.GUI.HUD
 			if (GameOver != null) {
 				float menuButtonsDistance = 3f;
 
-				float menuButtonsStartY = 15f;
+				float popupHeight = 15f;
 				float y = halfWayBetweenTitleAndMenu - 1f;
 				if (finalTime != null) {
 					finalTime.AlignHorizontally(HorizontalAlign.Center);
@@ -230,24 +229,24 @@ namespace DoP.GUI.HUD
 				if (restartBtn != null) {
 					restartBtn.Y = y;
 					y += menuButtonsDistance;
-					menuButtonsStartY += menuButtonsDistance;
+					popupHeight += menuButtonsDistance;
 				}
 				if (menuBtn != null) {
 					menuBtn.Y = y;
 					y += menuButtonsDistance;
-					menuButtonsStartY += menuButtonsDistance;
+					popupHeight += menuButtonsDistance;
 				}
 				if (challengeBtn != null) {
 					challengeBtn.Y = y;
 					y += menuButtonsDistance;
-					menuButtonsStartY += menuButtonsDistance;
+					popupHeight += menuButtonsDistance;
 				}
 				if (shareBtn != null) {
 					shareBtn.Y = y;
 					y += menuButtonsDistance;
-					menuButtonsStartY += menuButtonsDistance;
+					popupHeight += menuButtonsDistance;
 				}
-				back.Height = menuButtonsStartY + 1f;
+				back.Height = popupHeight + 1f;
 			}
 		}
 

@@ -84,12 +84,11 @@ namespace DoP.GUI.HUD
 			
 			Music.PlayDeath();
 			
-			HUDTutorial tutoHUD = this;
 			Hud.Hide();
 			SetBlockerStatus(false);
 			// Analytics and the move to mode selection happen only once the reward popup stack has
 			// been emptied.
-			tutoHUD.ShowNextPopupFromStackExecuteOnEmpty(delegate {
+			ShowNextPopupFromStackExecuteOnEmpty(delegate {
 				DOATracker.SharedTracker.TrackEvent("RewardPopupContinueButton");
 				ModeSelectionMenu msm = new ModeSelectionMenu(dop);
 				dop.Transition.StartTransitionToState(msm);
@@ -189,11 +188,11 @@ namespace DoP.GUI.HUD
 			// The "Tutorial complete" title is added only when CLASSIC_STATUS is positive.
 			if (classicStatus > 0) {
 				float halfScreen = rootView.Height / 2f;
-				float b = halfScreen - 2.5f;
+				float popupCenterY = halfScreen - 2.5f;
 				AMLabel title = GetTitle("Tutorial complete");
 				popup.AddViewForKey(title, "title");
 				title.AlignHorizontally(HorizontalAlign.Center);
-				title.Y = b - 14f;
+				title.Y = popupCenterY - 14f;
 				unlockedLabel.Text = "you are ready to play";
 			}
 			
@@ -322,7 +321,6 @@ namespace DoP.GUI.HUD
 
 		public void DisplayTheArrowAt (bool display, Vector3 point)
 		{
-			HUDTutorial tutorialHud = this;
 			AMImage arrow = theArrow;
 			if (display) {
 				Vector3 p3d = gameplay.TransformWorldCoordinateToGui(point);
@@ -343,7 +341,7 @@ namespace DoP.GUI.HUD
 			}
 			else {
 				theArrow.OpacityAnimation.AnimateToDurationTransitionCompletion(0f, 1d, TransitionCurve.EaseInSine, 
-				delegate (bool completed) {if (completed) {tutorialHud.Hud.RemoveView(arrow);}}
+				delegate (bool completed) {if (completed) {Hud.RemoveView(arrow);}}
 				);
 			}
 		}
@@ -364,7 +362,6 @@ namespace DoP.GUI.HUD
 
 		public override DOPShineButton ButtonForNameBackgroundTexture (string name, bool background)
 		{
-			HUDTutorial tutorialHud = this;
 			DOPShineButton button = base.ButtonForNameBackgroundTexture(name, background);
 			TalroDor dop = talroDor;
 			// Handlers are bound by comparing the button's label text, so renaming the static
@@ -372,13 +369,13 @@ namespace DoP.GUI.HUD
 			if (name == HUDButtonSkipDemo) {
 				button.TouchReleased += delegate(object Event) {
 					DOATracker.SharedTracker.TrackEvent("SkipDemoButton");
-					skipDemoButtonReleased(tutorialHud);
+					skipDemoButtonReleased(this);
 				};
 			}
 			else if (name == HUDButtonSkipTutorial) {
 				button.TouchReleased += delegate(object Event) {
 					DOATracker.SharedTracker.TrackEvent("TutorialSkipButton");
-					skipTutorialButtonReleased(tutorialHud);
+					skipTutorialButtonReleased(this);
 				};
 			}
 			else if (name == HUDButtonPlayClassic) {
