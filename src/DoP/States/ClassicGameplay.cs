@@ -17,10 +17,9 @@ namespace DoP.States
 	public class ClassicGameplay : Gameplay
 	{
 		/// <summary>
-		/// Passing null save data starts a fresh game; the typed cast picks the two-argument
-		/// overload.
+		/// Passing null save data starts a fresh game.
 		/// </summary>
-		public ClassicGameplay (Game theGame) : this (theGame, (SaveData)null)
+		public ClassicGameplay (Game theGame) : this (theGame, null)
 		{
 		}
 
@@ -41,8 +40,7 @@ namespace DoP.States
 
 			// The HUD skin must match the theme SetupTheme picks, so both ask DateHelper the same
 			// question.
-			bool isChrismtas = DateHelper.IsChristmas();
-			if (isChrismtas) {
+			if (DateHelper.IsChristmas()) {
 				hud = new HUDClassic(this, "hud_aurora");
 			} else {
 				hud = new HUDClassic(this, "hud_block");
@@ -50,8 +48,7 @@ namespace DoP.States
 		}
 	
 		protected override void SetupTheme (){
-			bool isChrismtas = DateHelper.IsChristmas();
-			if (isChrismtas) {
+			if (DateHelper.IsChristmas()) {
 				renderer.Theme.ChristmasEdge = true;
 				renderer.Theme.PaletteNames.Add("christmas");
 				// The Christmas theme has one low-palette colour, so every low block draws red.
@@ -110,24 +107,24 @@ namespace DoP.States
 			// Grid coordinates are 1-based: x runs 1..Width, y runs 1..Height. Every cell is
 			// filled first, then gaps are carved.
 			for (int vertical = 1; vertical <= playfield.Height; vertical++) {
-				for (int horisontal = 1; horisontal <= playfield.Width; horisontal++) {
-					playfield.Grid.Fill(new Point(horisontal, vertical));
+				for (int horizontal = 1; horizontal <= playfield.Width; horizontal++) {
+					playfield.Grid.Fill(new Point(horizontal, vertical));
 				}
 			}
 
 			// Gaps are cleared after the fill: two cells in row 2, five in row 1, plus columns 9
 			// and 10 of row 1 on the big board.
-			for (int da = 1; da <= 2; da++) {
-				playfield.Grid.Clear(new Point(da, 2));
+			for (int columnIndex = 1; columnIndex <= 2; columnIndex++) {
+				playfield.Grid.Clear(new Point(columnIndex, 2));
 			}
 
-			for (int da = 1; da <= 5; da++) {
-				playfield.Grid.Clear(new Point(da, 1));
+			for (int columnIndex = 1; columnIndex <= 5; columnIndex++) {
+				playfield.Grid.Clear(new Point(columnIndex, 1));
 			}
 
 			if (bigPlayfield) {
-				for (int da = 9; da <= 10; da++) {
-					playfield.Grid.Clear(new Point(da, 1));
+				for (int columnIndex = 9; columnIndex <= 10; columnIndex++) {
+					playfield.Grid.Clear(new Point(columnIndex, 1));
 				}
 			}
 
@@ -163,9 +160,7 @@ namespace DoP.States
 				tracker.SaveUserScoreForKeyReport(score, bestScoreKeyForMode, false); 
 				NotifyBestScore(); 
 
-				// The cast requires Hud to be the HUDClassic built in the constructor.
-				HUDClassic hudc = (HUDClassic)Hud;
-				hudc.AddBestScorePopup();
+				hud.AddBestScorePopup();
 			}
 
 			ShowUpgradePopup();

@@ -96,7 +96,7 @@ namespace DoP.States
 			using (System.IO.StreamReader reader = new System.IO.StreamReader(TitleContainer.OpenStream(filepath))) { output = reader.ReadToEnd(); }
 			// Line spacing is 1.8 units on small devices and 1.5 otherwise; text starts four
 			// spacings below the title.
-			float subtractFont = GUIHelper.IsDeviceSmall ? 1.8f : 1.5f;
+			float lineSpacing = GUIHelper.IsDeviceSmall ? 1.8f : 1.5f;
 
 
 			// The split is on "\n" only, so a file with CRLF endings leaves a trailing '\r' on
@@ -128,7 +128,7 @@ namespace DoP.States
 
 			AMLabel labelInPipeline = null;
 
-			float yPos = titlePosition + 4 * subtractFont;
+			float yPos = titlePosition + 4 * lineSpacing;
 
 			for (int i = 0; i < splittedArr.Length; i++) { 
 				JObject attributeObj = null;
@@ -166,7 +166,7 @@ namespace DoP.States
 						double songLength = DoP.Sound.Music.SongDuration(songName);
 						scrollView.AddView(playCurrentSong); 
 					
-						yPos += subtractFont;    
+						yPos += lineSpacing;    
 					} else if(attributeType == "fontSettings"){
 						if(attributeObj ["size"] != null){
 							// Only the template changes, so labels already added keep their style.
@@ -249,7 +249,7 @@ namespace DoP.States
 						linkButton.X = labelInPipeline.X;
 					
 						scrollView.AddView(linkButton);
-						yPos += subtractFont;    
+						yPos += lineSpacing;    
 	
 					} else if(attributeType == "gamecenterPlayer"){
 
@@ -263,13 +263,13 @@ namespace DoP.States
 							labelInPipeline.Y = yPos;
 							scrollView.AddView(labelInPipeline);
 							// The heading gets a double gap before the name.
-							yPos += 2 * subtractFont;
+							yPos += 2 * lineSpacing;
 
 							labelInPipeline = AMLabel.LabelWithLabel (normalFontLabel);
 							labelInPipeline.Text = playerName;
 							labelInPipeline.Y = yPos;
 							scrollView.AddView(labelInPipeline);
-							yPos += subtractFont;
+							yPos += lineSpacing;
 						}
 					}
 				} else {
@@ -283,7 +283,7 @@ namespace DoP.States
 					}
 					// Empty lines add no label but still advance the position, leaving a blank
 					// row.
-					yPos += subtractFont;
+					yPos += lineSpacing;
 				}
 			}              
 			LayoutViewsToScreen ();

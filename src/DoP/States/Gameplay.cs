@@ -956,7 +956,7 @@ namespace DoP.States
 			// Picks one of the first four shapes and rotations. X leaves room for a 4-wide box
 			// inside columns 1..Width-4. Y is at least 4 rows above both the empty height and the
 			// revealed height.
-			SetGoldTetrominoRotationTo((TetrominoShape)Random.IntLessThan(4), (TetrominoRotation)Random.IntLessThan(4), new Point(Random.IntLessThan(playfield.Width-4)+1, (int)Math.Max(playfield.Grid.EmptyHeight+4, renderer.RevealedPlayfieldHeight+4)));
+			SetGoldTetrominoRotationTo((TetrominoShape)Random.IntLessThan(4), (TetrominoRotation)Random.IntLessThan((int)TetrominoRotation.All), new Point(Random.IntLessThan(playfield.Width-4)+1, (int)Math.Max(playfield.Grid.EmptyHeight+4, renderer.RevealedPlayfieldHeight+4)));
 		}
 		public void ActivateTetromino(TetrominoPath tetrominoPath)
 		{
@@ -1086,13 +1086,11 @@ namespace DoP.States
 		}
 		public Vector3 TransformWorldCoordinateToScreen(Vector3 worldPosition)
 		{
-			Vector3 screenPosition = GraphicsDevice.Viewport.Project(worldPosition, renderer.Camera.Projection, renderer.Camera.View, playfieldWorld);
-			return screenPosition;
+			return GraphicsDevice.Viewport.Project(worldPosition, renderer.Camera.Projection, renderer.Camera.View, playfieldWorld);
 		}
 		public Vector3 TransformScreenCoordinateToGui(Vector3 screenPosition)
 		{
-			Vector3 guiPiece = Vector3.Transform(screenPosition, screenToGui);
-			return guiPiece;
+			return Vector3.Transform(screenPosition, screenToGui);
 		}
 		public Vector3 TransformWorldCoordinateToGui(Vector3 worldPosition)
 		{
@@ -1101,7 +1099,7 @@ namespace DoP.States
 		private void ShowTextAtPositionStyleDelay(string text, Vector3 worldPosition, TextStyle style, float delay)
 		{
 			Vector3 screenPosition = TransformWorldCoordinateToScreen(worldPosition);
-			Vector3 guiPiece = Vector3.Transform(screenPosition, screenToGui);
+			Vector3 guiPosition = Vector3.Transform(screenPosition, screenToGui);
 			
 			AMLabel pointsDisplay = null;
 			// Labels are taken from the pool when possible; otherwise a new one is created.
@@ -1111,10 +1109,10 @@ namespace DoP.States
 				pointsDisplay = new AMLabel(Game, talroDor.SpriteBatch);
 			}
 			
-			pointsDisplay.X = guiPiece.X;
+			pointsDisplay.X = guiPosition.X;
 			// Starts 2 units below the target Y, and the Y animation later moves it up to its
 			// final position.
-			pointsDisplay.Y = guiPiece.Y + 2.0f;
+			pointsDisplay.Y = guiPosition.Y + 2.0f;
 			pointsDisplay.Text = text;
 			pointsDisplay.Font = dominicanBlackGlowSmall;
 			pointsDisplay.HorizontalAlign = HorizontalAlign.Center;
@@ -1167,8 +1165,6 @@ namespace DoP.States
 					break;
 			}
 			
-			Gameplay gp = this;
-			
 			// The label fades in, then fades out over fadeDuration. When the fade-out ends, it is
 			// unloaded and removed from the screen.
 			pointsDisplay.OpacityAnimation.AnimateToDurationDelayTransitionCompletion(opacityTo,
@@ -1182,7 +1178,7 @@ namespace DoP.States
 			                                                                          	                                                                     delegate(bool cpl){
 			                                                                          	                                                                     	pointsDisplay.Unload();
 			                                                                          	                                                                     	pointsDisplay.RemoveAllEventHandlers(true);
-			                                                                          	                                                                     	gp.Screen.Subviews.Remove(pointsDisplay);
+			                                                                          	                                                                     	Screen.Subviews.Remove(pointsDisplay);
 			                                                                          	                                                                     });
 			                                                                          });
 			pointsDisplay.ScaleAnimation.AnimateToDurationDelayTransitionCompletion(scaleTo,
@@ -1190,7 +1186,7 @@ namespace DoP.States
 			                                                                        delay,
 			                                                                        TransitionCurve.EaseOutQuad);
 			// The rise starts 60% of the way into the scale animation.
-			pointsDisplay.YAnimation.AnimateToDurationDelayTransitionCompletion((int)guiPiece.Y, 0.2f+fadeDuration, delay + scaleDuration * 0.6f, TransitionCurve.EaseInQuad);
+			pointsDisplay.YAnimation.AnimateToDurationDelayTransitionCompletion((int)guiPosition.Y, 0.2f+fadeDuration, delay + scaleDuration * 0.6f, TransitionCurve.EaseInQuad);
 			
 			float pointsWidth = pointsDisplay.Width * 0.5f;
 			// Labels that fit on screen are eased inward when their centre is within a tenth of
@@ -1293,7 +1289,7 @@ namespace DoP.States
 				}
 				
 				if (renderer.Theme.ChristmasEdge) {
-					fallingPiece.PaintTo(new Color(Color.White.ToVector4()));
+					fallingPiece.PaintTo(Color.White);
 				}
 				
 				if (hintPieces.Count > 0) {
@@ -1583,7 +1579,7 @@ namespace DoP.States
 			// Pieces after currentFallingPiece have not started falling yet and are only painted.
 			// Pieces before it are moved further down in this method.
 			for (index = currentFallingPiece+1; index < fallingPieces.Count; index++) {
-				piece = (Piece)fallingPieces[index];
+				piece = fallingPieces[index];
 				piece.PaintWithElapsed((float)gameTime.ElapsedGameTime.TotalSeconds);
 			}
 			
@@ -1690,11 +1686,11 @@ namespace DoP.States
 				// The field keeps rising while the state is Normal, and also during clearing as
 				// long as the offset is still above 1.
 				if (clearingState == GameplayClearingState.Normal || verticalOffset > 1.0f) {
-					float energy = renderer.RevealedPlayfieldHeight;
+					float revealedHeight = renderer.RevealedPlayfieldHeight;
 					// When the row-to-fill height gets within 3 lines of the revealed height, the
 					// reveal speed is raised. The increase is at most 2 * dt * 5 per frame and the
 					// speed is capped at 1. Otherwise it decays by a factor of 0.1 per second.
-					float playfieldDelta = playfield.Grid.HeightToFullRow - energy;
+					float playfieldDelta = playfield.Grid.HeightToFullRow - revealedHeight;
 					int playfieldFullLines = 3;
 					// The rise only speeds up once the bottom is past the larger of level * 0.3 +
 					// 2 and pushHeight. At level 5 that floor is 3.5.
@@ -1708,7 +1704,7 @@ namespace DoP.States
 					
 					// Level Push
 					float lowestPiece = tetrominoSelection != null ? tetrominoSelection.LowestPiece : 0;
-					playfieldDelta = lowestPiece - energy;
+					playfieldDelta = lowestPiece - revealedHeight;
 					if (playfieldDelta > -playfieldFullLines && BottomOffset > 1.0f) {
 						revealLowestPieceSpeed += Math.Min(playfieldDelta + playfieldFullLines, 2.0f) * (float)gameTime.ElapsedGameTime.TotalSeconds * 5.0f;
 						revealLowestPieceSpeed = Math.Min(revealLowestPieceSpeed, 1.0f);
@@ -1721,8 +1717,7 @@ namespace DoP.States
 					float totalFall = Math.Max(revealEmptyHeightSpeed, revealLowestPieceSpeed);
 					// The faster of the two reveal speeds is added to Gravity, and the total
 					// lowers the offset for this frame.
-					float playfieldYOffset = verticalOffset - (float)gameTime.ElapsedGameTime.TotalSeconds * (Gravity + totalFall);
-					VerticalOffset = playfieldYOffset;
+					VerticalOffset = verticalOffset - (float)gameTime.ElapsedGameTime.TotalSeconds * (Gravity + totalFall);
 					
 					// The game ends once the offset reaches -2 or below. EndGame sets paused, so
 					// Update stops after this frame.
@@ -1792,16 +1787,16 @@ namespace DoP.States
 							repeated = true;
 						}
 						bool contained = false;
-						foreach (Piece hingPiece in hintPieces) {
-							if (hingPiece.Tetromino.IntersectsTetromino(path.Start) > 0) {
+						foreach (Piece hintPiece in hintPieces) {
+							if (hintPiece.Tetromino.IntersectsTetromino(path.Start) > 0) {
 								contained = true;
 								break;
 							}
 						}
 						bool same = false;
 						if ((hintPieces.Count == 1)) {
-							Piece hingPiece = hintPieces[hintPieces.Count - 1];
-							if (path.Start.Rotation == hingPiece.Tetromino.Rotation) {
+							Piece hintPiece = hintPieces[hintPieces.Count - 1];
+							if (path.Start.Rotation == hintPiece.Tetromino.Rotation) {
 								same = true;
 							}
 						}
@@ -1900,7 +1895,7 @@ namespace DoP.States
 						y++;
 					}
 					int caught = 0;
-					bool misseing = false;
+					bool missing = false;
 					int singleInSpot = 0;
 					do {
 						if (y >= playfield.Grid.Height) {
@@ -1912,7 +1907,7 @@ namespace DoP.States
 							if (playfield.Grid.Rows[y].FullCellsCount == 1) {
 								singleInSpot++;
 								if (singleInSpot >= 4) {
-									misseing = true;
+									missing = true;
 								}
 							} else {
 								singleInSpot = 0;
@@ -1921,7 +1916,7 @@ namespace DoP.States
 						y++;
 					} while ((y < playfield.Grid.Height) && (playfield.Grid.Cells[y][x].Full));
 					if (caught >= 6) {
-						if (misseing) {
+						if (missing) {
 							TalroDor.UnlockAchievement("ACHIEVEMENT_ID_GREEDY");
 						}
 					}

@@ -146,11 +146,11 @@ namespace DoP.States
 	
 		private void EnterNextState()
 		{
-			// A stored value of 0 means the benchmark has not run yet, despite the name; it runs
-			// first and then goes to the main menu.
-			bool appDidRunBenchmark = DOPProgressTracker.SharedTracker.GeneralScoreForKey ("applicationdidrunbenchmark") == 0;
+			// A stored value of 0 means the benchmark has not run yet; it runs first and then goes
+			// to the main menu.
+			bool needsBenchmark = DOPProgressTracker.SharedTracker.GeneralScoreForKey ("applicationdidrunbenchmark") == 0;
 
-			if (appDidRunBenchmark) {
+			if (needsBenchmark) {
 				talroDor.Transition.TransitionImmediately (new BenchmarkMenu (Game, DOPGameState.MainMenu));
 			} else { 
 				TalroDor.ShowInterstitial ("bootup");

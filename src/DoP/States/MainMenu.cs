@@ -42,9 +42,9 @@ namespace DoP.States
 			
 		}
 		
-		public MainMenu(Game theGame, bool ia) : base(theGame)
+		public MainMenu(Game theGame, bool introAnimation) : base(theGame)
 		{
-			introAnimation = ia;
+			this.introAnimation = introAnimation;
 		}
 		
 		protected override void LoadContent()
@@ -61,9 +61,8 @@ namespace DoP.States
 				}, null);
 			}
 			
-			var mainMenu = this;
 			DOATracker.SharedTracker.EnterState ("MainMenu");
-			menuSprites = new SpriteLoader(Game,(talroDor as TalroDor).MenuContent, "MainMenu");
+			menuSprites = new SpriteLoader(Game,talroDor.MenuContent, "MainMenu");
 			Menu.buttonShineTime = 0.07f;
 			
 			Music.PlayForModeGameState(MusicMode.Menu, null);
@@ -189,14 +188,14 @@ namespace DoP.States
 				smallPlayShine.Opacity = 0;
 				playLabel.Opacity = 0;
 				playLabel.OpacityAnimation.AnimateToDurationTransitionCompletion(0.0f, playShineTime * 1.5f, TransitionCurve.EaseInOutSine);
-				mainMenu.TransitionToState(DOPGameState.ModeSelection);
+				TransitionToState(DOPGameState.ModeSelection);
 			};
 			
-			var aml = new AMLabel(talroDor,talroDor.SpriteBatch,Fonts.Dominican(), "More Games",Color.White,3,VerticalAlign.Middle,HorizontalAlign.Center);
-			var highlight = AMLabel.LabelWithLabel(aml);
+			var moreGamesLabel = new AMLabel(talroDor,talroDor.SpriteBatch,Fonts.Dominican(), "More Games",Color.White,3,VerticalAlign.Middle,HorizontalAlign.Center);
+			var highlight = AMLabel.LabelWithLabel(moreGamesLabel);
 			highlight.Font = Fonts.DominicanWhiteGlow();
 			highlight.BlendState = BlendState.Additive;
-			moreGamesButton = new DOPShineButton (base.Game, aml, highlight, Menu.buttonShineTime);
+			moreGamesButton = new DOPShineButton (base.Game, moreGamesLabel, highlight, Menu.buttonShineTime);
 			AddSubviewToScreen(moreGamesButton);
 			moreGamesButton.TouchReleased += delegate {
 				DOATracker.SharedTracker.TrackEvent("MoreGamesButton");
@@ -210,7 +209,7 @@ namespace DoP.States
 			settingsButton = new DOPShineButton(base.Game, setting, highlight2,Menu.buttonShineTime);
 			settingsButton.TouchReleased += delegate {
 				DOATracker.SharedTracker.TrackEvent("SettingsButton");
-				mainMenu.TransitionToState(DOPGameState.SettingsMenu);
+				TransitionToState(DOPGameState.SettingsMenu);
 			};
 			
 			
@@ -402,10 +401,10 @@ namespace DoP.States
 		/// buttons exist, which is why LoadContent calls it only after creating them.
 		/// </summary>
 		void GoogleServicesStatusChanged() {
-			var isFdbSignedIn = LannoTo.Services.GoogleGamerServices.Instance != null? LannoTo.Services.GoogleGamerServices.Instance.IsSignedIn():false;
+			var isSignedIn = LannoTo.Services.GoogleGamerServices.Instance != null? LannoTo.Services.GoogleGamerServices.Instance.IsSignedIn():false;
 			
 			if(googleGamesButton != null && googleSigninButton != null) {
-				if(isFdbSignedIn) {
+				if(isSignedIn) {
 					googleSigninButton.RemoveFromParent();
 					if(googleGamesButton.Parent == null)
 						AddSubviewToScreen(googleGamesButton);

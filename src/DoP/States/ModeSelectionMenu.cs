@@ -92,9 +92,6 @@ namespace DoP.States
 			TalroDor.ShowInterstitial ("modeselectionmenu");
 			this.slideDimensions = 7f;
 			this.talroDor.SaveGameData ();
-			// Alias used inside the animation completion callbacks to add and remove views on this
-			// screen.
-			ModeSelectionMenu innerTarget = this;
 			this.challengesElapsedTimer = 0f;
 			DoP.Sound.Music.PlayForModeGameState (DoP.Sound.MusicMode.Menu, null);
 			Menu.buttonShineTime = 0.05f;
@@ -191,7 +188,7 @@ namespace DoP.States
 			// Card scale by distance from centre. At x = 0 it is 0.4 + 0.8 = 1.2, and at x = π it
 			// is -0.4 + 0.8 = 0.4.
 			this.slideView.ScaleAnimationBlock = new TransitionBlock ((float x) => {
-				return 0.4f * (float)Math.Cos ((double)x) + 0.8f;
+				return 0.4f * (float)Math.Cos (x) + 0.8f;
 			});
 			// Compresses horizontal spacing by raising |x| to the power 0.8333 and restoring the
 			// sign, so cards left of centre mirror those on the right. For example, x = 2 gives
@@ -199,9 +196,9 @@ namespace DoP.States
 			this.slideView.XAnimationBlock = new TransitionBlock ((float x) => {
 				float result;
 				if (x > 0f) {
-					result = (float)Math.Pow ((double)x, 0.8333333002196431);
+					result = (float)Math.Pow (x, 0.8333333002196431);
 				} else {
-					result = -(float)Math.Pow ((double)Math.Abs (x), 0.8333333002196431);
+					result = -(float)Math.Pow (Math.Abs (x), 0.8333333002196431);
 				}
 				return result;
 			});
@@ -274,11 +271,11 @@ namespace DoP.States
 					// then move the highlight to whichever card ends centred.
 					modeImgShine.Opacity = ((i != lastSelectedMode) ? 0f : 1f);
 					this.slideView.SwipeStart += delegate(object sender) {
-						modeImgShine.OpacityAnimation.AnimateToDurationTransitionCompletion (0f, 0.03999999910593033, TransitionCurve.EaseInOutSine, null);
+						modeImgShine.OpacityAnimation.AnimateToDurationTransitionCompletion (0f, 0.04f, TransitionCurve.EaseInOutSine, null);
 					};
 					this.slideView.SwipeEnd += delegate(object sender) {
 						if (slideView.CurrentView == i) {
-							modeImgShine.OpacityAnimation.AnimateToDurationTransitionCompletion (1f, 0.03999999910593033, TransitionCurve.EaseInOutSine, null);
+							modeImgShine.OpacityAnimation.AnimateToDurationTransitionCompletion (1f, 0.04f, TransitionCurve.EaseInOutSine, null);
 						}
 					};
 					modeImage.TouchReleased += delegate(object sender) {
@@ -443,30 +440,30 @@ namespace DoP.States
 					// Only animates when switching from the mode view. Moving between two locked
 					// cards just updates the title.
 					if (this.bannerView.Parent == null) {
-						this.modeView.ScaleAnimation.AnimateToDurationDelayTransitionCompletion (0.3f, (double)bannerTransitionTime, 0.0, TransitionCurve.EaseInOutSine, null);
-						this.modeView.OpacityAnimation.AnimateToDurationTransitionCompletion (0f, (double)bannerTransitionTime, TransitionCurve.EaseInOutSine, delegate(bool completed) {
+						this.modeView.ScaleAnimation.AnimateToDurationDelayTransitionCompletion (0.3f, bannerTransitionTime, 0.0, TransitionCurve.EaseInOutSine, null);
+						this.modeView.OpacityAnimation.AnimateToDurationTransitionCompletion (0f, bannerTransitionTime, TransitionCurve.EaseInOutSine, delegate(bool completed) {
 							// The mode view is detached only after its fade ends, so it stays
 							// visible during the cross-fade.
-							innerTarget.RemoveSubviewFromScreen (innerTarget.modeView);
+							this.RemoveSubviewFromScreen (this.modeView);
 						});
 						this.bannerView.Y = bannerHideOffset;
 						this.bannerView.Opacity = 0f;
-						innerTarget.AddSubviewToScreen (this.bannerView);
-						this.bannerView.OpacityAnimation.AnimateToDurationTransitionCompletion (1f, (double)bannerTransitionTime, TransitionCurve.EaseInOutSine, null);
-						this.bannerView.YAnimation.AnimateToDurationTransitionCompletion (0f, (double)bannerTransitionTime, TransitionCurve.EaseInOutSine, null);
+						this.AddSubviewToScreen (this.bannerView);
+						this.bannerView.OpacityAnimation.AnimateToDurationTransitionCompletion (1f, bannerTransitionTime, TransitionCurve.EaseInOutSine, null);
+						this.bannerView.YAnimation.AnimateToDurationTransitionCompletion (0f, bannerTransitionTime, TransitionCurve.EaseInOutSine, null);
 						return;
 					}
 				} else {
 					// Returning to an unlocked card reverses the swap. The mode view is re-added
 					// at once and fades back to full scale while the banner slides away.
 					if (this.bannerView.Parent != null) {
-						this.bannerView.YAnimation.AnimateToDurationTransitionCompletion (bannerHideOffset, (double)bannerTransitionTime, TransitionCurve.EaseInOutSine, null);
-						this.bannerView.OpacityAnimation.AnimateToDurationTransitionCompletion (0f, (double)bannerTransitionTime, TransitionCurve.EaseInOutSine, delegate(bool completion) {
-							innerTarget.RemoveSubviewFromScreen (innerTarget.bannerView);
+						this.bannerView.YAnimation.AnimateToDurationTransitionCompletion (bannerHideOffset, bannerTransitionTime, TransitionCurve.EaseInOutSine, null);
+						this.bannerView.OpacityAnimation.AnimateToDurationTransitionCompletion (0f, bannerTransitionTime, TransitionCurve.EaseInOutSine, delegate(bool completion) {
+							this.RemoveSubviewFromScreen (this.bannerView);
 						});
-						innerTarget.AddSubviewToScreen (this.modeView);
-						this.modeView.OpacityAnimation.AnimateToDurationTransitionCompletion (1f, (double)bannerTransitionTime, TransitionCurve.EaseInOutSine, null);
-						this.modeView.ScaleAnimation.AnimateToDurationTransitionCompletion (1f, (double)bannerTransitionTime, TransitionCurve.EaseInOutSine, null);
+						this.AddSubviewToScreen (this.modeView);
+						this.modeView.OpacityAnimation.AnimateToDurationTransitionCompletion (1f, bannerTransitionTime, TransitionCurve.EaseInOutSine, null);
+						this.modeView.ScaleAnimation.AnimateToDurationTransitionCompletion (1f, bannerTransitionTime, TransitionCurve.EaseInOutSine, null);
 					}
 				}
 			};

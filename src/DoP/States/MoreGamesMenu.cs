@@ -48,7 +48,7 @@ namespace DoP.States
         /// </summary>
         public override void BackButtonPressed(object sender)
         {
-            GameState newState = new MainMenu((Game)talroDor);
+            GameState newState = new MainMenu(talroDor);
             talroDor.Transition.StartTransitionToState(newState);
         }
     }

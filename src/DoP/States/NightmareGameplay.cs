@@ -190,20 +190,20 @@ namespace DoP.States
 
             // Time in hundredths of a second: 59.5 s gives 5950. The leaderboard receives ten
             // times that value.
-            int pointsFor60SecondMilestone = (int)(time * 100.0);
-            DOPProgressTracker.SharedTracker.SaveUserScoreForKeyReport(pointsFor60SecondMilestone * 10, leaderboardID, true);
+            int timeInHundredths = (int)(time * 100.0);
+            DOPProgressTracker.SharedTracker.SaveUserScoreForKeyReport(timeInHundredths * 10, leaderboardID, true);
 
             int oldBestTime = DOPProgressTracker.SharedTracker.GeneralScoreForKey("NIGHTMARE_GAMEPLAY_BEST_TIME");
             // A stored 0 means no best time exists yet; otherwise a lower time is the better one.
-            if (oldBestTime == 0 || (oldBestTime != 0 && pointsFor60SecondMilestone < oldBestTime))
+            if (oldBestTime == 0 || (oldBestTime != 0 && timeInHundredths < oldBestTime))
             {
                 bestScore = true;
-                DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(pointsFor60SecondMilestone, "NIGHTMARE_GAMEPLAY_BEST_TIME");
+                DOPProgressTracker.SharedTracker.SaveGeneralScoreForKey(timeInHundredths, "NIGHTMARE_GAMEPLAY_BEST_TIME");
                 NotifyBestScore();
                 hud.AddBestScorePopup();
             }
             // 6000 hundredths equals 60 seconds, inclusive.
-            if (pointsFor60SecondMilestone <= 6000)
+            if (timeInHundredths <= 6000)
             {
                 TalroDor.UnlockAchievement("YOUR_ACHIEVEMENT_ID_NIGHTMARE_60S");
             }

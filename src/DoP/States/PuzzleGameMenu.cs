@@ -93,7 +93,7 @@ namespace DoP.States
 
             int totalPuzzlesCount = puzzleIndexes.Count;            
 
-            int cellsPerRow;
+            int iconsOnPage;
 
             // Each pass builds one page. With 50 puzzles and 20 per page the pages hold 20, 20 and
             // 10.
@@ -104,14 +104,14 @@ namespace DoP.States
 
                 if (iconsPerCol * iconsPerRow  > totalPuzzlesCount)
                 {
-                    cellsPerRow = totalPuzzlesCount;
+                    iconsOnPage = totalPuzzlesCount;
                 }
                 else
                 {
-                    cellsPerRow = iconsPerCol * iconsPerRow;
+                    iconsOnPage = iconsPerCol * iconsPerRow;
                 }
 
-                totalPuzzlesCount -= cellsPerRow;
+                totalPuzzlesCount -= iconsOnPage;
 
                 AMBoundingView boundingView = new AMBoundingView(Game, new RectangleF(0, 0, talroDor.Screen.Width, talroDor.Screen.Height));
                 boundingView.AllowInput = false;
@@ -120,7 +120,7 @@ namespace DoP.States
                 iconLayout.Height = iconsPerCol * puzzleImageDiameter + iconsPerCol * 2 * puzzleImagePaddingY;
                 iconLayout.AllowInput = false;
 
-                for (int puzzleIndex = cellStartIndex; puzzleIndex < cellStartIndex + cellsPerRow; puzzleIndex++)
+                for (int puzzleIndex = cellStartIndex; puzzleIndex < cellStartIndex + iconsOnPage; puzzleIndex++)
                 {
                     int puzzleGlobalIndex = puzzleIndexes[puzzleIndex];
                     int puzzleStatus = PuzzleHelper.PuzzleStatusForIndex(puzzleGlobalIndex);
@@ -199,10 +199,6 @@ namespace DoP.States
                             iconNumber.Y = 2.8f;
                         }
 
-                        // Copies the index into a variable declared inside the loop so each
-                        // handler captures its own value.
-                        int fpuzzleIndex = puzzleGlobalIndex;
-        
                         shineButton.TouchReleased += (data) =>
                         {
                             // A release that ends a swipe must not start a puzzle.
@@ -211,7 +207,7 @@ namespace DoP.States
                                 return;
                             }
                             SoundEffects.PlaySoundForEvent(SoundEvent.PlayButton);
-                            GameState newState = new PuzzleGameplay(Game, null, fpuzzleIndex);
+                            GameState newState = new PuzzleGameplay(Game, null, puzzleGlobalIndex);
                             talroDor.Transition.StartTransitionToState(newState);
                         };
                     }
@@ -310,35 +306,33 @@ namespace DoP.States
 
             viewIndicators = new List<AMSwitch>();
 
-            float indicatorDimentions = 0.8f;
+            float indicatorDimensions = 0.8f;
             float indicatorPadding = 0.8f;
             // One dot per slide page, including the request page.
             int viewCount = slideView.Subviews.Count;
 
             progressView = new AMView(Game);
             AddSubviewToScreen(progressView);
-            progressView.Width = viewCount * indicatorDimentions + (viewCount - 1) * indicatorPadding;
+            progressView.Width = viewCount * indicatorDimensions + (viewCount - 1) * indicatorPadding;
 
             AMImage indicatorImage = menuSprites.ImageFromSprite("menu_dot.png");
-            indicatorImage.Width = indicatorDimentions;
+            indicatorImage.Width = indicatorDimensions;
             indicatorImage.SetHeightFromAspectRatio();
             AMImage indicatorHighlightImage = menuSprites.ImageFromSprite("menu_dot_t.png");
-            indicatorHighlightImage.Width = indicatorDimentions;
+            indicatorHighlightImage.Width = indicatorDimensions;
             indicatorHighlightImage.SetHeightFromAspectRatio();
 
             for (int viewIndex = 0; viewIndex < viewCount; viewIndex++)
             {
-                int fslideIndex = viewIndex;
-
                 AMImage iconImage = AMImage.ImageWithAMImage(indicatorImage);
                 AMImage iconHighlightImage = AMImage.ImageWithAMImage(indicatorHighlightImage);
                 AMSwitch viewIndicator = new AMSwitch(Game, iconImage, iconHighlightImage);
-                viewIndicator.X = fslideIndex * (indicatorDimentions + indicatorPadding);
+                viewIndicator.X = viewIndex * (indicatorDimensions + indicatorPadding);
 
                 progressView.Subviews.Add(viewIndicator);
                 // The first dot starts lit even when a different page was restored; dots sync only
                 // once a swipe ends.
-                if (fslideIndex == 0)
+                if (viewIndex == 0)
                 {
                     viewIndicator.State = true;
                 }

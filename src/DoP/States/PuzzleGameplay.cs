@@ -51,7 +51,7 @@ namespace DoP.States
         /// </summary>
         protected int[] puzzleGrid = new int[110];
 
-        public PuzzleGameplay(Game theGame, SaveData theSaveData, int theIndex) : base(theGame, theSaveData) //Save
+        public PuzzleGameplay(Game theGame, SaveData theSaveData, int theIndex) : base(theGame, theSaveData)
         {
             if (theSaveData != null)
             {
@@ -66,8 +66,7 @@ namespace DoP.States
 
             DOATracker.SharedTracker.EnterState(string.Format("{0}/Puzzle{1}", "PuzzleGameplay", PuzzleHelper.IdForPuzzleIndex(CurrentPuzzleIndex)));
 
-            TouchControlPlayer _player = (TouchControlPlayer)player;
-            _player.PuzzleModeStyle = true;
+            ((TouchControlPlayer)player).PuzzleModeStyle = true;
 
             this.playfield = new Playfield(this.Game, 9, 8);
             this.playfield.Grid.RowFloated += RowFloatedOnGridEventArgs;
@@ -157,7 +156,7 @@ namespace DoP.States
             renderer.Theme.PuzzleModeView=true;
         }
 
-        public override SaveData CreateSaveData()//Save
+        public override SaveData CreateSaveData()
         {
             SaveData data = base.CreateSaveData();
             data.PuzzleIndex = this.CurrentPuzzleIndex;
@@ -198,7 +197,7 @@ namespace DoP.States
             PuzzlePieces.Insert(0, piece);
         }
 
-        public override void SetUpSavedGameState()//Save
+        public override void SetUpSavedGameState()
         {
             SetUpInitialGameState();
         }

@@ -185,8 +185,7 @@ namespace DoP.States
 
         public AMLabel SettingsTitle(string title)
         {
-            AMLabel label = new AMLabel(talroDor, talroDor.SpriteBatch, DoP.Other.Fonts.Dominican(), title, Color.White, 2.5f, VerticalAlign.Middle, HorizontalAlign.Center);
-            return label;
+            return new AMLabel(talroDor, talroDor.SpriteBatch, DoP.Other.Fonts.Dominican(), title, Color.White, 2.5f, VerticalAlign.Middle, HorizontalAlign.Center);
         }
 
         public override void BackButtonPressed(object sender)
@@ -225,7 +224,7 @@ namespace DoP.States
                 return;
             }
 
-            soundLabel.X = talroDor.Screen.Width * 0.5f;
+            soundLabel.X = xCenter;
             soundLabel.Y = currentSettingsPos;
             currentSettingsPos += settingsSpacing;
             soundSlider.X = xCenter;

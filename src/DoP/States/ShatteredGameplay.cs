@@ -19,11 +19,11 @@ namespace DoP.States
     {
         public ShatteredGameplay(Game theGame) : this(theGame, null) { }
 
-        public ShatteredGameplay(Game theGame, SaveData theSaveData) : base(theGame, theSaveData) //Save
+        public ShatteredGameplay(Game theGame, SaveData theSaveData) : base(theGame, theSaveData)
         {
             DOATracker.SharedTracker.EnterState("ShatteredGameplay");
 
-            if (bigPlayfield)//Save
+            if (bigPlayfield)
             {
                 this.playfield = new Playfield(this.Game, 17, 10);
             }
@@ -110,13 +110,13 @@ namespace DoP.States
             }
 
             // Starting camera offset; the larger field gets the larger value.
-            VerticalOffset = bigPlayfield ? 8 : 6;//Save
+            VerticalOffset = bigPlayfield ? 8 : 6;
 
             base.SetUpInitialGameState();
             Music.PlayForModeGameState(Sound.MusicMode.Classic, this);
         }
 
-        public override void SetUpSavedGameState()//Save
+        public override void SetUpSavedGameState()
         {
              Music.PlayForModeGameState(Sound.MusicMode.Classic, this);
              base.SetUpSavedGameState();

@@ -19,7 +19,7 @@ namespace DoP.States
 
 		protected Tutorial tutorial;
 
-		public TutorialGameplay(Game theGame) : this(theGame, (SaveData)null)
+		public TutorialGameplay(Game theGame) : this(theGame, null)
 		{
 		}
 
