@@ -48,7 +48,7 @@ namespace Artificial.Mirage
 		/// <summary>
 		/// Switch to On state
 		/// </summary>
-		new public Boolean State
+		public Boolean State
 		{
 			get { return this.state; }
 			set 
